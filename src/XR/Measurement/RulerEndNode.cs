@@ -1,0 +1,36 @@
+using ProductionLayout;
+using UnityEngine;
+using XR.General;
+
+namespace XR.Measurement
+{
+    /// <summary>
+    /// Ruler end that shows its text tip on gaze only while it cannot be modified; it does not take
+    /// the node-drag path of the base class.
+    /// </summary>
+    public class RulerEndNode : BaseRulerEndNode
+    {
+        /// <summary>
+        /// Whether or not the end node is attached to the original component. We use this to keep track of how many measurements are on a component so when the original component is moved
+        /// we can check whether or not their are active measurements on the component and then warn the user.
+        /// </summary>
+        public override bool AttachedToOriginalComponent { get => _attachedToOriginalComponent; set => _attachedToOriginalComponent = value; }
+        private bool _attachedToOriginalComponent;
+        public override void OnGazeEnter(IGazeRay a)
+        {
+            if (!_canModify)
+            {
+                if (_textTip != null)
+                    _textTip.ShowTip();
+            }
+        }
+        public override void OnGazeExit(IGazeRay a)
+        {
+            if (!_canModify)
+            {
+                if (_textTip != null)
+                    _textTip.HideTip();
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using XR.General;
+using Theorem.Platform;
+using Theorem.Collaboration;
+using TMPro;
+
+namespace XR.ProductionLayout
+{
+    /// <summary>
+    /// Concrete component type for this layout tool.
+    /// </summary>
+    public class ComponentInstance : BaseComponentInstance
+    {
+    }
+}
