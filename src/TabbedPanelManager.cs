@@ -1,7 +1,5 @@
-using Constants.VideoConferencing;
 using TMPro;
 using UnityEngine;
-using XR.MultiUserClient.VideoConferencing.VideoCaptureDevices;
 
 
 /// <summary>

@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The host: plays the Unity player's part. It builds the viewer scene, then runs each command
+/// typed on standard input and prints the log and what it is asked to show.
+/// </summary>
+public static class Program
+{
+    public static void Main()
+    {
+        Console.WriteLine(Commands.Help);
+        ViewerScene.Build();
+        EngineHost.Frame();
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            Console.Write(Commands.Run(line));
+        }
+    }
+}

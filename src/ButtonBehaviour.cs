@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// The program's button component: a click invokes its onClick when it is interactable.
+/// </summary>
+public class ButtonBehaviour : Button
+{
+}

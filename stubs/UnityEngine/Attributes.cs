@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine's script attributes: markers that the stand-in's serialization and
+// AddComponent read.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Makes a private field serialized: shown in the inspector and copied by Instantiate.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    /// <summary>
+    /// Inspector tooltip text; no effect here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TooltipAttribute : Attribute
+    {
+        public TooltipAttribute(string tooltip)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Components that AddComponent adds first when the object lacks them.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type[] _types;
+
+        public RequireComponent(Type type)
+        {
+            _types = new[] { type };
+        }
+    }
+}

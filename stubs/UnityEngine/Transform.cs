@@ -1,0 +1,123 @@
+// Stand-in for the Unity engine's Transform and RectTransform: a real hierarchy with local and
+// world position, rotation and scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Position, rotation and scale of a GameObject, relative to its parent.
+    /// </summary>
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform _parent;
+        internal readonly List<Transform> _children = new List<Transform>();
+        [SerializeField] private Vector3 _localPosition;
+        [SerializeField] private Quaternion _localRotation = Quaternion.identity;
+        [SerializeField] private Vector3 _localScale = Vector3.one;
+
+        public Transform parent
+        {
+            get { return _parent; }
+            set { SetParent(value); }
+        }
+
+        public int childCount => _children.Count;
+
+        public Transform GetChild(int index) => _children[index];
+
+        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
+
+        public void SetParent(Transform newParent) => SetParent(newParent, true);
+
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            Vector3 worldPosition = position;
+            Quaternion worldRotation = rotation;
+            _parent?._children.Remove(this);
+            _parent = newParent;
+            newParent?._children.Add(this);
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
+            }
+            EngineHost.Refresh(gameObject);
+        }
+
+        public Vector3 localPosition
+        {
+            get { return _localPosition; }
+            set { _localPosition = value; }
+        }
+
+        public Quaternion localRotation
+        {
+            get { return _localRotation; }
+            set { _localRotation = value; }
+        }
+
+        public Vector3 localScale
+        {
+            get { return _localScale; }
+            set { _localScale = value; }
+        }
+
+        public Vector3 position
+        {
+            get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+        }
+
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 inParent = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
+            return _parent == null ? inParent : _parent.TransformPoint(inParent);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
+            Vector3 local = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
+            return new Vector3(local.x / _localScale.x, local.y / _localScale.y, local.z / _localScale.z);
+        }
+    }
+
+    /// <summary>
+    /// The transform of a UI element, with its size.
+    /// </summary>
+    public class RectTransform : Transform
+    {
+        public enum Axis
+        {
+            Horizontal,
+            Vertical
+        }
+
+        [SerializeField] private Vector2 _sizeDelta = new Vector2(100f, 100f);
+
+        public Vector2 sizeDelta
+        {
+            get { return _sizeDelta; }
+            set { _sizeDelta = value; }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            if (axis == Axis.Horizontal)
+            {
+                _sizeDelta.x = size;
+            }
+            else
+            {
+                _sizeDelta.y = size;
+            }
+        }
+    }
+}

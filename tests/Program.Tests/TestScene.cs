@@ -1,0 +1,31 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: a fresh viewer scene built and started as the host does it, driven with the
+/// host's commands.
+/// </summary>
+public abstract class TestScene
+{
+    protected TestScene()
+    {
+        EngineHost.Reset();
+        ViewerScene.Build();
+        EngineHost.Frame();
+    }
+
+    protected static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Assert.Null(Commands.Run(command));
+        }
+    }
+
+    protected static GameObject Find(string path) => EngineHost.Find(path);
+
+    protected static int LogCount(string line) => EngineHost.Log.Count(logged => logged == line);
+}
