@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -11,7 +12,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Commands
 {
-    public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | click PATH | type PATH TEXT | frames N | show [PATH] | quit";
+    public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | axis NAME VALUE | mouse X Y | scroll Y | click PATH | enter PATH | exit PATH | type PATH TEXT | frames N | show [PATH] | inspect PATH | quit";
 
     /// <summary>
     /// Runs one command line; returns what it shows, or null.
@@ -36,6 +37,26 @@ public static class Commands
                 EngineHost.Release(argument);
                 EngineHost.Frame();
                 return null;
+            case "axis":
+                int split = argument.LastIndexOf(' ');
+                EngineHost.SetAxis(argument.Substring(0, split), float.Parse(argument.Substring(split + 1), CultureInfo.InvariantCulture));
+                EngineHost.Frame();
+                return null;
+            case "mouse":
+                string[] position = argument.Split(' ');
+                EngineHost.SetMouse(float.Parse(position[0], CultureInfo.InvariantCulture), float.Parse(position[1], CultureInfo.InvariantCulture));
+                EngineHost.Frame();
+                return null;
+            case "scroll":
+                EngineHost.Scroll(float.Parse(argument, CultureInfo.InvariantCulture));
+                EngineHost.Frame();
+                return null;
+            case "enter":
+                return OnActive(argument, go => EngineHost.Enter(go));
+            case "exit":
+                return OnActive(argument, go => EngineHost.Exit(go));
+            case "inspect":
+                return EngineHost.Find(argument) is GameObject inspected ? Inspect(inspected) : "no object at " + argument + "\n";
             case "frames":
                 EngineHost.Frames(int.Parse(argument, CultureInfo.InvariantCulture));
                 return null;
@@ -76,6 +97,9 @@ public static class Commands
         StringBuilder text = new StringBuilder();
         if (path == "")
         {
+            text.Append("Screen ").Append(Screen.fullScreen ? "fullscreen" : "windowed")
+                .Append(", cursor ").Append(Cursor.lockState == CursorLockMode.Locked ? "locked" : "free")
+                .Append(Cursor.visible ? " and visible" : " and hidden").Append(", mouse at ").Append((Vector2)Input.mousePosition).Append('\n');
             EngineHost.Roots().ForEach(root => Show(root.transform, 0, text));
         }
         else if (EngineHost.Find(path) is GameObject go && go)
@@ -105,6 +129,14 @@ public static class Commands
         {
             text.Append(' ').Append(image.color);
         }
+        if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group)
+        {
+            text.Append(" alpha ").Append(group.alpha.ToString("0.00", CultureInfo.InvariantCulture));
+        }
+        if (go.GetComponent<Toggle>() is Toggle toggle && toggle)
+        {
+            text.Append(toggle.isOn ? " (on)" : " (off)");
+        }
         if (go.GetComponent<Selectable>() is Selectable selectable && selectable && !selectable.IsInteractable())
         {
             text.Append(" (not interactable)");
@@ -117,10 +149,47 @@ public static class Commands
         {
             text.Append(" at ").Append(transform.localPosition);
         }
+        if (transform.localScale != Vector3.one)
+        {
+            text.Append(" scaled ").Append(transform.localScale);
+        }
+        if (transform.localRotation.eulerAngles != Vector3.zero)
+        {
+            text.Append(" turned ").Append(transform.localRotation.eulerAngles);
+        }
         text.Append('\n');
         foreach (Transform child in transform)
         {
             Show(child, depth + 1, text);
         }
+    }
+
+    /// <summary>
+    /// The public state of the program's components on an object: one line a component, with the
+    /// properties that hold plain values.
+    /// </summary>
+    private static string Inspect(GameObject go)
+    {
+        StringBuilder text = new StringBuilder();
+        foreach (Component component in go.GetComponents<Component>())
+        {
+            Type type = component.GetType();
+            if (type.Assembly == typeof(GameObject).Assembly)
+            {
+                continue;
+            }
+            text.Append(type.Name).Append(':');
+            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Type valueType = property.PropertyType;
+                if (property.DeclaringType.Assembly != typeof(GameObject).Assembly && property.GetIndexParameters().Length == 0
+                    && (valueType.IsPrimitive || valueType.IsEnum || valueType == typeof(string) || valueType == typeof(Vector2) || valueType == typeof(Vector3)))
+                {
+                    text.Append(' ').Append(property.Name).Append('=').Append(Convert.ToString(property.GetValue(component), CultureInfo.InvariantCulture));
+                }
+            }
+            text.Append('\n');
+        }
+        return text.ToString();
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// The host: plays the Unity player's part. It builds the viewer scene, then runs each command
@@ -10,8 +9,7 @@ public static class Program
     public static void Main()
     {
         Console.WriteLine(Commands.Help);
-        ViewerScene.Build();
-        EngineHost.Frame();
+        Scenes.Start();
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using XR.General;
 
 public class MouseGesture : MonoBehaviour
 {

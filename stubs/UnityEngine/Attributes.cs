@@ -24,6 +24,25 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// Inspector header text; no effect here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HeaderAttribute : Attribute
+    {
+        public HeaderAttribute(string header)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Inspector multi-line text box; no effect here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TextAreaAttribute : Attribute
+    {
+    }
+
+    /// <summary>
     /// Components that AddComponent adds first when the object lacks them.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

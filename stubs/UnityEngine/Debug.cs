@@ -33,6 +33,20 @@ namespace UnityEngine
         private static readonly HashSet<string> _down = new HashSet<string>();
         private static readonly HashSet<string> _up = new HashSet<string>();
         private static readonly List<(string, bool)> _pending = new List<(string, bool)>();
+        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
+        private static float _pendingScroll;
+
+        public static Vector3 mousePosition { get; internal set; }
+
+        public static Vector2 mouseScrollDelta { get; private set; }
+
+        public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out float value) ? value : 0f;
+
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+        internal static void SetAxis(string name, float value) => _axes[name] = value;
+
+        internal static void Scroll(float y) => _pendingScroll += y;
 
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key.ToString());
 
@@ -50,6 +64,8 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
+            mouseScrollDelta = new Vector2(0f, _pendingScroll);
+            _pendingScroll = 0f;
             _down.Clear();
             _up.Clear();
             foreach ((string name, bool pressed) in _pending)
@@ -68,6 +84,8 @@ namespace UnityEngine
 
         internal static void Clear()
         {
+            _axes.Clear();
+            mousePosition = Vector3.zero;
             _held.Clear();
             _pending.Clear();
             BeginFrame();

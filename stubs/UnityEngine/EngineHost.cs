@@ -1,9 +1,11 @@
 // Stand-in for the Unity player loop, and the small host interface that the example and the tests
 // drive it through: building scenes, running frames, input, pointer clicks and the log.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -17,7 +19,16 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Object> _toDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<string, Action> _sceneBuilders = new Dictionary<string, Action>();
+        private static readonly Dictionary<int, string> _scenes = new Dictionary<int, string>();
+        private static readonly List<Action> _sceneOperations = new List<Action>();
         private static int _buildDepth;
+        private static int _frameCount;
+        private static int _lastScene;
+        private static int _activeScene;
+        private static int _buildingScene;
+
+        internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
 
         /// <summary>
         /// Every line the program logged, in order.
@@ -39,8 +50,111 @@ namespace UnityEngine
             _objects.Clear();
             _behaviours.Clear();
             _toDestroy.Clear();
+            _sceneBuilders.Clear();
+            _scenes.Clear();
+            _sceneOperations.Clear();
+            Coroutines.Clear();
+            _activeScene = 0;
+            Time.time = 0f;
+            Screen.fullScreen = false;
+            Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true;
+            EventSystem.current = null;
             Input.Clear();
             Log.Clear();
+        }
+
+        /// <summary>
+        /// Registers what a scene holds: the builder runs when the scene is loaded by name.
+        /// </summary>
+        public static void RegisterScene(string name, Action builder) => _sceneBuilders[name] = builder;
+
+        /// <summary>
+        /// Loads the first scene at once, as the player does at its start.
+        /// </summary>
+        public static void LoadScene(string name) => LoadSceneNow(name, LoadSceneMode.Single, new AsyncOperation());
+
+        internal static int SceneForNewObjects => _buildingScene != 0 ? _buildingScene : _activeScene;
+
+        internal static string SceneName(int handle) => _scenes.TryGetValue(handle, out string name) ? name : null;
+
+        internal static int SceneHandle(string name)
+        {
+            foreach (KeyValuePair<int, string> scene in _scenes)
+            {
+                if (scene.Value == name)
+                {
+                    return scene.Key;
+                }
+            }
+            return 0;
+        }
+
+        internal static AsyncOperation QueueSceneLoad(string name, LoadSceneMode mode)
+        {
+            AsyncOperation operation = new AsyncOperation();
+            _sceneOperations.Add(() => LoadSceneNow(name, mode, operation));
+            return operation;
+        }
+
+        internal static AsyncOperation QueueSceneUnload(string name)
+        {
+            AsyncOperation operation = new AsyncOperation();
+            _sceneOperations.Add(() =>
+            {
+                UnloadSceneNow(SceneHandle(name));
+                operation.isDone = true;
+            });
+            return operation;
+        }
+
+        private static void LoadSceneNow(string name, LoadSceneMode mode, AsyncOperation operation)
+        {
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (int handle in new List<int>(_scenes.Keys))
+                {
+                    UnloadSceneNow(handle);
+                }
+            }
+            int scene = ++_lastScene;
+            _scenes[scene] = name;
+            if (_activeScene == 0)
+            {
+                _activeScene = scene;
+            }
+            _sceneBuilders.TryGetValue(name, out Action builder);
+            _buildingScene = scene;
+            try
+            {
+                Build(builder ?? (() => { }));
+            }
+            finally
+            {
+                _buildingScene = 0;
+            }
+            operation.isDone = true;
+        }
+
+        private static void UnloadSceneNow(int scene)
+        {
+            foreach (GameObject root in Roots())
+            {
+                if (root._scene == scene)
+                {
+                    DestroyNow(root);
+                }
+            }
+            _scenes.Remove(scene);
+            if (_activeScene == scene)
+            {
+                _activeScene = 0;
+                foreach (int handle in _scenes.Keys)
+                {
+                    _activeScene = handle;
+                    break;
+                }
+            }
         }
 
         /// <summary>
@@ -151,6 +265,59 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The pointer enters an object: it leaves the one it was over, and the enter handlers on
+        /// the object and above it are called.
+        /// </summary>
+        public static void Enter(GameObject target)
+        {
+            if (EventSystem.current._pointerOver != null)
+            {
+                Exit(EventSystem.current._pointerOver);
+            }
+            EventSystem.current._pointerOver = target;
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                foreach (IPointerEnterHandler handler in t.GetComponents<IPointerEnterHandler>())
+                {
+                    Call(() => handler.OnPointerEnter(new PointerEventData(EventSystem.current)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The pointer leaves an object: the exit handlers on it and above it are called.
+        /// </summary>
+        public static void Exit(GameObject target)
+        {
+            if (EventSystem.current._pointerOver == target)
+            {
+                EventSystem.current._pointerOver = null;
+            }
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                foreach (IPointerExitHandler handler in t.GetComponents<IPointerExitHandler>())
+                {
+                    Call(() => handler.OnPointerExit(new PointerEventData(EventSystem.current)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets an input axis ("Move Vertical", "Mouse X", ...) until it is set again.
+        /// </summary>
+        public static void SetAxis(string name, float value) => Input.SetAxis(name, value);
+
+        /// <summary>
+        /// Moves the mouse to a screen position in pixels from the bottom left.
+        /// </summary>
+        public static void SetMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
+
+        /// <summary>
+        /// Turns the mouse wheel for the next frame.
+        /// </summary>
+        public static void Scroll(float y) => Input.Scroll(y);
+
+        /// <summary>
         /// Selects a text field and types text into it.
         /// </summary>
         public static void Type(GameObject field, string text)
@@ -165,7 +332,14 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
+            _frameCount++;
+            Time.time += Time.deltaTime;
             Input.BeginFrame();
+            foreach (Action operation in _sceneOperations.ToArray())
+            {
+                _sceneOperations.Remove(operation);
+                operation();
+            }
             foreach (MonoBehaviour behaviour in _behaviours.ToArray())
             {
                 if (behaviour._onEnabled && !behaviour._started)
@@ -174,13 +348,78 @@ namespace UnityEngine
                     Send(behaviour, "Start");
                 }
             }
+            SendToEnabled("FixedUpdate");
             SendToEnabled("Update");
+            ResumeCoroutines(false);
             SendToEnabled("LateUpdate");
+            ResumeCoroutines(true);
             foreach (Object obj in _toDestroy.ToArray())
             {
                 DestroyNow(obj);
             }
             _toDestroy.Clear();
+            Coroutines.RemoveAll(coroutine => coroutine._done);
+        }
+
+        private static void ResumeCoroutines(bool endOfFrame)
+        {
+            foreach (Coroutine coroutine in Coroutines.ToArray())
+            {
+                bool ready = coroutine._waitingFor switch
+                {
+                    WaitForEndOfFrame _ => endOfFrame,
+                    Coroutine other => other._done,
+                    AsyncOperation operation => operation.isDone,
+                    _ => !endOfFrame && coroutine._frame < _frameCount
+                };
+                if (!coroutine._done && ready)
+                {
+                    Step(coroutine);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a coroutine on until it waits again or ends; nested routines run in place. It ends
+        /// with its object, or on an exception, which is logged.
+        /// </summary>
+        internal static void Step(Coroutine coroutine)
+        {
+            while (!coroutine._done)
+            {
+                if (!coroutine._owner || !coroutine._owner.gameObject.activeInHierarchy)
+                {
+                    coroutine._done = true;
+                    return;
+                }
+                IEnumerator routine = coroutine._stack.Peek();
+                bool moved = false;
+                coroutine._done = true;
+                Call(() =>
+                {
+                    moved = routine.MoveNext();
+                    coroutine._done = false;
+                });
+                if (coroutine._done)
+                {
+                    return;
+                }
+                if (!moved)
+                {
+                    coroutine._stack.Pop();
+                    coroutine._done = coroutine._stack.Count == 0;
+                }
+                else if (routine.Current is IEnumerator nested)
+                {
+                    coroutine._stack.Push(nested);
+                }
+                else
+                {
+                    coroutine._waitingFor = routine.Current;
+                    coroutine._frame = _frameCount;
+                    return;
+                }
+            }
         }
 
         public static void Frames(int count)

@@ -2,6 +2,7 @@
 // Behaviour, MonoBehaviour): plain objects whose messages EngineHost sends as the engine would.
 using System;
 using System.Collections.Generic;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -59,6 +60,7 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
         internal bool _isPrefab;
+        internal int _scene = EngineHost.SceneForNewObjects;
 
         public GameObject() : this("New Game Object")
         {
@@ -85,6 +87,10 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        public Scene scene => new Scene(transform.root.gameObject._scene);
+
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
@@ -104,11 +110,12 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         /// <summary>
-        /// Adds the components it requires first; the new one is awoken at once on an active object,
-        /// with its serialized fields filled as the inspector would.
+        /// Adds a component and those it requires; it is awoken at once on an active object, with its
+        /// serialized fields filled as the inspector would.
         /// </summary>
         public Component AddComponent(Type type)
         {
+            Component component = Attach(type);
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type requiredType in required._types)
@@ -119,7 +126,6 @@ namespace UnityEngine
                     }
                 }
             }
-            Component component = Attach(type);
             Serialization.FillDefaults(component, 0);
             EngineHost.Refresh(this);
             return component;
@@ -226,11 +232,23 @@ namespace UnityEngine
             set { _gameObject.name = value; }
         }
 
+        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
+
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
+
+        public T[] GetComponentsInParent<T>()
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                found.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
     }
@@ -261,7 +279,7 @@ namespace UnityEngine
     /// <summary>
     /// Base of every script: EngineHost sends it Awake, OnEnable, Start, Update and the rest by name.
     /// </summary>
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         internal bool _awoken;
         internal bool _onEnabled;

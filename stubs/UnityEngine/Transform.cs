@@ -24,6 +24,8 @@ namespace UnityEngine
 
         public int childCount => _children.Count;
 
+        public Transform root => _parent == null ? this : _parent.root;
+
         public Transform GetChild(int index) => _children[index];
 
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
@@ -34,6 +36,7 @@ namespace UnityEngine
         {
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
+            gameObject._scene = root.gameObject._scene;
             _parent?._children.Remove(this);
             _parent = newParent;
             newParent?._children.Add(this);
@@ -75,6 +78,30 @@ namespace UnityEngine
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 forward => rotation * Vector3.forward;
+
+        public Vector3 right => rotation * Vector3.right;
+
+        public Vector3 up => rotation * Vector3.up;
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
+        }
+
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion turn = Quaternion.AngleAxis(angle, axis);
+            position = point + turn * (position - point);
+            rotation = turn * rotation;
+        }
+
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 inParent = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
@@ -101,6 +128,13 @@ namespace UnityEngine
         }
 
         [SerializeField] private Vector2 _sizeDelta = new Vector2(100f, 100f);
+        [SerializeField] private Vector2 _pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 pivot
+        {
+            get { return _pivot; }
+            set { _pivot = value; }
+        }
 
         public Vector2 sizeDelta
         {

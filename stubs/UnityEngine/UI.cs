@@ -32,6 +32,28 @@ namespace UnityEngine.Events
     }
 
     /// <summary>
+    /// A callback with one argument.
+    /// </summary>
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>
+    /// An event with one argument.
+    /// </summary>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => _calls.Add(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in _calls.ToArray())
+            {
+                call(arg0);
+            }
+        }
+    }
+
+    /// <summary>
     /// An event with no arguments.
     /// </summary>
     [Serializable]
@@ -67,6 +89,53 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>
+    /// Receives the pointer entering it.
+    /// </summary>
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    /// <summary>
+    /// Receives the pointer leaving it.
+    /// </summary>
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    /// <summary>
+    /// Told when it becomes the selection.
+    /// </summary>
+    public interface ISelectHandler : IEventSystemHandler
+    {
+        void OnSelect(BaseEventData eventData);
+    }
+
+    /// <summary>
+    /// Told when it stops being the selection.
+    /// </summary>
+    public interface IDeselectHandler : IEventSystemHandler
+    {
+        void OnDeselect(BaseEventData eventData);
+    }
+
+    /// <summary>
+    /// Base of the input modules, which turn input into UI events.
+    /// </summary>
+    public abstract class BaseInputModule : MonoBehaviour
+    {
+    }
+
+    /// <summary>
+    /// The mouse and keyboard input module: it knows the object under the pointer.
+    /// </summary>
+    public class StandaloneInputModule : BaseInputModule
+    {
+        protected GameObject GetCurrentFocusedGameObject() => EventSystem.current?._pointerOver;
+    }
+
+    /// <summary>
     /// Data of a UI event.
     /// </summary>
     public class BaseEventData
@@ -92,12 +161,44 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         private GameObject _selected;
+        internal GameObject _pointerOver;
 
         public static EventSystem current { get; set; }
 
+        public bool sendNavigationEvents { get; set; } = true;
+
+        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
+
         public GameObject currentSelectedGameObject => _selected;
 
-        public void SetSelectedGameObject(GameObject selected) => _selected = selected;
+        /// <summary>
+        /// True while the pointer is over an active UI object.
+        /// </summary>
+        public bool IsPointerOverGameObject() => _pointerOver != null && _pointerOver.activeInHierarchy;
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, null);
+
+        /// <summary>
+        /// Tells the old selection that it is deselected and the new one that it is selected.
+        /// </summary>
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (_selected == selected)
+            {
+                return;
+            }
+            GameObject previous = _selected;
+            _selected = selected;
+            BaseEventData eventData = pointer ?? new BaseEventData(this);
+            foreach (IDeselectHandler handler in previous != null ? previous.GetComponents<IDeselectHandler>() : new IDeselectHandler[0])
+            {
+                handler.OnDeselect(eventData);
+            }
+            foreach (ISelectHandler handler in selected != null ? selected.GetComponents<ISelectHandler>() : new ISelectHandler[0])
+            {
+                handler.OnSelect(eventData);
+            }
+        }
 
         private void OnEnable() => current = this;
 
@@ -111,8 +212,116 @@ namespace UnityEngine.EventSystems
     }
 }
 
+namespace UnityEngine
+{
+    /// <summary>
+    /// How a canvas is drawn.
+    /// </summary>
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    /// <summary>
+    /// The root of a UI: its RectTransform spans the screen.
+    /// </summary>
+    public class Canvas : Behaviour
+    {
+        [SerializeField] private RenderMode _renderMode;
+        [SerializeField] private int _sortingOrder;
+
+        public RenderMode renderMode
+        {
+            get { return _renderMode; }
+            set { _renderMode = value; }
+        }
+
+        public int sortingOrder
+        {
+            get { return _sortingOrder; }
+            set { _sortingOrder = value; }
+        }
+
+        /// <summary>
+        /// Nothing to update: the stand-in keeps no drawn state.
+        /// </summary>
+        public static void ForceUpdateCanvases()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Fades and blocks the UI under it.
+    /// </summary>
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float _alpha = 1f;
+        [SerializeField] private bool _interactable = true;
+
+        public float alpha
+        {
+            get { return _alpha; }
+            set { _alpha = Mathf.Clamp(value, 0f, 1f); }
+        }
+
+        public bool interactable
+        {
+            get { return _interactable; }
+            set { _interactable = value; }
+        }
+    }
+
+    /// <summary>
+    /// Screen and UI rectangle conversions.
+    /// </summary>
+    public static class RectTransformUtility
+    {
+        /// <summary>
+        /// The point of the rectangle's plane under a screen point, in the rectangle's local space:
+        /// on an overlay canvas (no camera) screen pixels are world units.
+        /// </summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 world = screenPoint;
+            if (cam != null)
+            {
+                Ray ray = cam.ScreenPointToRay(screenPoint);
+                Vector3 normal = rect.rotation * Vector3.forward;
+                float along = Vector3.Dot(normal, ray.direction);
+                if (Math.Abs(along) < 1e-6f)
+                {
+                    localPoint = Vector2.zero;
+                    return false;
+                }
+                world = ray.origin + ray.direction * (Vector3.Dot(normal, rect.position - ray.origin) / along);
+            }
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+    }
+}
+
 namespace UnityEngine.UI
 {
+    /// <summary>
+    /// Scales a canvas to the screen; the stand-in's canvases keep a scale of 1.
+    /// </summary>
+    public class CanvasScaler : MonoBehaviour
+    {
+    }
+
+    /// <summary>
+    /// Lays out UI; the stand-in has no layout, so sizes stay as they are set.
+    /// </summary>
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+
     /// <summary>
     /// A visible UI element with a colour.
     /// </summary>
@@ -147,7 +356,20 @@ namespace UnityEngine.UI
             set { _interactable = value; }
         }
 
-        public virtual bool IsInteractable() => _interactable;
+        /// <summary>
+        /// Interactable unless a CanvasGroup above it is not.
+        /// </summary>
+        public virtual bool IsInteractable()
+        {
+            foreach (CanvasGroup group in GetComponentsInParent<CanvasGroup>())
+            {
+                if (group.enabled && !group.interactable)
+                {
+                    return false;
+                }
+            }
+            return _interactable;
+        }
 
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
 
@@ -211,6 +433,51 @@ namespace UnityEngine.UI
             if (isActiveAndEnabled && IsInteractable())
             {
                 _onClick.Invoke();
+            }
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    /// <summary>
+    /// An on/off switch: a click flips it and tells onValueChanged.
+    /// </summary>
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        /// <summary>
+        /// The event of a toggle change.
+        /// </summary>
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField] private bool _isOn;
+        [SerializeField] private ToggleEvent _onValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged => _onValueChanged;
+
+        public bool isOn
+        {
+            get { return _isOn; }
+            set
+            {
+                if (_isOn != value)
+                {
+                    _isOn = value;
+                    _onValueChanged.Invoke(value);
+                }
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && IsInteractable())
+            {
+                isOn = !isOn;
             }
         }
     }

@@ -12,9 +12,7 @@ public abstract class TestScene
 {
     protected TestScene()
     {
-        EngineHost.Reset();
-        ViewerScene.Build();
-        EngineHost.Frame();
+        Scenes.Start();
     }
 
     protected static void Run(params string[] commands)

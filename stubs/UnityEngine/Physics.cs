@@ -1,0 +1,178 @@
+// Stand-in for the Unity engine's cameras, colliders and raycasts: rays from the camera through a
+// screen point, tested against the world boxes of the colliders, with layer masks.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A set of layers, one bit a layer.
+    /// </summary>
+    [Serializable]
+    public struct LayerMask
+    {
+        private static readonly string[] _builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+        [SerializeField] private int _mask;
+
+        public int value
+        {
+            get { return _mask; }
+            set { _mask = value; }
+        }
+
+        public static implicit operator int(LayerMask mask) => mask._mask;
+
+        public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
+
+        public static int NameToLayer(string layerName) => Array.IndexOf(_builtInLayers, layerName);
+    }
+
+    /// <summary>
+    /// A camera: a perspective view of 60 degrees over the whole screen.
+    /// </summary>
+    public class Camera : Behaviour
+    {
+        [SerializeField] private float _fieldOfView = 60f;
+
+        public float fieldOfView
+        {
+            get { return _fieldOfView; }
+            set { _fieldOfView = value; }
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float tan = (float)Math.Tan(_fieldOfView * Mathf.Deg2Rad / 2f);
+            float x = (2f * position.x / Screen.width - 1f) * tan * Screen.width / Screen.height;
+            float y = (2f * position.y / Screen.height - 1f) * tan;
+            return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1f));
+        }
+    }
+
+    /// <summary>
+    /// A shape that raycasts hit.
+    /// </summary>
+    public abstract class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+
+        public abstract Bounds bounds { get; }
+    }
+
+    /// <summary>
+    /// A box collider: its world bounds hold the transformed box.
+    /// </summary>
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 _center;
+        [SerializeField] private Vector3 _size = Vector3.one;
+
+        public Vector3 size
+        {
+            get { return _size; }
+            set { _size = value; }
+        }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Bounds box = new Bounds(transform.TransformPoint(_center), Vector3.zero);
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    Vector3 local = _center + Vector3.Scale(_size / 2f, new Vector3((corner & 1) == 0 ? -1 : 1, (corner & 2) == 0 ? -1 : 1, (corner & 4) == 0 ? -1 : 1));
+                    box.Encapsulate(new Bounds(transform.TransformPoint(local), Vector3.zero));
+                }
+                return box;
+            }
+        }
+    }
+
+    /// <summary>
+    /// What a raycast hit.
+    /// </summary>
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+
+    /// <summary>
+    /// Raycasts against the active colliders' world bounds.
+    /// </summary>
+    public static class Physics
+    {
+        /// <summary>
+        /// The nearest collider that the ray enters within maxDistance, on a layer in the mask.
+        /// </summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            foreach (GameObject root in EngineHost.Roots())
+            {
+                foreach (Collider collider in root.GetComponentsInChildren<Collider>())
+                {
+                    if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
+                        && Enter(ray, collider.bounds, out float distance, out Vector3 normal)
+                        && distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
+                    {
+                        hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, normal = normal, distance = distance, collider = collider };
+                    }
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        private static bool Enter(Ray ray, Bounds box, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.zero;
+            float exit = float.MaxValue;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Math.Abs(direction) < 1e-8f)
+                {
+                    if (origin < box.min[axis] || origin > box.max[axis])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float near = (box.min[axis] - origin) / direction, far = (box.max[axis] - origin) / direction;
+                if (near > far)
+                {
+                    (near, far) = (far, near);
+                }
+                if (near > distance)
+                {
+                    distance = near;
+                    normal = Vector3.zero;
+                    normal[axis] = -Math.Sign(direction);
+                }
+                exit = Math.Min(exit, far);
+            }
+            return normal != Vector3.zero && distance <= exit;
+        }
+    }
+
+    /// <summary>
+    /// Base of the components that draw something; nothing is drawn here.
+    /// </summary>
+    public class Renderer : Component
+    {
+    }
+
+    /// <summary>
+    /// A line through a list of points.
+    /// </summary>
+    public class LineRenderer : Renderer
+    {
+        [SerializeField] private Vector3[] _positions = new Vector3[2];
+
+        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+    }
+}

@@ -1,0 +1,49 @@
+// Stand-in for the Unity engine's Time, Screen and Cursor: a fixed 1/60 s frame, a 1920x1080
+// window at 96 dpi, and the cursor state the program sets.
+namespace UnityEngine
+{
+    /// <summary>
+    /// Frame time: every frame and every physics step lasts 1/60 s.
+    /// </summary>
+    public static class Time
+    {
+        public static float time { get; internal set; }
+
+        public static float deltaTime => 1f / 60f;
+
+        public static float fixedDeltaTime => 1f / 60f;
+    }
+
+    /// <summary>
+    /// The player window.
+    /// </summary>
+    public static class Screen
+    {
+        public static int width => 1920;
+
+        public static int height => 1080;
+
+        public static float dpi => 96f;
+
+        public static bool fullScreen { get; set; }
+    }
+
+    /// <summary>
+    /// How the cursor is held.
+    /// </summary>
+    public enum CursorLockMode
+    {
+        None,
+        Locked
+    }
+
+    /// <summary>
+    /// The mouse cursor's lock and visibility.
+    /// </summary>
+    public static class Cursor
+    {
+        public static CursorLockMode lockState { get; set; }
+
+        public static bool visible { get; set; } = true;
+    }
+}
