@@ -140,7 +140,8 @@ public static class ViewerScene
     }
 
     /// <summary>
-    /// The axes gizmo's handles, each a box that the pointer can grab, and its test object.
+    /// The axes gizmo's handles, each a box that the pointer can grab (the translate handles are
+    /// long along their own y, the turn handles flat across their own z), and its test object.
     /// </summary>
     private static void BuildAxes()
     {
@@ -150,18 +151,19 @@ public static class ViewerScene
         Set(axes.GetComponent<AxesController>(), "_axesTransform", axes.transform);
         (string, AxisType, Vector3, Vector3)[] handles =
         {
-            ("_translateXAxis", AxisType.TranslateX, new Vector3(0.6f, 0f, 0f), new Vector3(0.6f, 0.05f, 0.05f)),
-            ("_translateYAxis", AxisType.TranslateY, new Vector3(0f, 0.6f, 0f), new Vector3(0.05f, 0.6f, 0.05f)),
-            ("_translateZAxis", AxisType.TranslateZ, new Vector3(0f, 0f, 0.6f), new Vector3(0.05f, 0.05f, 0.6f)),
-            ("_rotateXAxis", AxisType.RotateX, new Vector3(0f, -0.9f, 0f), new Vector3(0.05f, 0.2f, 0.2f)),
-            ("_rotateYAxis", AxisType.RotateY, new Vector3(-0.9f, 0f, 0f), new Vector3(0.2f, 0.05f, 0.2f)),
-            ("_rotateZAxis", AxisType.RotateZ, new Vector3(0.65f, 0.65f, 0f), new Vector3(0.2f, 0.2f, 0.05f))
+            ("_translateXAxis", AxisType.TranslateX, new Vector3(0.6f, 0f, 0f), new Vector3(0f, 0f, 90f)),
+            ("_translateYAxis", AxisType.TranslateY, new Vector3(0f, 0.6f, 0f), Vector3.zero),
+            ("_translateZAxis", AxisType.TranslateZ, new Vector3(0f, 0f, 0.6f), new Vector3(90f, 0f, 0f)),
+            ("_rotateXAxis", AxisType.RotateX, new Vector3(0f, -0.9f, 0f), new Vector3(0f, 90f, 0f)),
+            ("_rotateYAxis", AxisType.RotateY, new Vector3(-0.9f, 0f, 0f), new Vector3(90f, 0f, 0f)),
+            ("_rotateZAxis", AxisType.RotateZ, new Vector3(0.65f, 0.65f, 0f), Vector3.zero)
         };
-        foreach ((string field, AxisType axis, Vector3 position, Vector3 scale) in handles)
+        foreach ((string field, AxisType axis, Vector3 position, Vector3 turn) in handles)
         {
             GameObject handle = Child(axis.ToString(), axes.transform);
             handle.transform.localPosition = position;
-            handle.transform.localScale = scale;
+            handle.transform.localRotation = Quaternion.Euler(turn);
+            handle.transform.localScale = axis <= AxisType.TranslateZ ? new Vector3(0.05f, 0.6f, 0.05f) : new Vector3(0.2f, 0.2f, 0.05f);
             handle.AddComponent<BoxCollider>();
             Set(handle.AddComponent<AxisHandleBehaviour>(), "_axis", axis);
             Set(handle.GetComponent<AxisHandleBehaviour>(), "_axesBehaviour", behaviour);

@@ -35,11 +35,11 @@ public class AxesController : MonoBehaviour
         else
         {
             _axesTransform.eulerAngles = Vector3.zero;
-
-            // The offset is recomputed only in world mode. Local mode keeps the value left by the
-            // previous world-mode call, or identity if there was none.
-            _rotationOffset = _axesTransform.rotation * Quaternion.Inverse(_targetTransform.rotation);
         }
+
+        // The target's rotation relative to the gizmo, so that a turn of the gizmo turns the target
+        // with it from where it is.
+        _rotationOffset = Quaternion.Inverse(_axesTransform.rotation) * _targetTransform.rotation;
     }
 
 

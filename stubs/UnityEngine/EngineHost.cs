@@ -242,13 +242,14 @@ namespace UnityEngine
         public static void Release(string name) => Input.Release(name);
 
         /// <summary>
-        /// Presses a key or named button for one frame.
+        /// Presses a key or named button for one frame and lets it go in the next.
         /// </summary>
         public static void Tap(string name)
         {
             Input.Press(name);
             Frame();
             Input.Release(name);
+            Frame();
         }
 
         /// <summary>

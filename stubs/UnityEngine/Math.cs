@@ -43,7 +43,7 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Vector2 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);
 
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", Vector3.Round(x), Vector3.Round(y));
     }
 
     /// <summary>
@@ -139,7 +139,9 @@ namespace UnityEngine
             return result;
         }
 
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", x, y, z);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", Round(x), Round(y), Round(z));
+
+        internal static float Round(float value) => (float)Math.Round(value, 2) + 0f;
     }
 
     /// <summary>
@@ -212,7 +214,7 @@ namespace UnityEngine
             {
                 Vector3 forward = this * Vector3.forward;
                 Vector3 up = this * Vector3.up;
-                float pitch = (float)Math.Asin(Mathf.Clamp(-forward.y, -1f, 1f));
+                float pitch = (float)Math.Atan2(-forward.y, Math.Sqrt(forward.x * forward.x + forward.z * forward.z));
                 float yaw, roll;
                 if (Math.Abs(forward.y) < 0.9999f)
                 {

@@ -26,4 +26,6 @@ public abstract class TestScene
     protected static GameObject Find(string path) => EngineHost.Find(path);
 
     protected static int LogCount(string line) => EngineHost.Log.Count(logged => logged == line);
+
+    protected static string Text(string path) => Find(path).GetComponent<TMPro.TMP_Text>().text;
 }
