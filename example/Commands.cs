@@ -15,6 +15,12 @@ public static class Commands
     public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | axis NAME VALUE | mouse X Y | scroll Y | click PATH | enter PATH | exit PATH | type PATH TEXT | frames N | show [PATH] | inspect PATH | quit";
 
     /// <summary>
+    /// Whether "frames" runs its frames in real time, so that work off the main thread (downloads)
+    /// goes on meanwhile, as it would in the player.
+    /// </summary>
+    public static bool RealTime { get; set; }
+
+    /// <summary>
     /// Runs one command line; returns what it shows, or null.
     /// </summary>
     public static string Run(string line)
@@ -58,7 +64,11 @@ public static class Commands
             case "inspect":
                 return EngineHost.Find(argument) is GameObject inspected ? Inspect(inspected) : "no object at " + argument + "\n";
             case "frames":
-                EngineHost.Frames(int.Parse(argument, CultureInfo.InvariantCulture));
+                for (int frame = int.Parse(argument, CultureInfo.InvariantCulture); frame > 0; frame--)
+                {
+                    EngineHost.Frame();
+                    System.Threading.Thread.Sleep(RealTime ? 16 : 0);
+                }
                 return null;
             case "click":
                 return OnActive(argument, go => EngineHost.Click(go));
@@ -97,7 +107,7 @@ public static class Commands
         StringBuilder text = new StringBuilder();
         if (path == "")
         {
-            text.Append("Screen ").Append(Screen.fullScreen ? "fullscreen" : "windowed")
+            text.Append("Scenes ").Append(string.Join(", ", EngineHost.LoadedScenes())).Append("; screen ").Append(Screen.fullScreen ? "fullscreen" : "windowed")
                 .Append(", cursor ").Append(Cursor.lockState == CursorLockMode.Locked ? "locked" : "free")
                 .Append(Cursor.visible ? " and visible" : " and hidden").Append(", mouse at ").Append((Vector2)Input.mousePosition).Append('\n');
             EngineHost.Roots().ForEach(root => Show(root.transform, 0, text));

@@ -6,8 +6,16 @@ using System;
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    /// <summary>
+    /// An argument names another world scene for the viewer to load.
+    /// </summary>
+    public static void Main(string[] args)
     {
+        if (args.Length > 0)
+        {
+            Scenes.WorldScene = args[0];
+        }
+        Commands.RealTime = true;
         Console.WriteLine(Commands.Help);
         Scenes.Start();
         string line;

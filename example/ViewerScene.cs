@@ -1,12 +1,27 @@
 using System.Collections.Generic;
 using Theorem.InteractionMenu;
+using Theorem.Minimap;
 using TheoremDesktop.InteractionSystem;
 using TMPro;
+using TS_PMI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using XR.Animation;
+using XR.Assembly;
+using XR.CADLoad;
+using XR.CADModel;
 using XR.General;
+using XR.MediaCapture;
+using XR.Measurement;
+using XR.MetaData;
+using XR.ModelSelect;
 using XR.Player;
+using XR.ProductStructure;
+using XR.RoomTransition;
+using XR.SwapMaterial;
+using XR.UndoRedo;
+using XR.Visibility;
 using static Inspector;
 
 /// <summary>
@@ -22,8 +37,17 @@ public static class ViewerScene
         new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModuleWrapper));
         GameObject app = new GameObject("ApplicationManager");
         ApplicationManager applicationManager = app.AddComponent<ApplicationManager>();
-        Set(app.AddComponent<WorldSceneManager>(), "_lastLoadedWorldScene", "WorldScene");
-        app.AddComponent<WorldSceneViewModel>();
+        Set(applicationManager, "_customUrl", Servers.ModelServerUrl);
+        Set(app.AddComponent<WorldSceneManager>(), "_lastLoadedWorldScene", Scenes.WorldScene);
+        Set(app.AddComponent<BaseLicensingManager>(), "_licenceServerUrl", Servers.LicenceServerUrl);
+        Set(app.AddComponent<BaseLoadManager>(), "_modelLayer", ModelLayer);
+        app.AddComponent<AssemblyManager>();
+        UndoManager undo = app.AddComponent<UndoManager>();
+        app.AddComponent<BaseAnimationManager>();
+        app.AddComponent<BasePMIManager>();
+        app.AddComponent<BaseMeasurementBehaviour>();
+        app.AddComponent<BaseProductStructurePanel>();
+        Set(applicationManager, "_mediaCaptureManager", app.AddComponent<MediaCaptureManager>());
         UINavigationManager navigation = new GameObject("UINavigationManager").AddComponent<UINavigationManager>();
 
         Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
@@ -41,20 +65,123 @@ public static class ViewerScene
         canvas.gameObject.AddComponent<CanvasScaler>();
         ((RectTransform)canvas).sizeDelta = new Vector2(1920f, 1080f);
         CanvasGroup menuGroup = BuildPlayer(player, applicationManager, gaze, canvas);
-        Set(app.AddComponent<InteractionMenuManager>(), "_menuCanvasGroup", menuGroup);
+        InteractionMenuManager interactionMenu = app.AddComponent<InteractionMenuManager>();
+        Set(interactionMenu, "_menuCanvasGroup", menuGroup);
 
         ButtonBehaviour controls = BuildControlsPanel(canvas);
         List<InputSubmitPair> pairs = BuildForm(canvas);
-        BuildInteractionMenu(menuGroup.transform);
+        BuildInteractionMenu(menuGroup.transform, undo);
+        Button("Models", menuGroup.transform, 150f, 200f, "Models", interactionMenu.ShowModelSelection);
         BuildTooltip(canvas);
         GameObject overlay = Ui("OverlayMenu", canvas);
         Label("Title", overlay.transform, "Menu");
         overlay.SetActive(false);
         Set(canvas.gameObject.AddComponent<OverlayMenuManager>(), "_overlayMenu", overlay);
+        BuildViewerPanels(canvas, applicationManager, interactionMenu, gaze);
 
         Set(navigation, "_sceneDefaultSelectable", controls);
         Set(navigation, "_listOfInputSubmitPairs", pairs);
+        BuildViewer(canvas, undo);
         BuildAxes();
+    }
+
+    /// <summary>
+    /// The viewer itself, under a root that is unloaded as a whole: VRStart, the model's view model
+    /// and container, and the viewer's managers.
+    /// </summary>
+    private static void BuildViewer(Transform canvas, UndoManager undo)
+    {
+        GameObject viewer = new GameObject("Viewer", typeof(KeepLoadedBehaviour));
+        CADModelViewModel model = Child("Model", viewer.transform).AddComponent<CADModelViewModel>();
+        model.transform.localPosition = new Vector3(0f, 1.2f, 3f);
+        Transform container = Child("ModelContainer", model.transform).transform;
+        Set(model, "_model", container.gameObject);
+        Set(model, "_menu", canvas.Find("ModelMenu").gameObject);
+        Set(model, "_transformControls", canvas.Find("ModelMenu/TransformControls").gameObject);
+        Set(undo, "_model", model.transform);
+        MetaDataManager metaData = Child("MetaData", viewer.transform).AddComponent<MetaDataManager>();
+        Set(metaData, "_panel", canvas.Find("MetaDataPanel").gameObject);
+        Set(metaData, "_title", canvas.Find("MetaDataPanel/Title").GetComponent<TextMeshProUGUI>());
+        Set(metaData, "_data", canvas.Find("MetaDataPanel/Data").GetComponent<TextMeshProUGUI>());
+
+        VRStart start = Child("VRStart", viewer.transform).AddComponent<VRStart>();
+        Set(start, "dataPanelManager", metaData);
+        Set(start, "modelContainer", container);
+        Set(start, "modelVM", model);
+        Set(start, "transitionManager", Child("Transition", viewer.transform).AddComponent<TransitionManager>());
+        Set(start, "worldSceneVM", Child("WorldScene", viewer.transform).AddComponent<WorldSceneViewModel>());
+        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());
+    }
+
+    /// <summary>
+    /// The viewer's panels on the canvas: model selection, error, progress, pointer tooltip,
+    /// metadata, the model's menu, the material panel, the minimap and the fade.
+    /// </summary>
+    private static void BuildViewerPanels(Transform canvas, ApplicationManager applicationManager, InteractionMenuManager interactionMenu, GazeManagerDesktop gaze)
+    {
+        SelectModelViewModel selection = Ui("ModelSelection", canvas, 500f, 300f).AddComponent<SelectModelViewModel>();
+        Set(selection, "_menu", selection.gameObject.AddComponent<CanvasGroup>());
+        Set(selection, "_status", Label("Status", selection.transform, ""));
+        Set(selection, "_rows", Ui("Rows", selection.transform).transform);
+        Button("Exit", selection.transform, 300f, 0f, "Exit", selection.Exit);
+        GameObject row = Ui("Row", null);
+        EngineHost.MakePrefab(row);
+        Label("Name", row.transform, "");
+        Set(selection, "_rowPrefab", row);
+        ButtonBehaviour buttonPrefab = Button("Button", null, 0f, 0f, "");
+        EngineHost.MakePrefab(buttonPrefab.gameObject);
+        Set(selection, "_buttonPrefab", buttonPrefab);
+        Set(applicationManager, "_modelSelectionMenu", selection);
+        Set(interactionMenu, "_selectModelViewModel", selection);
+
+        ErrorPanelViewModel error = Ui("ErrorPanel", canvas, 0f, -300f).AddComponent<ErrorPanelViewModel>();
+        Set(error, "_panel", error.gameObject);
+        Set(error, "_title", Label("Title", error.transform, ""));
+        Set(error, "_message", Label("Message", error.transform, ""));
+        Button("Close", error.transform, 200f, 0f, "Close", error.Close);
+        error.gameObject.SetActive(false);
+        Set(applicationManager, "_errorDisplay", error);
+
+        ProgressPanelViewModel progress = Ui("ProgressPanel", canvas, 0f, -200f).AddComponent<ProgressPanelViewModel>();
+        Set(progress, "_panel", progress.gameObject);
+        Set(progress, "_message", Label("Message", progress.transform, ""));
+        Set(progress, "_progress", Label("Progress", progress.transform, ""));
+        progress.gameObject.SetActive(false);
+        Set(applicationManager, "_progressIndicator", progress);
+        Set(interactionMenu, "_progressIndicator", progress);
+
+        TooltipViewModel pointerTooltip = Ui("PointerTooltip", canvas).AddComponent<TooltipViewModel>();
+        Set(pointerTooltip, "_tooltip", Label("Text", pointerTooltip.transform, "").gameObject);
+        Set(pointerTooltip, "_text", pointerTooltip.GetComponentInChildren<TextMeshProUGUI>());
+        pointerTooltip.transform.Find("Text").gameObject.SetActive(false);
+        Set(applicationManager, "_pointerTooltip", pointerTooltip);
+
+        GameObject metaData = Ui("MetaDataPanel", canvas, 700f, -100f);
+        Label("Title", metaData.transform, "");
+        Label("Data", metaData.transform, "");
+        metaData.SetActive(false);
+
+        GameObject modelMenu = Ui("ModelMenu", canvas, 700f, 100f);
+        Transform transformControls = Ui("TransformControls", modelMenu.transform).transform;
+        Button("ResetScale", transformControls, 0f, 50f, "Reset Scale", interactionMenu.ResetScale);
+        Button("ResetOrientation", transformControls, 0f, 0f, "Reset Orientation", interactionMenu.ResetOrientation);
+        foreach (ViewDirection direction in System.Enum.GetValues(typeof(ViewDirection)))
+        {
+            Button(direction.ToString(), transformControls, 100f, -50f * (int)direction, direction.ToString(), () => interactionMenu.SetViewDirection((int)direction));
+        }
+        modelMenu.SetActive(false);
+
+        SwapMaterialManager materials = Ui("MaterialPanel", canvas, 700f, -300f).AddComponent<SwapMaterialManager>();
+        Set(materials, "_selectionText", Label("Selection", materials.transform, ""));
+        Set(materials, "_configurationsText", Label("Configurations", materials.transform, ""));
+
+        MinimapManager minimap = Ui("Minimap", canvas, 800f, 400f).AddComponent<MinimapManager>();
+        Set(minimap, "_minimap", Ui("Map", minimap.transform));
+        Set(minimap, "_mapCamera", new GameObject("MapCamera").AddComponent<Camera>());
+
+        CanvasGroup fade = Ui("Fade", canvas).AddComponent<CanvasGroup>();
+        fade.alpha = 0f;
+        Set(gaze, "_fadeCanvas", fade);
     }
 
     /// <summary>
@@ -102,10 +229,20 @@ public static class ViewerScene
     }
 
     /// <summary>
-    /// The gesture buttons of the interaction menu, with their tooltips, and a hover label.
+    /// The interaction menu: the mode toggles (a click on a part hides it, selects it for a
+    /// material swap, or shows its data), Undo All, the gesture buttons with their tooltips, and a
+    /// hover label.
     /// </summary>
-    private static void BuildInteractionMenu(Transform menu)
+    private static void BuildInteractionMenu(Transform menu, UndoManager undo)
     {
+        Transform modes = Ui("Modes", menu, 150f, 0f).transform;
+        Toggle selectToHide = Ui("SelectToHide", modes, 0f, 100f).AddComponent<Toggle>();
+        selectToHide.onValueChanged.AddListener(isOn => ApplicationManager.Instance.IsSelectToHide = isOn);
+        Toggle swapMaterial = Ui("SwapMaterial", modes, 0f, 50f).AddComponent<Toggle>();
+        swapMaterial.onValueChanged.AddListener(isOn => ApplicationManager.Instance.IsSwapMaterialMode = isOn);
+        Toggle showInfo = Ui("ShowInfo", modes).AddComponent<Toggle>();
+        showInfo.onValueChanged.AddListener(isOn => ApplicationManager.Instance.IsShowInfoMode = isOn);
+        Button("UndoAll", modes, 0f, -50f, "Undo All", undo.UndoAll);
         (string, GestureAction, string)[] gestures =
         {
             ("Select", GestureAction.Tap, "Click a part to select it."),

@@ -1,6 +1,10 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using XR.External;
 using XR.General;
+using XR.MediaCapture;
+using XR.ModelSelect;
 
 /// <summary>
 /// The application's singleton: the player's settings and state, and the actions that the viewer
@@ -10,6 +14,13 @@ public class ApplicationManager : MonoBehaviour
 {
     [SerializeField] private float _playerHeight = 1.7f;
     [SerializeField] private Transform _playerTransform;
+    [SerializeField] private string _customUrl;
+    [SerializeField] private string _homeScene = "Home";
+    [SerializeField] private SelectModelViewModel _modelSelectionMenu;
+    [SerializeField] private ErrorPanelViewModel _errorDisplay;
+    [SerializeField] private ProgressPanelViewModel _progressIndicator;
+    [SerializeField] private TooltipViewModel _pointerTooltip;
+    [SerializeField] private MediaCaptureManager _mediaCaptureManager;
 
     private PlayerManager _playerManager;
     private Action<PlayerManager> _onPlayerManagerReady;
@@ -22,13 +33,60 @@ public class ApplicationManager : MonoBehaviour
     public bool IsInPanoramic { get; set; }
     public bool PlayerManagerReady { get; private set; }
     public bool IsShowingAvatars { get; private set; } = true;
+    public OperationMode OperationMode { get; set; }
 
     /// <summary>
-    /// The gaze actions: selecting, and the pointer entering and leaving, a part of the model.
+    /// The model server's address; an empty one means the product's own server.
     /// </summary>
+    public string CustomUrl => _customUrl;
+    public IModelSelection ModelSelectionMenu => _modelSelectionMenu;
+    public IErrorDisplay ErrorDisplay => _errorDisplay;
+    public IProgressIndicator ProgressIndicator => _progressIndicator;
+    public TooltipViewModel PointerTooltip => _pointerTooltip;
+    public MediaCaptureManager MediaCaptureManager => _mediaCaptureManager;
+
+    /// <summary>
+    /// The shown model: its file, its size, and where it hangs.
+    /// </summary>
+    public CADFile CurrentBaseCADFile { get; private set; }
+    public float ModelDiameter { get; private set; }
+    public Transform ModelRoot { get; set; }
+    public bool IsFixedOrigin { get; private set; }
+
+    /// <summary>
+    /// The interaction modes, which the interaction menu's toggles set: a click on a part hides
+    /// it, selects it for a material swap, or shows its data.
+    /// </summary>
+    public bool IsSelectToHide { get; set; }
+    public bool IsSwapMaterialMode { get; set; }
+    public bool IsShowInfoMode { get; set; }
+    public bool IsTransitionMode { get; set; }
+
+    /// <summary>
+    /// Which of the shown model's features the menus offer.
+    /// </summary>
+    public bool IsAnimationAvailable { get; private set; }
+    public bool IsShrinkwrapAvailable { get; private set; }
+    public bool IsProductStructureViewAvailable { get; private set; }
+    public bool IsPMIAvailable { get; private set; }
+
+    /// <summary>
+    /// The actions the viewer registers: the menus and the gaze call them.
+    /// </summary>
+    public Action OnSettingsChanged { get; set; }
+    public Action OnShowModelSelection { get; set; }
+    public Action OnResetScale { get; set; }
     public Action<Transform> OnSelectMeshNode { get; set; }
     public Action<IGazeEnterExitHandler> OnGazeEnterMeshNode { get; set; }
     public Action OnGazeExitMeshNode { get; set; }
+    public Action<XR.CADModel.ViewDirection> OnSetViewDirection { get; set; }
+    public Action<bool, Guid, string> OnShowMetaData { get; set; }
+    public Action OnResetOrientation { get; set; }
+    public Action OnShowComponent { get; set; }
+    public Action OnShowAllComponents { get; set; }
+    public Action OnHideMenu { get; set; }
+    public Action OnShowMenu { get; set; }
+    public Action OnIsolate { get; set; }
 
     public event Action<Camera> OnViewingCameraChanged;
 
@@ -58,6 +116,50 @@ public class ApplicationManager : MonoBehaviour
             _onPlayerManagerReady?.Invoke(playerManager);
         }
     }
+
+    public void SetActions(Action settingsChanged, Action showModelSelection, Action resetScale, Action<Transform> selectMeshNode,
+        Action<IGazeEnterExitHandler> gazeEnterMeshNode, Action gazeExitMeshNode, Action<XR.CADModel.ViewDirection> setViewDirection,
+        Action<bool, Guid, string> showMetaData, Action resetOrientation)
+    {
+        OnSettingsChanged = settingsChanged;
+        OnShowModelSelection = showModelSelection;
+        OnResetScale = resetScale;
+        OnSelectMeshNode = selectMeshNode;
+        OnGazeEnterMeshNode = gazeEnterMeshNode;
+        OnGazeExitMeshNode = gazeExitMeshNode;
+        OnSetViewDirection = setViewDirection;
+        OnShowMetaData = showMetaData;
+        OnResetOrientation = resetOrientation;
+    }
+
+    /// <summary>
+    /// The gesture buttons' show actions, which the viewer fills.
+    /// </summary>
+    public void ComponentShow() => OnShowComponent?.Invoke();
+
+    public void ComponentShowAll() => OnShowAllComponents?.Invoke();
+
+    public void SetCurrentBaseCADFile(CADFile file) => CurrentBaseCADFile = file;
+
+    public void ModelLoaded(float diameter) => ModelDiameter = diameter;
+
+    /// <summary>
+    /// A fixed origin keeps the model where its file puts it, rather than centred.
+    /// </summary>
+    public void SetFixedModelOrigin(bool isFixedOrigin) => IsFixedOrigin = isFixedOrigin;
+
+    public void SetAnimationAvailable(bool isAvailable) => IsAnimationAvailable = isAvailable;
+
+    public void SetShrinkwrapAvailable(bool isAvailable) => IsShrinkwrapAvailable = isAvailable;
+
+    public void SetProductStructureViewAvailable(bool isAvailable) => IsProductStructureViewAvailable = isAvailable;
+
+    public void SetPMIAvailable(bool isAvailable) => IsPMIAvailable = isAvailable;
+
+    /// <summary>
+    /// Leaves for the home scene, which replaces every loaded scene.
+    /// </summary>
+    public void Home() => SceneManager.LoadSceneAsync(_homeScene, LoadSceneMode.Single);
 
     public void SetIsShowingAvatars(bool isShowingAvatars) => IsShowingAvatars = isShowingAvatars;
 

@@ -1,4 +1,6 @@
 using UnityEngine;
+using XR.General;
+using XR.ModelSelect;
 
 /// <summary>
 /// The interaction menu: the gesture and mode controls on the screen.
@@ -6,8 +8,36 @@ using UnityEngine;
 public class InteractionMenuManager : MonoBehaviour
 {
     [SerializeField] private CanvasGroup _menuCanvasGroup;
+    [SerializeField] private SelectModelViewModel _selectModelViewModel;
+    [SerializeField] private ProgressPanelViewModel _progressIndicator;
 
     public static InteractionMenuManager Instance { get; private set; }
+
+    public SelectModelViewModel SelectModelViewModel => _selectModelViewModel;
+
+    public IProgressIndicator ProgressIndicatorInterface => _progressIndicator;
+
+    public InteractionMenuMode Mode { get; private set; }
+
+    /// <summary>
+    /// The menu's buttons for the shown model: each calls the action that the viewer registered.
+    /// </summary>
+    public void ShowModelSelection() => ApplicationManager.Instance.OnShowModelSelection?.Invoke();
+
+    public void ResetScale() => ApplicationManager.Instance.OnResetScale?.Invoke();
+
+    public void ResetOrientation() => ApplicationManager.Instance.OnResetOrientation?.Invoke();
+
+    public void SetViewDirection(int direction) => ApplicationManager.Instance.OnSetViewDirection?.Invoke((XR.CADModel.ViewDirection)direction);
+
+    /// <summary>
+    /// Offers the controls of a mode; with no interaction the menu is hidden.
+    /// </summary>
+    public void SetInteractionMenuMode(InteractionMenuMode mode)
+    {
+        Mode = mode;
+        _menuCanvasGroup.gameObject.SetActive(mode != InteractionMenuMode.NoInteraction);
+    }
 
     /// <summary>
     /// While blocked, none of the menu's controls can be used.

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -70,6 +71,21 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// Waits until the condition holds.
+    /// </summary>
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
+    }
+
+    /// <summary>
     /// The progress of a scene load or unload; yielding it waits until it is done.
     /// </summary>
     public class AsyncOperation : YieldInstruction
@@ -91,6 +107,23 @@ namespace UnityEngine
             EngineHost.Coroutines.Add(coroutine);
             EngineHost.Step(coroutine);
             return coroutine;
+        }
+
+        /// <summary>
+        /// Calls a method of this script by name once the time has passed.
+        /// </summary>
+        public void Invoke(string methodName, float time)
+        {
+            StartCoroutine(InvokeAfter(methodName, Time.time + time));
+        }
+
+        private IEnumerator InvokeAfter(string methodName, float dueTime)
+        {
+            while (Time.time < dueTime)
+            {
+                yield return null;
+            }
+            GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null);
         }
 
         public void StopCoroutine(Coroutine coroutine)

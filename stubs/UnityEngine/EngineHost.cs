@@ -27,6 +27,7 @@ namespace UnityEngine
         private static int _lastScene;
         private static int _activeScene;
         private static int _buildingScene;
+        private static System.Threading.Thread _mainThread = System.Threading.Thread.CurrentThread;
 
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
 
@@ -40,6 +41,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
+            _mainThread = System.Threading.Thread.CurrentThread;
             foreach (GameObject go in _objects.ToArray())
             {
                 if (go.transform.parent == null)
@@ -73,6 +75,11 @@ namespace UnityEngine
         /// Loads the first scene at once, as the player does at its start.
         /// </summary>
         public static void LoadScene(string name) => LoadSceneNow(name, LoadSceneMode.Single, new AsyncOperation());
+
+        /// <summary>
+        /// The names of the loaded scenes, in the order they were loaded.
+        /// </summary>
+        public static List<string> LoadedScenes() => new List<string>(_scenes.Values);
 
         internal static int SceneForNewObjects => _buildingScene != 0 ? _buildingScene : _activeScene;
 
@@ -443,6 +450,17 @@ namespace UnityEngine
         }
 
         internal static void Register(GameObject go) => _objects.Add(go);
+
+        /// <summary>
+        /// Engine objects are made on the main thread only, as the engine requires.
+        /// </summary>
+        internal static void CheckMainThread()
+        {
+            if (System.Threading.Thread.CurrentThread != _mainThread)
+            {
+                throw new InvalidOperationException("Engine objects can only be made on the main thread.");
+            }
+        }
 
         internal static void Register(Component component)
         {

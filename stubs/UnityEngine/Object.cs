@@ -50,6 +50,16 @@ namespace UnityEngine
         /// Destroys the object at the end of the frame.
         /// </summary>
         public static void Destroy(Object obj) => EngineHost.Destroy(obj);
+
+        /// <summary>
+        /// The live components of a type on active objects of the loaded scenes.
+        /// </summary>
+        public static T[] FindObjectsOfType<T>() where T : Component
+        {
+            List<T> found = new List<T>();
+            EngineHost.Roots().ForEach(root => found.AddRange(root.GetComponentsInChildren<T>()));
+            return found.ToArray();
+        }
     }
 
     /// <summary>
@@ -68,6 +78,7 @@ namespace UnityEngine
 
         public GameObject(string name, params Type[] components)
         {
+            EngineHost.CheckMainThread();
             this.name = name;
             bool isRect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
             transform = (Transform)Attach(isRect ? typeof(RectTransform) : typeof(Transform));
@@ -201,6 +212,12 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        public T GetComponentInChildren<T>()
+        {
+            T[] found = GetComponentsInChildren<T>();
+            return found.Length > 0 ? found[0] : default;
+        }
+
         private static void Collect<T>(Transform t, bool includeInactive, List<T> found)
         {
             if (!includeInactive && !t.gameObject.activeInHierarchy)
@@ -251,6 +268,8 @@ namespace UnityEngine
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
+
+        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
     }
 
     /// <summary>

@@ -73,18 +73,20 @@ namespace UnityEngine
             set { _size = value; }
         }
 
-        public override Bounds bounds
+        public override Bounds bounds => WorldBox(transform, new Bounds(_center, _size));
+
+        /// <summary>
+        /// The world box around a local box of a transform.
+        /// </summary>
+        internal static Bounds WorldBox(Transform transform, Bounds local)
         {
-            get
+            Bounds box = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+            for (int corner = 0; corner < 8; corner++)
             {
-                Bounds box = new Bounds(transform.TransformPoint(_center), Vector3.zero);
-                for (int corner = 0; corner < 8; corner++)
-                {
-                    Vector3 local = _center + Vector3.Scale(_size / 2f, new Vector3((corner & 1) == 0 ? -1 : 1, (corner & 2) == 0 ? -1 : 1, (corner & 4) == 0 ? -1 : 1));
-                    box.Encapsulate(new Bounds(transform.TransformPoint(local), Vector3.zero));
-                }
-                return box;
+                Vector3 point = local.center + Vector3.Scale(local.extents, new Vector3((corner & 1) == 0 ? -1 : 1, (corner & 2) == 0 ? -1 : 1, (corner & 4) == 0 ? -1 : 1));
+                box.Encapsulate(new Bounds(transform.TransformPoint(point), Vector3.zero));
             }
+            return box;
         }
     }
 
@@ -163,6 +165,40 @@ namespace UnityEngine
     /// Base of the components that draw something; nothing is drawn here.
     /// </summary>
     public class Renderer : Component
+    {
+        /// <summary>
+        /// The world box around what it draws: the mesh of the object's MeshFilter.
+        /// </summary>
+        public Bounds bounds
+        {
+            get
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                return filter != null && filter.sharedMesh != null ? BoxCollider.WorldBox(transform, filter.sharedMesh.bounds) : new Bounds(transform.position, Vector3.zero);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The shape of a model part; only its local box is kept.
+    /// </summary>
+    public class Mesh : Object
+    {
+        public Bounds bounds { get; set; }
+    }
+
+    /// <summary>
+    /// Holds the mesh that the object's renderer draws.
+    /// </summary>
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    /// <summary>
+    /// Draws the object's mesh.
+    /// </summary>
+    public class MeshRenderer : Renderer
     {
     }
 

@@ -15,6 +15,14 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// The running application's folders.
+    /// </summary>
+    public static class Application
+    {
+        public static string temporaryCachePath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-standin-" + System.Environment.ProcessId);
+    }
+
+    /// <summary>
     /// The player window.
     /// </summary>
     public static class Screen

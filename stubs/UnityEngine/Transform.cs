@@ -28,6 +28,19 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => _children[index];
 
+        /// <summary>
+        /// The descendant at a path of child names ("Arm/Hand"), or null.
+        /// </summary>
+        public Transform Find(string path)
+        {
+            Transform found = this;
+            foreach (string name in path.Split('/'))
+            {
+                found = found?._children.Find(child => child.name == name);
+            }
+            return found;
+        }
+
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);

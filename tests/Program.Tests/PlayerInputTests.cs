@@ -40,22 +40,23 @@ public class PlayerInputTests : TestScene
     }
 
     [Fact]
-    public void ToggleMouseLockFreesAndLocksTheCursorAndReturnToFloorLandsTheFeet()
+    public void ToggleMouseLockLocksAndFreesTheCursorAndReturnToFloorLandsTheFeet()
     {
         CanvasGroup menu = Find("Canvas/InteractionMenu").GetComponent<CanvasGroup>();
         Run("button Toggle Mouse Lock", "axis Mouse X 5", "frames 5");
-        Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Assert.True(Cursor.visible);
-        Assert.False(Find("Canvas/Hud/Crosshair").activeSelf);
-        Assert.Equal(1f, menu.alpha);
-        Assert.Equal(0f, _player.eulerAngles.y);
-
-        Run("button Toggle Mouse Lock");
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(Cursor.visible);
         Assert.True(Find("Canvas/Hud/Crosshair").activeSelf);
         Assert.Equal(0.5f, menu.alpha);
-        Assert.True(_player.eulerAngles.y > 5f);
+        float turned = _player.eulerAngles.y;
+        Assert.True(turned > 5f);
+
+        Run("button Toggle Mouse Lock", "frames 5");
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Assert.True(Cursor.visible);
+        Assert.False(Find("Canvas/Hud/Crosshair").activeSelf);
+        Assert.Equal(1f, menu.alpha);
+        Assert.Equal(turned, _player.eulerAngles.y);
 
         Run("axis Mouse X 0", "button Toggle Fly Mode", "axis Flight 1", "frames 20", "axis Flight 0", "frames 20");
         Assert.True(_player.position.y > 0.5f);

@@ -15,7 +15,7 @@ public class PointerTests : TestScene
         part.layer = ViewerScene.ModelLayer;
         Transform selected = null;
         ApplicationManager.Instance.OnSelectMeshNode = item => selected = item;
-        Run("button Toggle Mouse Lock", "mouse 1272 540");
+        Run("mouse 1272 540");
         Assert.Same(part, GazeManagerDesktop.Instance.FocusedObject);
         Assert.True(GazeManagerDesktop.Instance.IsOnHologram);
 
@@ -51,7 +51,7 @@ public class PointerTests : TestScene
     [Fact]
     public void MouseDragRotatesAndAQuickLongReleaseSwipes()
     {
-        Run("button Toggle Mouse Lock", "click Canvas/InteractionMenu/Rotate", "mouse 100 100", "hold Primary Click", "frames 20", "mouse 150 100");
+        Run("click Canvas/InteractionMenu/Rotate", "mouse 100 100", "hold Primary Click", "frames 20", "mouse 150 100");
         Assert.True(MouseGesture.Instance.IsRotating);
         Run("frames 1");
         Assert.True(_gestures.IsRotating);

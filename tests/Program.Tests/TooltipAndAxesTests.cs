@@ -30,7 +30,7 @@ public class TooltipAndAxesTests : TestScene
     public void AxesGizmoSnapsToTheTestObjectAndItsHandlesHoverAndDragIt()
     {
         Transform axes = Find("Axes").transform, target = Find("TestObject").transform;
-        Run("button Toggle Mouse Lock", "key B");
+        Run("key B");
         Assert.Equal(target.position, axes.position);
 
         Run("mouse 1365 540");
@@ -53,7 +53,7 @@ public class TooltipAndAxesTests : TestScene
     {
         Transform target = Find("TestObject").transform;
         target.rotation = Quaternion.Euler(0f, 30f, 0f);
-        Run("button Toggle Mouse Lock", "key B", "mouse 1131 540", "hold Primary Click", "release Primary Click", "frames 1");
+        Run("key B", "mouse 1131 540", "hold Primary Click", "release Primary Click", "frames 1");
         Assert.Equal(new Vector3(0f, 30f, 0f), target.eulerAngles);
     }
 

@@ -13,6 +13,7 @@ namespace XR.General
         [SerializeField] private LayerMask _raycastLayers = ~(1 << 2);
         [SerializeField] private LayerMask _hologramLayers;
         [SerializeField] private float _maxDistance = 100f;
+        [SerializeField] private CanvasGroup _fadeCanvas;
 
         private IGazeEnterExitHandler _gazedHandler;
 
@@ -40,6 +41,11 @@ namespace XR.General
             EmulatedHeight = height;
             _fpsCamera.transform.localPosition = new Vector3(0f, height, 0f);
         }
+
+        /// <summary>
+        /// Covers the view (before a scene change) or uncovers it.
+        /// </summary>
+        public void SetFadeCanvasState(bool isFaded) => _fadeCanvas.alpha = isFaded ? 1f : 0f;
 
         /// <summary>
         /// Casts the ray from the viewing camera through a screen point. Over UI it focuses nothing.

@@ -5,7 +5,8 @@ namespace XR.General
 {
     /// <summary>
     /// The overlay menu: the Overlay Menu button opens and closes it. It links itself to the gesture
-    /// manager, which ignores the mouse lock button while the menu is open.
+    /// manager, which ignores the mouse lock button while the menu is open, and hides the model's
+    /// menu while it is open.
     /// </summary>
     public class OverlayMenuManager : MonoBehaviour
     {
@@ -13,9 +14,13 @@ namespace XR.General
 
         public event Action<bool> OverlayMenuActiveStateChanged;
 
+        /// <summary>
+        /// The model's menu gives way to the overlay menu while it is open.
+        /// </summary>
         private void ToggleOverlayMenu()
         {
             _overlayMenu.SetActive(!_overlayMenu.activeSelf);
+            (_overlayMenu.activeSelf ? ApplicationManager.Instance.OnHideMenu : ApplicationManager.Instance.OnShowMenu)?.Invoke();
             OverlayMenuActiveStateChanged?.Invoke(_overlayMenu.activeSelf);
         }
 

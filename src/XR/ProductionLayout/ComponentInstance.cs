@@ -1,7 +1,5 @@
 using UnityEngine;
 using XR.General;
-using Theorem.Platform;
-using Theorem.Collaboration;
 using TMPro;
 
 namespace XR.ProductionLayout

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using XR.CADModel;
+
+namespace XR.Assembly
+{
+    /// <summary>
+    /// The loaded model: its root object, its top node and the turn that stands it upright.
+    /// </summary>
+    public class AssemblyManager : MonoBehaviour
+    {
+        public static AssemblyManager Instance { get; private set; }
+
+        public Guid Id { get; private set; }
+
+        public GameObject Root { get; private set; }
+
+        public MeshNodeViewModel RootNode { get; private set; }
+
+        /// <summary>
+        /// The top node of the model, under the root.
+        /// </summary>
+        public Transform GetChildren => RootNode.transform;
+
+        public Quaternion AxisRotation { get; private set; } = Quaternion.identity;
+
+        public void SetAssembly(Guid id, GameObject root, MeshNodeViewModel rootNode, Quaternion axisRotation)
+        {
+            Id = id;
+            Root = root;
+            RootNode = rootNode;
+            AxisRotation = axisRotation;
+        }
+
+        /// <summary>
+        /// Fills the dictionary with the model's components by instance name.
+        /// </summary>
+        public void GetAllComponents(Dictionary<string, MeshNodeViewModel> components)
+        {
+            foreach (KeyValuePair<string, MeshNodeViewModel> component in AssemblyDictionary.Instance.Components)
+            {
+                components[component.Key] = component.Value;
+            }
+        }
+
+        /// <summary>
+        /// Removes the loaded model.
+        /// </summary>
+        public void Clear()
+        {
+            if (Root != null)
+            {
+                Destroy(Root);
+            }
+            if (RootNode != null)
+            {
+                Destroy(RootNode.gameObject);
+            }
+            SetAssembly(Guid.Empty, null, null, Quaternion.identity);
+        }
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+    }
+}

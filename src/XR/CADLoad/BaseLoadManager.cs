@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using XR.Assembly;
+using XR.CADModel;
+using XR.External;
+
+namespace XR.CADLoad
+{
+    /// <summary>
+    /// Loads a model: downloads its file through the file cache on a worker thread, then builds its
+    /// component tree on the main thread, a few lines of the file a frame. A model file has a line
+    /// a statement: "part PATH" starts a component (its path of names under the model), "mesh NAME
+    /// X Y Z SX SY SZ" adds a box-shaped MESH_ node at a position with a size to the current
+    /// component, and "axis X Y Z" turns the model; other lines are the server's.
+    /// </summary>
+    public class BaseLoadManager : MonoBehaviour
+    {
+        [SerializeField] private int _linesPerFrame = 4;
+        [SerializeField] private int _modelLayer;
+
+        private readonly ConcurrentQueue<(IEnumerator, TaskCompletionSource<bool>)> _builds = new ConcurrentQueue<(IEnumerator, TaskCompletionSource<bool>)>();
+        private (IEnumerator steps, TaskCompletionSource<bool> built) _building;
+        private CancellationTokenSource _cancel = new CancellationTokenSource();
+
+        public static BaseLoadManager Instance { get; private set; }
+
+        public bool IsComplete { get; private set; } = true;
+
+        public async Task<LoadManagerResult> ManageAsync(CADFile file)
+        {
+            CancellationTokenSource cancel = new CancellationTokenSource();
+            _cancel = cancel;
+            IsComplete = false;
+            try
+            {
+                string path = await Managers.Get<FileCacheManager>().GetFileAsync(file, cancel.Token);
+                string[] lines = await File.ReadAllLinesAsync(path, cancel.Token);
+                TaskCompletionSource<bool> built = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                _builds.Enqueue((BuildModel(file, lines, cancel.Token, built), built));
+                await built.Task;
+                return new LoadManagerResult(string.Empty);
+            }
+            catch (Exception e)
+            {
+                return new LoadManagerResult(cancel.IsCancellationRequested ? "The load of " + file.Name + " was cancelled." : "Could not load " + file.Name + ": " + e.Message);
+            }
+            finally
+            {
+                IsComplete = true;
+            }
+        }
+
+        public void CancelLoad() => _cancel.Cancel();
+
+        /// <summary>
+        /// Drops any build that has not started.
+        /// </summary>
+        public void Clear()
+        {
+            while (_builds.TryDequeue(out _))
+            {
+            }
+        }
+
+        /// <summary>
+        /// Puts a model and everything under it on the model layer.
+        /// </summary>
+        public void SetModelLayers(Transform root)
+        {
+            foreach (Transform node in root.GetComponentsInChildren<Transform>(true))
+            {
+                node.gameObject.layer = _modelLayer;
+            }
+        }
+
+        private IEnumerator BuildModel(CADFile file, string[] lines, CancellationToken token, TaskCompletionSource<bool> built)
+        {
+            ApplicationManager.Instance.ProgressIndicator.ShowProgress("Loading " + file.Name);
+            GameObject root = new GameObject("Root");
+            MeshNodeViewModel top = Node(file.Name, root.transform);
+            MeshNodeViewModel component = top;
+            Quaternion axisRotation = Quaternion.identity;
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (token.IsCancellationRequested)
+                {
+                    Destroy(root);
+                    built.SetCanceled();
+                    yield break;
+                }
+                string[] words = lines[i].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                switch (words.Length > 0 ? words[0] : "")
+                {
+                    case "axis":
+                        axisRotation = Quaternion.Euler(Vector(words, 1));
+                        break;
+                    case "part":
+                        component = top;
+                        foreach (string name in words[1].Split('/'))
+                        {
+                            Transform child = component.transform.Find(name);
+                            component = child != null ? child.GetComponent<MeshNodeViewModel>() : Node(name, component.transform);
+                        }
+                        AssemblyDictionary.Instance.Add(component);
+                        break;
+                    case "mesh":
+                        MeshNode("MESH_" + words[1], component.transform, Vector(words, 2), Vector(words, 5));
+                        break;
+                }
+                ApplicationManager.Instance.ProgressIndicator.SetProgress((i + 1f) / lines.Length);
+                yield return null;
+            }
+            AssemblyManager.Instance.SetAssembly(file.Id, root, top, axisRotation);
+            built.SetResult(true);
+        }
+
+        private static MeshNodeViewModel Node(string name, Transform parent)
+        {
+            GameObject node = new GameObject(name);
+            node.transform.SetParent(parent, false);
+            return node.AddComponent<MeshNodeViewModel>();
+        }
+
+        private static void MeshNode(string name, Transform parent, Vector3 position, Vector3 size)
+        {
+            GameObject node = new GameObject(name);
+            node.transform.SetParent(parent, false);
+            node.transform.localPosition = position;
+            node.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
+            node.AddComponent<MeshRenderer>();
+            node.AddComponent<BoxCollider>().size = size;
+        }
+
+        private static Vector3 Vector(string[] words, int first)
+        {
+            float Number(int index) => float.Parse(words[index], CultureInfo.InvariantCulture);
+            return new Vector3(Number(first), Number(first + 1), Number(first + 2));
+        }
+
+        /// <summary>
+        /// Builds the queued models, a few file lines a frame; a build that fails ends its load.
+        /// </summary>
+        private void Update()
+        {
+            for (int step = 0; step < _linesPerFrame; step++)
+            {
+                if (_building.steps == null && !_builds.TryDequeue(out _building))
+                {
+                    return;
+                }
+                try
+                {
+                    if (!_building.steps.MoveNext())
+                    {
+                        _building = default;
+                    }
+                }
+                catch (Exception e)
+                {
+                    _building.built.TrySetException(e);
+                    _building = default;
+                }
+            }
+        }
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace XR.External
+{
+    /// <summary>
+    /// A model on the server: its id, name, size and experiences.
+    /// </summary>
+    public class CADFile
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The size of the model: the diameter of the sphere around it.
+        /// </summary>
+        public float Diameter { get; set; }
+
+        public Experience[] Experiences { get; set; }
+
+        /// <summary>
+        /// The guide that runs on this model's layout, if any.
+        /// </summary>
+        public string Guide { get; set; }
+
+        /// <summary>
+        /// The model this file derives from; null for a model of its own.
+        /// </summary>
+        public CADFile BaseModelCADFile { get; set; }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace XR.General
+{
+    /// <summary>
+    /// Asks the licence server whether this machine may use a feature.
+    /// </summary>
+    public class BaseLicensingManager : MonoBehaviour
+    {
+        private static readonly HttpClient _client = new HttpClient();
+
+        [SerializeField] private string _licenceServerUrl;
+
+        public static BaseLicensingManager Instance { get; private set; }
+
+        public bool IsValid { get; private set; }
+
+        public string Error { get; private set; }
+
+        /// <summary>
+        /// Runs until the server answers; then IsValid and Error hold its answer.
+        /// </summary>
+        public IEnumerator CheckFeatureLicense(EFeatureType feature)
+        {
+            IsValid = false;
+            Task<string> check = _client.GetStringAsync(_licenceServerUrl.TrimEnd('/') + "/licence/" + feature);
+            yield return new WaitUntil(() => check.IsCompleted);
+            try
+            {
+                JsonElement answer = JsonDocument.Parse(check.Result).RootElement;
+                IsValid = answer.GetProperty("IsValid").GetBoolean();
+                Error = IsValid ? null : answer.GetProperty("Error").GetString();
+            }
+            catch (Exception e)
+            {
+                Error = "The licence server could not be asked: " + (e.InnerException ?? e).Message;
+            }
+        }
+
+        public void ClearError() => Error = null;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+    }
+}

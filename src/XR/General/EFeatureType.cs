@@ -1,0 +1,12 @@
+namespace XR.General
+{
+    /// <summary>
+    /// The licensed features.
+    /// </summary>
+    public enum EFeatureType
+    {
+        ProductBuild,
+        ProductionLayout,
+        Visualization
+    }
+}

@@ -1,0 +1,33 @@
+using System.Globalization;
+using TMPro;
+using UnityEngine;
+
+namespace XR.General
+{
+    /// <summary>
+    /// The progress panel: what is being done and how far it has got.
+    /// </summary>
+    public class ProgressPanelViewModel : MonoBehaviour, IProgressIndicator
+    {
+        [SerializeField] private GameObject _panel;
+        [SerializeField] private TextMeshProUGUI _message;
+        [SerializeField] private TextMeshProUGUI _progress;
+
+        public void ShowProgress(string message)
+        {
+            _message.text = message;
+            _panel.SetActive(true);
+        }
+
+        public void SetProgress(float progress) => SetProgress(progress, false);
+
+        public void SetProgress(float progress, bool isComplete)
+        {
+            _progress.text = (progress * 100f).ToString("0", CultureInfo.InvariantCulture) + " %";
+            if (isComplete)
+            {
+                _panel.SetActive(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,163 @@
+// Stand-in for the product's model server: serves the models of a folder over HTTP on 127.0.0.1.
+// GET models lists them (JSON), GET models/ID sends a model's file, GET models/ID/items/NAME sends
+// the data of one of its items (JSON). A model is a text file: "id", "name" and "experience TYPE
+// NAME" lines head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
+// boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace Stubs
+{
+    /// <summary>
+    /// Serves the models of a folder to the program's web client.
+    /// </summary>
+    public sealed class ModelServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly string _folder;
+
+        public ModelServer(string folder)
+        {
+            _folder = folder;
+            Url = "http://127.0.0.1:" + FreePort() + "/";
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            Task.Run(ServeAsync);
+        }
+
+        public string Url { get; }
+
+        public void Dispose() => _listener.Close();
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private async Task ServeAsync()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+                Model model = path.Length > 1 ? Models().FirstOrDefault(m => m.Id.ToString() == path[1]) : null;
+                if (path.Length == 1 && path[0] == "models")
+                {
+                    Send(context, 200, JsonSerializer.Serialize(Models().Select(m => m.Listing())));
+                }
+                else if (model != null && path.Length == 2)
+                {
+                    Send(context, 200, File.ReadAllText(model.Path));
+                }
+                else if (model != null && path.Length == 4 && path[2] == "items" && model.Items.TryGetValue(path[3], out Dictionary<string, string> data))
+                {
+                    Send(context, 200, JsonSerializer.Serialize(data));
+                }
+                else
+                {
+                    Send(context, 404, "Not found");
+                }
+            }
+        }
+
+        private static void Send(HttpListenerContext context, int status, string body)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.StatusCode = status;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        private IEnumerable<Model> Models() => Directory.GetFiles(_folder, "*.model").OrderBy(file => file).Select(file => new Model(file));
+
+        /// <summary>
+        /// A model file as the server reads it: its heading, its size and its items' data.
+        /// </summary>
+        private sealed class Model
+        {
+            private readonly List<object> _experiences = new List<object>();
+            private readonly float[] _min = { float.MaxValue, float.MaxValue, float.MaxValue };
+            private readonly float[] _max = { float.MinValue, float.MinValue, float.MinValue };
+
+            public Model(string path)
+            {
+                Path = path;
+                string item = null;
+                foreach (string line in File.ReadAllLines(path))
+                {
+                    string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    switch (words.Length > 1 ? words[0] : "")
+                    {
+                        case "id":
+                            Id = Guid.Parse(words[1]);
+                            break;
+                        case "name":
+                            Name = line.Substring(5).Trim();
+                            break;
+                        case "experience":
+                            _experiences.Add(new { ExperienceType = words[1], Name = words[2], File = words[2] });
+                            break;
+                        case "part":
+                            item = words[1].Split('/').Last();
+                            break;
+                        case "mesh":
+                            item = "MESH_" + words[1];
+                            Grow(line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(2).Select(word => float.Parse(word, CultureInfo.InvariantCulture)).ToArray());
+                            break;
+                        case "data":
+                            if (!Items.ContainsKey(item))
+                            {
+                                Items[item] = new Dictionary<string, string>();
+                            }
+                            Items[item][words[1]] = words[2];
+                            break;
+                    }
+                }
+            }
+
+            public string Path { get; }
+            public Guid Id { get; }
+            public string Name { get; }
+            public Dictionary<string, Dictionary<string, string>> Items { get; } = new Dictionary<string, Dictionary<string, string>>();
+
+            public object Listing()
+            {
+                float diameter = 0f;
+                for (int axis = 0; axis < 3 && _max[0] >= _min[0]; axis++)
+                {
+                    diameter += (_max[axis] - _min[axis]) * (_max[axis] - _min[axis]);
+                }
+                return new { Id, Name, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences };
+            }
+
+            private void Grow(float[] box)
+            {
+                for (int axis = 0; axis < 3; axis++)
+                {
+                    _min[axis] = Math.Min(_min[axis], box[axis] - box[axis + 3] / 2f);
+                    _max[axis] = Math.Max(_max[axis], box[axis] + box[axis + 3] / 2f);
+                }
+            }
+        }
+    }
+}
