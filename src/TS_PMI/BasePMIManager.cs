@@ -13,8 +13,6 @@ namespace TS_PMI
 
         public static BasePMIManager Instance { get; private set; }
 
-        public IReadOnlyList<Experience> PMI => _pmi;
-
         public void ManageNewPMIExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> pmi)
         {
             _pmi.AddRange(pmi);

@@ -125,13 +125,5 @@ namespace UnityEngine
             }
             GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null);
         }
-
-        public void StopCoroutine(Coroutine coroutine)
-        {
-            if (coroutine != null)
-            {
-                coroutine._done = true;
-            }
-        }
     }
 }

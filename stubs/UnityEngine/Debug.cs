@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key.ToString());
 
-        public static bool GetKey(KeyCode key) => _held.Contains(key.ToString());
-
         public static bool GetButtonDown(string buttonName) => _down.Contains(buttonName);
 
         public static bool GetButton(string buttonName) => _held.Contains(buttonName);

@@ -34,12 +34,6 @@ namespace UnityEngine
     {
         [SerializeField] private float _fieldOfView = 60f;
 
-        public float fieldOfView
-        {
-            get { return _fieldOfView; }
-            set { _fieldOfView = value; }
-        }
-
         public Ray ScreenPointToRay(Vector3 position)
         {
             float tan = (float)Math.Tan(_fieldOfView * Mathf.Deg2Rad / 2f);

@@ -13,8 +13,6 @@ namespace XR.Animation
 
         public static BaseAnimationManager Instance { get; private set; }
 
-        public IReadOnlyList<Experience> Animations => _animations;
-
         public void SetActiveState(bool isActive) => enabled = isActive;
 
         public void ManageNewAnimationExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> animations)

@@ -23,7 +23,14 @@ namespace XR.CADModel
         /// </summary>
         public void ShowModelSelection() => _showModelSelection?.Invoke();
 
-        public void ShowModel() => _model.SetActive(true);
+        /// <summary>
+        /// Shows the model with its menu.
+        /// </summary>
+        public void ShowModel()
+        {
+            _model.SetActive(true);
+            ShowMenu();
+        }
 
         /// <summary>
         /// Hides the model and its menu: no model is shown.
