@@ -430,14 +430,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                Frame();
-            }
-        }
-
         private static void SendToEnabled(string message)
         {
             foreach (MonoBehaviour behaviour in _behaviours.ToArray())
