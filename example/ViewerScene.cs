@@ -18,6 +18,7 @@ using XR.MetaData;
 using XR.ModelSelect;
 using XR.Player;
 using XR.ProductStructure;
+using XR.ProductionLayout;
 using XR.RoomTransition;
 using XR.SwapMaterial;
 using XR.UndoRedo;
@@ -32,6 +33,11 @@ public static class ViewerScene
 {
     public const int ModelLayer = 8;
 
+    /// <summary>
+    /// The layer of the rulers' ends, which rulers are not measured on.
+    /// </summary>
+    public const int RulerLayer = 9;
+
     public static void Build()
     {
         new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModuleWrapper));
@@ -45,7 +51,6 @@ public static class ViewerScene
         UndoManager undo = app.AddComponent<UndoManager>();
         app.AddComponent<BaseAnimationManager>();
         app.AddComponent<BasePMIManager>();
-        app.AddComponent<BaseMeasurementBehaviour>();
         app.AddComponent<BaseProductStructurePanel>();
         Set(applicationManager, "_mediaCaptureManager", app.AddComponent<MediaCaptureManager>());
         UINavigationManager navigation = new GameObject("UINavigationManager").AddComponent<UINavigationManager>();
@@ -57,6 +62,7 @@ public static class ViewerScene
         GameObject gestures = new GameObject("GestureManager", typeof(GestureManagerDesktop));
         Set(gestures.AddComponent<MouseGesture>(), "_maxSwipeTime", 0.3f);
         Set(gestures.GetComponent<MouseGesture>(), "_minSwipeDistance", 50f);
+        MeasurementBehaviour measurement = BuildMeasurement();
         GameObject player = new GameObject("Player");
         Set(gaze, "_fpsCamera", Child("FPSCamera", player.transform).AddComponent<Camera>());
 
@@ -71,6 +77,7 @@ public static class ViewerScene
         ButtonBehaviour controls = BuildControlsPanel(canvas);
         List<InputSubmitPair> pairs = BuildForm(canvas);
         BuildInteractionMenu(menuGroup.transform, undo);
+        BuildMeasureRow(menuGroup.transform, measurement);
         Button("Models", menuGroup.transform, 150f, 200f, "Models", interactionMenu.ShowModelSelection);
         BuildTooltip(canvas);
         GameObject overlay = Ui("OverlayMenu", canvas);
@@ -155,6 +162,13 @@ public static class ViewerScene
         Set(pointerTooltip, "_text", pointerTooltip.GetComponentInChildren<TextMeshProUGUI>());
         pointerTooltip.transform.Find("Text").gameObject.SetActive(false);
         Set(applicationManager, "_pointerTooltip", pointerTooltip);
+
+        QuestionDialogViewModel question = Ui("QuestionDialog", canvas, 0f, 100f).AddComponent<QuestionDialogViewModel>();
+        Set(question, "_questionText", Label("Question", question.transform, ""));
+        Button("Yes", question.transform, -100f, -50f, "Yes", question.Yes);
+        Button("No", question.transform, 100f, -50f, "No", question.No);
+        question.gameObject.SetActive(false);
+        Set(interactionMenu, "_questionDlg", question);
 
         GameObject metaData = Ui("MetaDataPanel", canvas, 700f, -100f);
         Label("Title", metaData.transform, "");
@@ -262,6 +276,69 @@ public static class ViewerScene
         TextHoverTooltip hover = Label("Version", menu, "Version 1.0").gameObject.AddComponent<TextHoverTooltip>();
         Set(hover, "_textToHover", hover.GetComponent<TextMeshProUGUI>());
         Set(hover, "_tooltipOther", "The version of this viewer.");
+    }
+
+    /// <summary>
+    /// The interaction menu's measure row: measuring and deleting rulers (one at a time), and
+    /// vertex snapping.
+    /// </summary>
+    private static void BuildMeasureRow(Transform menu, MeasurementBehaviour measurement)
+    {
+        GameObject row = Ui("Measure", menu, 150f, -150f);
+        ToggleGroup group = row.AddComponent<ToggleGroup>();
+        Toggle measure = Ui("Measure", row.transform).AddComponent<Toggle>();
+        measure.group = group;
+        measure.onValueChanged.AddListener(measurement.SetMeasureMode);
+        Toggle delete = Ui("Delete", row.transform, 0f, -50f).AddComponent<Toggle>();
+        delete.group = group;
+        delete.onValueChanged.AddListener(measurement.MeasureDelete);
+        Toggle vertexSnap = Ui("VertexSnap", row.transform, 0f, -100f).AddComponent<Toggle>();
+        vertexSnap.isOn = true;
+        vertexSnap.onValueChanged.AddListener(isOn => measurement.IsVertexSnapOn = isOn);
+        MenuRowMeasure menuRow = Set(row.AddComponent<MenuRowMeasure>(), "_measureToggle", measure);
+        Set(menuRow, "_deleteToggle", delete);
+        Set(menuRow, "_vertexSnapToggle", vertexSnap);
+    }
+
+    /// <summary>
+    /// The measurement behaviour, with the rulers' display settings and the ruler it makes: the
+    /// room (the default layer) and the models can be measured, the room as scene geometry.
+    /// </summary>
+    private static MeasurementBehaviour BuildMeasurement()
+    {
+        GameObject measurement = new GameObject("Measurement", typeof(RulerDisplayManager));
+        MeasurementBehaviour behaviour = measurement.AddComponent<MeasurementBehaviour>();
+        Set(behaviour, "measureCompatibleLayers", (LayerMask)(1 | 1 << ModelLayer));
+        Set(behaviour, "sceneGeometryLayer", (LayerMask)1);
+        Set(behaviour, "_CADModelLayer", (LayerMask)(1 << ModelLayer));
+        return Set(behaviour, "_rulerPrefab", RulerPrefab());
+    }
+
+    /// <summary>
+    /// A ruler: its line, its label (whose text is also the ends' tip), and at each end an
+    /// attachment point and a small box of a node on the ruler layer.
+    /// </summary>
+    private static RulerLine RulerPrefab()
+    {
+        GameObject ruler = new GameObject("Ruler", typeof(LineRenderer));
+        EngineHost.MakePrefab(ruler);
+        RulerLine line = Set(ruler.AddComponent<RulerLine>(), "_line", ruler.GetComponent<LineRenderer>());
+        TextTipBehaviour tip = Child("Label", ruler.transform).AddComponent<TextTipBehaviour>();
+        Set(line, "_label", Set(tip, "_text", tip.gameObject.AddComponent<TextMeshPro>()).GetComponent<TextMeshPro>());
+        foreach (string end in new[] { "Start", "End" })
+        {
+            Transform point = Child(end + "Point", ruler.transform).transform;
+            point.gameObject.AddComponent<RulerAttachPoint>();
+            GameObject node = Child(end + "Node", ruler.transform);
+            node.layer = RulerLayer;
+            node.AddComponent<BoxCollider>().size = new Vector3(0.04f, 0.04f, 0.04f);
+            node.AddComponent<MeshRenderer>();
+            RulerEndNode endNode = Set(node.AddComponent<RulerEndNode>(), "_attachmentPoint", point);
+            Set(endNode, "_textTip", tip);
+            Set(line, "_attachmentPoint" + end, point);
+            Set(line, "_" + end.ToLowerInvariant() + "Node", endNode);
+        }
+        return line;
     }
 
     private static void BuildTooltip(Transform canvas)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using XR.General;
 using XR.ModelSelect;
+using XR.ProductionLayout;
 
 /// <summary>
 /// The interaction menu: the gesture and mode controls on the screen.
@@ -10,12 +11,15 @@ public class InteractionMenuManager : MonoBehaviour
     [SerializeField] private CanvasGroup _menuCanvasGroup;
     [SerializeField] private SelectModelViewModel _selectModelViewModel;
     [SerializeField] private ProgressPanelViewModel _progressIndicator;
+    [SerializeField] private QuestionDialogViewModel _questionDlg;
 
     public static InteractionMenuManager Instance { get; private set; }
 
     public SelectModelViewModel SelectModelViewModel => _selectModelViewModel;
 
     public IProgressIndicator ProgressIndicatorInterface => _progressIndicator;
+
+    public QuestionDialogViewModel QuestionDlg => _questionDlg;
 
     public InteractionMenuMode Mode { get; private set; }
 

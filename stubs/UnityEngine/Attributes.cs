@@ -54,5 +54,21 @@ namespace UnityEngine
         {
             _types = new[] { type };
         }
+
+        public RequireComponent(Type type, Type type2)
+        {
+            _types = new[] { type, type2 };
+        }
+    }
+
+    /// <summary>
+    /// Inspector slider bounds of a number field; no effect here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
     }
 }

@@ -361,11 +361,13 @@ namespace UnityEngine
             ResumeCoroutines(false);
             SendToEnabled("LateUpdate");
             ResumeCoroutines(true);
-            foreach (Object obj in _toDestroy.ToArray())
+            // What an OnDestroy asks to destroy goes in the same pass.
+            while (_toDestroy.Count > 0)
             {
+                Object obj = _toDestroy[0];
+                _toDestroy.RemoveAt(0);
                 DestroyNow(obj);
             }
-            _toDestroy.Clear();
             Coroutines.RemoveAll(coroutine => coroutine._done);
         }
 

@@ -54,10 +54,15 @@ namespace UnityEngine
         /// <summary>
         /// The live components of a type on active objects of the loaded scenes.
         /// </summary>
-        public static T[] FindObjectsOfType<T>() where T : Component
+        public static T[] FindObjectsOfType<T>() where T : Component => FindObjectsOfType<T>(false);
+
+        /// <summary>
+        /// The same, with those on inactive objects when asked for.
+        /// </summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Component
         {
             List<T> found = new List<T>();
-            EngineHost.Roots().ForEach(root => found.AddRange(root.GetComponentsInChildren<T>()));
+            EngineHost.Roots().ForEach(root => found.AddRange(root.GetComponentsInChildren<T>(includeInactive)));
             return found.ToArray();
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's cameras, colliders and raycasts: rays from the camera through a
-// screen point, tested against the world boxes of the colliders, with layer masks.
+// screen point, tested against the world boxes of the colliders (and a mesh collider's triangles),
+// with layer masks.
 using System;
 
 namespace UnityEngine
@@ -85,6 +86,47 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// A collider of the shape of a mesh: a raycast hits its triangles.
+    /// </summary>
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+
+        public override Bounds bounds => BoxCollider.WorldBox(transform, sharedMesh.bounds);
+
+        /// <summary>
+        /// The nearest triangle that the ray goes through, as its index, or -1 for none.
+        /// </summary>
+        internal int HitTriangle(Ray ray, out float distance)
+        {
+            int hitTriangle = -1;
+            distance = float.MaxValue;
+            int[] triangles = sharedMesh.triangles;
+            for (int triangle = 0; triangle < triangles.Length / 3; triangle++)
+            {
+                Vector3 a = transform.TransformPoint(sharedMesh.vertices[triangles[triangle * 3]]);
+                Vector3 edge1 = transform.TransformPoint(sharedMesh.vertices[triangles[triangle * 3 + 1]]) - a;
+                Vector3 edge2 = transform.TransformPoint(sharedMesh.vertices[triangles[triangle * 3 + 2]]) - a;
+                Vector3 p = Vector3.Cross(ray.direction, edge2);
+                float determinant = Vector3.Dot(edge1, p);
+                if (Math.Abs(determinant) < 1e-10f)
+                {
+                    continue;
+                }
+                Vector3 s = ray.origin - a, q = Vector3.Cross(s, edge1);
+                float u = Vector3.Dot(s, p) / determinant, v = Vector3.Dot(ray.direction, q) / determinant;
+                float along = Vector3.Dot(edge2, q) / determinant;
+                if (u >= 0f && v >= 0f && u + v <= 1f && along >= 0f && along < distance)
+                {
+                    distance = along;
+                    hitTriangle = triangle;
+                }
+            }
+            return hitTriangle;
+        }
+    }
+
+    /// <summary>
     /// What a raycast hit.
     /// </summary>
     public struct RaycastHit
@@ -93,6 +135,7 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
+        public int triangleIndex { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -111,11 +154,13 @@ namespace UnityEngine
             {
                 foreach (Collider collider in root.GetComponentsInChildren<Collider>())
                 {
+                    int triangle = -1;
                     if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0
                         && Enter(ray, collider.bounds, out float distance, out Vector3 normal)
+                        && (!(collider is MeshCollider mesh) || (triangle = mesh.HitTriangle(ray, out distance)) >= 0)
                         && distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
                     {
-                        hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, normal = normal, distance = distance, collider = collider };
+                        hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, normal = normal, distance = distance, collider = collider, triangleIndex = triangle };
                     }
                 }
             }
@@ -174,11 +219,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The shape of a model part; only its local box is kept.
+    /// The shape of a model part: its local box, vertices and triangles (three vertex indices each).
     /// </summary>
     public class Mesh : Object
     {
         public Bounds bounds { get; set; }
+
+        public Vector3[] vertices { get; set; }
+
+        public int[] triangles { get; set; }
     }
 
     /// <summary>

@@ -29,6 +29,13 @@ namespace TMPro
     }
 
     /// <summary>
+    /// A text label in the world.
+    /// </summary>
+    public class TextMeshPro : TMP_Text
+    {
+    }
+
+    /// <summary>
     /// A one-line text field: selecting it tells onSelect, and leaving it ends the edit.
     /// </summary>
     public class TMP_InputField : Selectable, ISelectHandler, IDeselectHandler

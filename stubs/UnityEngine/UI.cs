@@ -455,8 +455,15 @@ namespace UnityEngine.UI
 
         [SerializeField] private bool _isOn;
         [SerializeField] private ToggleEvent _onValueChanged = new ToggleEvent();
+        [SerializeField] private ToggleGroup _group;
 
         public ToggleEvent onValueChanged => _onValueChanged;
+
+        public ToggleGroup group
+        {
+            get { return _group; }
+            set { _group = value; }
+        }
 
         public bool isOn
         {
@@ -466,6 +473,10 @@ namespace UnityEngine.UI
                 if (_isOn != value)
                 {
                     _isOn = value;
+                    if (value && _group != null)
+                    {
+                        _group.NotifyToggleOn(this);
+                    }
                     _onValueChanged.Invoke(value);
                 }
             }
@@ -478,6 +489,23 @@ namespace UnityEngine.UI
             if (isActiveAndEnabled && IsInteractable())
             {
                 isOn = !isOn;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Toggles of which one at most is on: one turned on turns the others off (all may be off).
+    /// </summary>
+    public class ToggleGroup : MonoBehaviour
+    {
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle other in FindObjectsOfType<Toggle>())
+            {
+                if (other != toggle && other.group == this)
+                {
+                    other.isOn = false;
+                }
             }
         }
     }

@@ -1,15 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Threading.Tasks;
 using UnityEngine;
 using XR.Assembly;
-using XR.CADLoad;
-using XR.CADModel;
-using XR.External;
-using XR.UndoRedo;
-using XR.Visibility;
 using Xunit;
 
 /// <summary>
@@ -26,26 +17,7 @@ public class ModelTests : TestScene
 
     public ModelTests()
     {
-        CADFile file = WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == "Bracket");
-        ApplicationManager.Instance.SetCurrentBaseCADFile(file);
-        Task<LoadManagerResult> load = Task.Run(() => BaseLoadManager.Instance.ManageAsync(file));
-        RunUntil(() => load.IsCompleted);
-
-        VRStart viewer = VRStart.Instance;
-        Type viewType = typeof(VRStart).GetNestedType("ViewType", BindingFlags.NonPublic);
-        typeof(VRStart).GetField("_view", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, Enum.Parse(viewType, "Visualization"));
-        ApplicationManager.Instance.ModelSelectionMenu.SelectedModelLoaded(file);
-        ApplicationManager.Instance.SetFixedModelOrigin(false);
-        viewer.SetHideShow(true);
-        ApplicationManager.Instance.ModelLoaded(file.Diameter);
-        BaseLoadManager.Instance.SetModelLayers(AssemblyManager.Instance.Root.transform);
-        _model = Find("Viewer/Model").transform;
-        _model.GetComponent<CADModelViewModel>().ShowModel();
-        AssemblyManager.Instance.Root.transform.SetParent(Find("Viewer/Model/ModelContainer").transform, false);
-        UndoManager.Instance.UndoAllAction = (Func<Vector3, Task>)Delegate.CreateDelegate(typeof(Func<Vector3, Task>), viewer, "ResetToInitialState");
-        Dictionary<string, MeshNodeViewModel> components = new Dictionary<string, MeshNodeViewModel>();
-        AssemblyManager.Instance.GetAllComponents(components);
-        Find("Viewer/HideShow").GetComponent<HideShowManager>().SetInitialInstances(components);
+        _model = ShowModel("Bracket");
     }
 
     private static GameObject Part(string name) => AssemblyManager.Instance.Root.transform.Find("Bracket/" + name).gameObject;

@@ -1,5 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
+using XR.Assembly;
+using XR.CADLoad;
+using XR.CADModel;
+using XR.External;
+using XR.UndoRedo;
+using XR.Visibility;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,10 +36,39 @@ public abstract class TestScene
     protected static GameObject Find(string path) => EngineHost.Find(path);
 
     /// <summary>
+    /// Shows a model of the server as the viewer does once the licence check has passed: loads it,
+    /// then makes the calls that follow the check. Returns the model's transform.
+    /// </summary>
+    protected static Transform ShowModel(string name)
+    {
+        CADFile file = WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == name);
+        ApplicationManager.Instance.SetCurrentBaseCADFile(file);
+        Task<LoadManagerResult> load = Task.Run(() => BaseLoadManager.Instance.ManageAsync(file));
+        RunUntil(() => load.IsCompleted);
+
+        VRStart viewer = VRStart.Instance;
+        Type viewType = typeof(VRStart).GetNestedType("ViewType", BindingFlags.NonPublic);
+        typeof(VRStart).GetField("_view", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, Enum.Parse(viewType, "Visualization"));
+        ApplicationManager.Instance.ModelSelectionMenu.SelectedModelLoaded(file);
+        ApplicationManager.Instance.SetFixedModelOrigin(false);
+        viewer.SetHideShow(true);
+        ApplicationManager.Instance.ModelLoaded(file.Diameter);
+        BaseLoadManager.Instance.SetModelLayers(AssemblyManager.Instance.Root.transform);
+        Transform model = Find("Viewer/Model").transform;
+        model.GetComponent<CADModelViewModel>().ShowModel();
+        AssemblyManager.Instance.Root.transform.SetParent(Find("Viewer/Model/ModelContainer").transform, false);
+        UndoManager.Instance.UndoAllAction = (Func<Vector3, Task>)Delegate.CreateDelegate(typeof(Func<Vector3, Task>), viewer, "ResetToInitialState");
+        Dictionary<string, MeshNodeViewModel> components = new Dictionary<string, MeshNodeViewModel>();
+        AssemblyManager.Instance.GetAllComponents(components);
+        Find("Viewer/HideShow").GetComponent<HideShowManager>().SetInitialInstances(components);
+        return model;
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds, letting work off the main thread go on meanwhile;
     /// fails after 10 s.
     /// </summary>
-    protected static void RunUntil(System.Func<bool> condition)
+    protected static void RunUntil(Func<bool> condition)
     {
         System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         while (!condition())

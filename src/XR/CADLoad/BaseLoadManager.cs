@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -132,9 +133,29 @@ namespace XR.CADLoad
             GameObject node = new GameObject(name);
             node.transform.SetParent(parent, false);
             node.transform.localPosition = position;
-            node.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
+            Mesh mesh = BoxMesh(size);
+            node.AddComponent<MeshFilter>().sharedMesh = mesh;
             node.AddComponent<MeshRenderer>();
-            node.AddComponent<BoxCollider>().size = size;
+            node.AddComponent<MeshCollider>().sharedMesh = mesh;
+        }
+
+        /// <summary>
+        /// A box of the size about its centre: eight corners, two triangles a face.
+        /// </summary>
+        private static Mesh BoxMesh(Vector3 size)
+        {
+            Vector3[] corners = new Vector3[8];
+            for (int corner = 0; corner < 8; corner++)
+            {
+                corners[corner] = Vector3.Scale(size / 2f, new Vector3((corner & 1) == 0 ? -1 : 1, (corner & 2) == 0 ? -1 : 1, (corner & 4) == 0 ? -1 : 1));
+            }
+            int[] faces = { 0, 1, 3, 2, 4, 6, 7, 5, 0, 4, 5, 1, 2, 3, 7, 6, 0, 2, 6, 4, 1, 5, 7, 3 };
+            List<int> triangles = new List<int>();
+            for (int face = 0; face < faces.Length; face += 4)
+            {
+                triangles.AddRange(new[] { faces[face], faces[face + 1], faces[face + 2], faces[face], faces[face + 2], faces[face + 3] });
+            }
+            return new Mesh { bounds = new Bounds(Vector3.zero, size), vertices = corners, triangles = triangles.ToArray() };
         }
 
         private static Vector3 Vector(string[] words, int first)

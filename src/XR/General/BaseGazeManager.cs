@@ -27,6 +27,13 @@ namespace XR.General
         public GameObject FocusedObject { get; private set; }
         public GameObject FocusedObjectOverride { get; set; }
         public bool IsOnHologram { get; private set; }
+        public bool IsHit { get; private set; }
+        public int HitLayer { get; private set; }
+
+        /// <summary>
+        /// Where the ray hits, or its end when it hits nothing.
+        /// </summary>
+        public Vector3 Position { get; private set; }
         public bool IsOnUI { get; set; }
         public bool IsOnDraggableUI { get; set; }
         public Vector3 Origin { get; private set; }
@@ -59,6 +66,9 @@ namespace XR.General
             Hit = hit;
             Distance = isHit ? hit.distance : _maxDistance;
             FocusedObject = isHit ? hit.collider.gameObject : null;
+            IsHit = isHit;
+            HitLayer = isHit ? FocusedObject.layer : -1;
+            Position = Origin + GazeDirection * Distance;
             IsOnHologram = isHit && (_hologramLayers & (1 << FocusedObject.layer)) != 0;
 
             IGazeEnterExitHandler handler = isHit ? FocusedObject.GetComponentInParent<IGazeEnterExitHandler>() : null;
@@ -72,8 +82,8 @@ namespace XR.General
                 _gazedHandler = handler;
                 if (handler != null)
                 {
-                    handler.OnGazeEnter(this);
                     ApplicationManager.Instance.OnGazeEnterMeshNode?.Invoke(handler);
+                    handler.OnGazeEnter(this);
                 }
             }
         }

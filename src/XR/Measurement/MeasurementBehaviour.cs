@@ -1,26 +1,13 @@
-using Theorem.Consumables;
 using System;
 using System.Collections.Generic;
-using Theorem.ComponentModel;
-using Theorem.Core;
-using Theorem.Core.DataFlow;
-using Theorem.DataModels;
-using Theorem.Interaction;
-using Theorem.PerspectiveViews;
-using Theorem.ProjectManagement;
 using Unity;
 using UnityEngine;
 using XR.General;
 using XR.UI;
 using XR.Utility;
-using Theorem.GlobalEvents;
 using Theorem.SwapComponent;
-using ILogger = Theorem.Logging.ILogger;
-using Logger = Theorem.Logging.Logger;
 using XR.Measurement;
-using ProductionLayout;
 using Theorem.InteractionMenu;
-using Theorem.Presentation;
 using LayoutBehaviour = XR.ProductionLayout.LayoutBehaviour;
 
 namespace XR.Measurement

@@ -1,12 +1,11 @@
-using ProductionLayout;
 using UnityEngine;
 using XR.General;
 
 namespace XR.Measurement
 {
     /// <summary>
-    /// Ruler end that shows its text tip on gaze only while it cannot be modified; it does not take
-    /// the node-drag path of the base class.
+    /// Ruler end that shows its text tip on gaze while it cannot be modified; while it can, the base
+    /// class makes it the node to drag.
     /// </summary>
     public class RulerEndNode : BaseRulerEndNode
     {
@@ -21,16 +20,18 @@ namespace XR.Measurement
             if (!_canModify)
             {
                 if (_textTip != null)
-                    _textTip.ShowTip();
+                    _textTip.ShowTip(null);
             }
+            base.OnGazeEnter(a);
         }
         public override void OnGazeExit(IGazeRay a)
         {
             if (!_canModify)
             {
                 if (_textTip != null)
-                    _textTip.HideTip();
+                    _textTip.HideTip(null);
             }
+            base.OnGazeExit(a);
         }
     }
 }

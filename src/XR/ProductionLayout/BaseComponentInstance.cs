@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using XR.CADModel;
 
 namespace XR.ProductionLayout
 {
@@ -9,5 +10,7 @@ namespace XR.ProductionLayout
     public class BaseComponentInstance : MonoBehaviour
     {
         public Guid ModelId { get; set; }
+
+        public MeshNodeViewModel MeshNodeVM { get; set; }
     }
 }

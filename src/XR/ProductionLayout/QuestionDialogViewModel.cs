@@ -1,8 +1,6 @@
 using UnityEngine;
-using Theorem.PathAnalysis;
 using TMPro;
 using XR.General;
-using ILogData = Theorem.PathAnalysis.PathAnalysisManager.ILogData;
 
 namespace XR.ProductionLayout
 {

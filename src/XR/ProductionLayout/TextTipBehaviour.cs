@@ -1,5 +1,3 @@
-using Theorem.Core;
-using Theorem.Platform;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,0 +1,10 @@
+namespace XR.General
+{
+    /// <summary>
+    /// The answers a question dialog offers.
+    /// </summary>
+    public enum EDialogButtons
+    {
+        YesNo
+    }
+}

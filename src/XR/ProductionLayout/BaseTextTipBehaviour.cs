@@ -1,0 +1,18 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace XR.ProductionLayout
+{
+    /// <summary>
+    /// Base of the text tips: the text of a label, shown as a tip while the pointer is on it.
+    /// </summary>
+    public abstract class BaseTextTipBehaviour : MonoBehaviour
+    {
+        [SerializeField] protected TMP_Text _text;
+
+        public abstract void ShowTip(PointerEventData a);
+
+        public abstract void HideTip(PointerEventData a);
+    }
+}
