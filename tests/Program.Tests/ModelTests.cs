@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using XR.Assembly;
 using Xunit;
