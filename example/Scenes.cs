@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The scenes the program loads by name, and the player's start: the first scene loaded and its
-/// first frame run. The experience scenes hold what their code needs; the panorama's its
-/// downloader. Others (the home scene, the other experiences) load empty.
+/// first frame run. The experience scenes hold what their code needs (the layout's, its layout;
+/// the panorama's, its downloader); others (the home scene, the other experiences) load empty.
 /// </summary>
 public static class Scenes
 {
@@ -15,8 +15,10 @@ public static class Scenes
     public static void Start()
     {
         EngineHost.Reset();
+        EngineHost.NameLayer(ViewerScene.ModelLayer, "CADModel");
         EngineHost.RegisterScene("Viewer", ViewerScene.Build);
         EngineHost.RegisterScene("WorldScene", global::WorldScene.Build);
+        EngineHost.RegisterScene("ExperienceLayout", LayoutScene.Build);
         EngineHost.RegisterScene("ExperiencePanorama", () => new GameObject("PanoramicDownloadManager", typeof(XR.External.PanoramicDownloadManager)));
         EngineHost.LoadScene("Viewer");
         EngineHost.Frame();

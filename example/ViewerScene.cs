@@ -11,6 +11,7 @@ using XR.Animation;
 using XR.Assembly;
 using XR.CADLoad;
 using XR.CADModel;
+using XR.External;
 using XR.General;
 using XR.MediaCapture;
 using XR.Measurement;
@@ -48,6 +49,7 @@ public static class ViewerScene
         Set(app.AddComponent<BaseLicensingManager>(), "_licenceServerUrl", Servers.LicenceServerUrl);
         Set(app.AddComponent<BaseLoadManager>(), "_modelLayer", ModelLayer);
         app.AddComponent<AssemblyManager>();
+        app.AddComponent<PreferenceManager>();
         UndoManager undo = app.AddComponent<UndoManager>();
         app.AddComponent<BaseAnimationManager>();
         app.AddComponent<BasePMIManager>();
@@ -59,6 +61,7 @@ public static class ViewerScene
         GazeManagerDesktop gaze = new GameObject("GazeManager").AddComponent<GazeManagerDesktop>();
         Set(gaze, "_uiCamera", uiCamera);
         Set(gaze, "_hologramLayers", (LayerMask)(1 << ModelLayer));
+        Set(gaze, "_fpsPointerManagerTransform", new GameObject("FPSPointerManager").transform);
         GameObject gestures = new GameObject("GestureManager", typeof(GestureManagerDesktop));
         Set(gestures.AddComponent<MouseGesture>(), "_maxSwipeTime", 0.3f);
         Set(gestures.GetComponent<MouseGesture>(), "_minSwipeDistance", 50f);
@@ -257,6 +260,9 @@ public static class ViewerScene
         Toggle showInfo = Ui("ShowInfo", modes).AddComponent<Toggle>();
         showInfo.onValueChanged.AddListener(isOn => ApplicationManager.Instance.IsShowInfoMode = isOn);
         Button("UndoAll", modes, 0f, -50f, "Undo All", undo.UndoAll);
+        Button("Undo", modes, 0f, -100f, "Undo", undo.Undo);
+        Button("Redo", modes, 60f, -100f, "Redo", undo.Redo);
+        Ui("LayoutManipulate", menu, 0f, -250f).AddComponent<MenuRowLayoutManipulate>();
         (string, GestureAction, string)[] gestures =
         {
             ("Select", GestureAction.Tap, "Click a part to select it."),

@@ -63,6 +63,16 @@ public class ApplicationManager : MonoBehaviour
     public bool IsTransitionMode { get; set; }
 
     /// <summary>
+    /// Whether pointing at a layout's scenery shows no box around it.
+    /// </summary>
+    public bool IsHideSceneryBounds { get; set; }
+
+    /// <summary>
+    /// The session's listener of undoable actions; none outside a session.
+    /// </summary>
+    public XR.UndoRedo.IUndoActionListener UndoActionListener { get; set; }
+
+    /// <summary>
     /// Which of the shown model's features the menus offer.
     /// </summary>
     public bool IsAnimationAvailable { get; private set; }

@@ -1,6 +1,7 @@
 // Stand-in for the product's model server: serves the models of a folder over HTTP on 127.0.0.1.
 // GET models lists them (JSON), GET models/ID sends a model's file, GET models/ID/items/NAME sends
-// the data of one of its items (JSON). A model is a text file: "id", "name" and "experience TYPE
+// the data of one of its items (JSON), GET models/ID/experiences/NAME the file of one of its
+// experiences (the file "MODEL.NAME.xml" beside the model's, such as a layout). A model is a text file: "id", "name" and "experience TYPE
 // NAME" lines head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
@@ -73,6 +74,10 @@ namespace Stubs
                 {
                     Send(context, 200, JsonSerializer.Serialize(data));
                 }
+                else if (model != null && path.Length == 4 && path[2] == "experiences" && File.Exists(model.ExperienceFile(path[3])))
+                {
+                    Send(context, 200, File.ReadAllText(model.ExperienceFile(path[3])));
+                }
                 else
                 {
                     Send(context, 404, "Not found");
@@ -137,6 +142,9 @@ namespace Stubs
 
             public string Path { get; }
             public Guid Id { get; }
+
+            public string ExperienceFile(string name) => System.IO.Path.ChangeExtension(Path, null) + "." + name + ".xml";
+
             public string Name { get; }
             public Dictionary<string, Dictionary<string, string>> Items { get; } = new Dictionary<string, Dictionary<string, string>>();
 

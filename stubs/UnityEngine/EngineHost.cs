@@ -197,6 +197,11 @@ namespace UnityEngine
         public static void MakePrefab(GameObject go) => go._isPrefab = true;
 
         /// <summary>
+        /// Names one of the project's own layers (8 to 31), as its settings do.
+        /// </summary>
+        public static void NameLayer(int layer, string name) => LayerMask._layerNames[layer] = name;
+
+        /// <summary>
         /// The object at a path of names from a root ("Canvas/Controls"), active or not; null when
         /// there is none.
         /// </summary>

@@ -43,6 +43,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
+            if (original is Material material)
+            {
+                return (T)(Object)new Material(material) { name = material.name + "(Clone)" };
+            }
             return (T)Serialization.Instantiate(original, parent);
         }
 

@@ -11,7 +11,7 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] _builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        internal static readonly string[] _layerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
         [SerializeField] private int _mask;
 
@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
 
-        public static int NameToLayer(string layerName) => Array.IndexOf(_builtInLayers, layerName);
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_layerNames, layerName);
     }
 
     /// <summary>
@@ -147,6 +147,11 @@ namespace UnityEngine
         /// <summary>
         /// The nearest collider that the ray enters within maxDistance, on a layer in the mask.
         /// </summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
@@ -205,6 +210,13 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
+        public bool enabled { get; set; } = true;
+
+        /// <summary>
+        /// What it is drawn with.
+        /// </summary>
+        public Material material { get; set; }
+
         /// <summary>
         /// The world box around what it draws: the mesh of the object's MeshFilter.
         /// </summary>
@@ -228,6 +240,44 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; }
 
         public int[] triangles { get; set; }
+    }
+
+    /// <summary>
+    /// What a renderer draws with: its colours by property name ("_Color" is the main one).
+    /// </summary>
+    public class Material : Object
+    {
+        private readonly System.Collections.Generic.Dictionary<string, Color> _colors = new System.Collections.Generic.Dictionary<string, Color>();
+
+        public Material(string name)
+        {
+            this.name = name;
+        }
+
+        public Material(Material source) : this(source.name)
+        {
+            foreach (var pair in source._colors)
+            {
+                _colors[pair.Key] = pair.Value;
+            }
+        }
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public Color GetColor(string property) => _colors.TryGetValue(property, out Color value) ? value : Color.white;
+
+        public void SetColor(string property, Color value) => _colors[property] = value;
+    }
+
+    /// <summary>
+    /// A picture for the UI.
+    /// </summary>
+    public class Sprite : Object
+    {
     }
 
     /// <summary>

@@ -101,7 +101,25 @@ namespace UnityEngine
 
         public Vector3 right => rotation * Vector3.right;
 
-        public Vector3 up => rotation * Vector3.up;
+        public Vector3 up
+        {
+            get { return rotation * Vector3.up; }
+            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        }
+
+        /// <summary>
+        /// The scale in the world: the local scales down from the root, multiplied.
+        /// </summary>
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+
+        /// <summary>
+        /// Turns by an angle in degrees about an axis of the world or of the transform.
+        /// </summary>
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            Quaternion turn = Quaternion.AngleAxis(angle, axis);
+            rotation = relativeTo == Space.World ? turn * rotation : rotation * turn;
+        }
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
@@ -166,5 +184,14 @@ namespace UnityEngine
                 _sizeDelta.y = size;
             }
         }
+    }
+
+    /// <summary>
+    /// The space an axis is given in.
+    /// </summary>
+    public enum Space
+    {
+        World,
+        Self
     }
 }

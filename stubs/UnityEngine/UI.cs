@@ -341,6 +341,12 @@ namespace UnityEngine.UI
     /// </summary>
     public class Image : Graphic
     {
+        public Sprite sprite { get; set; }
+
+        /// <summary>
+        /// How much of a filled image shows, from 0 to 1.
+        /// </summary>
+        public float fillAmount { get; set; } = 1f;
     }
 
     /// <summary>

@@ -37,27 +37,39 @@ public abstract class TestScene
 
     /// <summary>
     /// Shows a model of the server as the viewer does once the licence check has passed: loads it,
-    /// then makes the calls that follow the check. Returns the model's transform.
+    /// then makes the calls that follow the check, for the model alone or for one of its layouts
+    /// (which loads the layout's scene and waits for the layout). Returns the model's transform.
     /// </summary>
-    protected static Transform ShowModel(string name)
+    protected static Transform ShowModel(string name, string layout = null)
     {
         CADFile file = WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == name);
         ApplicationManager.Instance.SetCurrentBaseCADFile(file);
+        ExperienceData.ModelId = file.Id;
+        ExperienceData.Experience = layout == null ? null : new Experience(file.Experiences.First(experience => experience.Name == layout));
         Task<LoadManagerResult> load = Task.Run(() => BaseLoadManager.Instance.ManageAsync(file));
         RunUntil(() => load.IsCompleted);
 
         VRStart viewer = VRStart.Instance;
         Type viewType = typeof(VRStart).GetNestedType("ViewType", BindingFlags.NonPublic);
-        typeof(VRStart).GetField("_view", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, Enum.Parse(viewType, "Visualization"));
+        typeof(VRStart).GetField("_view", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, Enum.Parse(viewType, layout == null ? "Visualization" : "Layout"));
         ApplicationManager.Instance.ModelSelectionMenu.SelectedModelLoaded(file);
-        ApplicationManager.Instance.SetFixedModelOrigin(false);
-        viewer.SetHideShow(true);
+        ApplicationManager.Instance.SetFixedModelOrigin(layout != null);
+        viewer.SetHideShow(layout == null);
         ApplicationManager.Instance.ModelLoaded(file.Diameter);
         BaseLoadManager.Instance.SetModelLayers(AssemblyManager.Instance.Root.transform);
         Transform model = Find("Viewer/Model").transform;
-        model.GetComponent<CADModelViewModel>().ShowModel();
-        AssemblyManager.Instance.Root.transform.SetParent(Find("Viewer/Model/ModelContainer").transform, false);
-        UndoManager.Instance.UndoAllAction = (Func<Vector3, Task>)Delegate.CreateDelegate(typeof(Func<Vector3, Task>), viewer, "ResetToInitialState");
+        if (layout == null)
+        {
+            model.GetComponent<CADModelViewModel>().ShowModel();
+            AssemblyManager.Instance.Root.transform.SetParent(Find("Viewer/Model/ModelContainer").transform, false);
+            UndoManager.Instance.UndoAllAction = (Func<Vector3, Task>)Delegate.CreateDelegate(typeof(Func<Vector3, Task>), viewer, "ResetToInitialState");
+        }
+        else
+        {
+            MethodInfo startExperience = typeof(VRStart).GetMethod("StartExperience", BindingFlags.Instance | BindingFlags.NonPublic);
+            viewer.StartCoroutine((System.Collections.IEnumerator)startExperience.Invoke(viewer, new object[] { "ExperienceLayout", false, false }));
+            RunUntil(() => XR.ProductionLayout.ProductionLayoutManager.Instance != null && XR.ProductionLayout.ProductionLayoutManager.Instance.HasLayoutLoaded);
+        }
         Dictionary<string, MeshNodeViewModel> components = new Dictionary<string, MeshNodeViewModel>();
         AssemblyManager.Instance.GetAllComponents(components);
         Find("Viewer/HideShow").GetComponent<HideShowManager>().SetInitialInstances(components);

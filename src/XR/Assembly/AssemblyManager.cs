@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using XR.CADModel;
+using XR.External;
 
 namespace XR.Assembly
 {
@@ -14,6 +15,8 @@ namespace XR.Assembly
 
         public Guid Id { get; private set; }
 
+        public CADFile CadFile { get; private set; }
+
         public GameObject Root { get; private set; }
 
         public MeshNodeViewModel RootNode { get; private set; }
@@ -25,9 +28,10 @@ namespace XR.Assembly
 
         public Quaternion AxisRotation { get; private set; } = Quaternion.identity;
 
-        public void SetAssembly(Guid id, GameObject root, MeshNodeViewModel rootNode, Quaternion axisRotation)
+        public void SetAssembly(CADFile file, GameObject root, MeshNodeViewModel rootNode, Quaternion axisRotation)
         {
-            Id = id;
+            CadFile = file;
+            Id = file != null ? file.Id : Guid.Empty;
             Root = root;
             RootNode = rootNode;
             AxisRotation = axisRotation;
@@ -57,7 +61,7 @@ namespace XR.Assembly
             {
                 Destroy(RootNode.gameObject);
             }
-            SetAssembly(Guid.Empty, null, null, Quaternion.identity);
+            SetAssembly(null, null, null, Quaternion.identity);
         }
 
         private void Awake()

@@ -25,8 +25,8 @@ namespace XR.CADLoad
         [SerializeField] private int _linesPerFrame = 4;
         [SerializeField] private int _modelLayer;
 
-        private readonly ConcurrentQueue<(IEnumerator, TaskCompletionSource<bool>)> _builds = new ConcurrentQueue<(IEnumerator, TaskCompletionSource<bool>)>();
-        private (IEnumerator steps, TaskCompletionSource<bool> built) _building;
+        private readonly ConcurrentQueue<(IEnumerator, TaskCompletionSource<GameObject>)> _builds = new ConcurrentQueue<(IEnumerator, TaskCompletionSource<GameObject>)>();
+        private (IEnumerator steps, TaskCompletionSource<GameObject> built) _building;
         private CancellationTokenSource _cancel = new CancellationTokenSource();
 
         public static BaseLoadManager Instance { get; private set; }
@@ -40,11 +40,7 @@ namespace XR.CADLoad
             IsComplete = false;
             try
             {
-                string path = await Managers.Get<FileCacheManager>().GetFileAsync(file, cancel.Token);
-                string[] lines = await File.ReadAllLinesAsync(path, cancel.Token);
-                TaskCompletionSource<bool> built = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-                _builds.Enqueue((BuildModel(file, lines, cancel.Token, built), built));
-                await built.Task;
+                await BuildAsync(file, true, cancel.Token);
                 return new LoadManagerResult(string.Empty);
             }
             catch (Exception e)
@@ -56,6 +52,12 @@ namespace XR.CADLoad
                 IsComplete = true;
             }
         }
+
+        /// <summary>
+        /// Loads a model as a component of the shown one (a layout's): its tree is built under a
+        /// new root object, which the task gives, and the shown model stays as it is.
+        /// </summary>
+        public Task<GameObject> LoadComponentAsync(CADFile file) => BuildAsync(file, false, CancellationToken.None);
 
         public void CancelLoad() => _cancel.Cancel();
 
@@ -80,7 +82,19 @@ namespace XR.CADLoad
             }
         }
 
-        private IEnumerator BuildModel(CADFile file, string[] lines, CancellationToken token, TaskCompletionSource<bool> built)
+        private async Task<GameObject> BuildAsync(CADFile file, bool isAssembly, CancellationToken token)
+        {
+            string path = await Managers.Get<FileCacheManager>().GetFileAsync(file, token);
+            string[] lines = await File.ReadAllLinesAsync(path, token);
+            TaskCompletionSource<GameObject> built = new TaskCompletionSource<GameObject>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _builds.Enqueue((BuildModel(file, lines, isAssembly, token, built), built));
+            return await built.Task;
+        }
+
+        /// <summary>
+        /// The assembly (the shown model) is handed to the assembly manager with its components.
+        /// </summary>
+        private IEnumerator BuildModel(CADFile file, string[] lines, bool isAssembly, CancellationToken token, TaskCompletionSource<GameObject> built)
         {
             ApplicationManager.Instance.ProgressIndicator.ShowProgress("Loading " + file.Name);
             GameObject root = new GameObject("Root");
@@ -108,7 +122,10 @@ namespace XR.CADLoad
                             Transform child = component.transform.Find(name);
                             component = child != null ? child.GetComponent<MeshNodeViewModel>() : Node(name, component.transform);
                         }
-                        AssemblyDictionary.Instance.Add(component);
+                        if (isAssembly)
+                        {
+                            AssemblyDictionary.Instance.Add(component);
+                        }
                         break;
                     case "mesh":
                         MeshNode("MESH_" + words[1], component.transform, Vector(words, 2), Vector(words, 5));
@@ -117,8 +134,11 @@ namespace XR.CADLoad
                 ApplicationManager.Instance.ProgressIndicator.SetProgress((i + 1f) / lines.Length);
                 yield return null;
             }
-            AssemblyManager.Instance.SetAssembly(file.Id, root, top, axisRotation);
-            built.SetResult(true);
+            if (isAssembly)
+            {
+                AssemblyManager.Instance.SetAssembly(file, root, top, axisRotation);
+            }
+            built.SetResult(root);
         }
 
         private static MeshNodeViewModel Node(string name, Transform parent)

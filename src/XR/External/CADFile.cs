@@ -27,5 +27,13 @@ namespace XR.External
         /// The model this file derives from; null for a model of its own.
         /// </summary>
         public CADFile BaseModelCADFile { get; set; }
+
+        /// <summary>
+        /// The model's picture, if it has one.
+        /// </summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public UnityEngine.Sprite ImageSprite { get; set; }
+
+        public bool HasImage => ImageSprite != null;
     }
 }

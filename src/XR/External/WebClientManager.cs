@@ -37,6 +37,11 @@ namespace XR.External
 
         public Task<byte[]> GetModelFileAsync(Guid id, CancellationToken token) => GetBytesAsync("models/" + id, token);
 
+        /// <summary>
+        /// The file of one of a model's experiences, such as a layout.
+        /// </summary>
+        public Task<string> GetExperienceFileAsync(Guid id, string file) => GetAsync("models/" + id + "/experiences/" + Uri.EscapeDataString(file), CancellationToken.None);
+
         public async Task<Dictionary<string, string>> GetItemDataAsync(Guid id, string item)
         {
             string json = await GetAsync("models/" + id + "/items/" + Uri.EscapeDataString(item), CancellationToken.None);

@@ -14,6 +14,7 @@ namespace XR.General
         [SerializeField] private LayerMask _hologramLayers;
         [SerializeField] private float _maxDistance = 100f;
         [SerializeField] private CanvasGroup _fadeCanvas;
+        [SerializeField] private Transform _fpsPointerManagerTransform;
 
         private IGazeEnterExitHandler _gazedHandler;
 
@@ -22,6 +23,12 @@ namespace XR.General
         public Camera FPSCamera => _fpsCamera;
         public Camera UICamera => _uiCamera;
         public Camera CurrentCamera => _fpsCamera;
+
+        /// <summary>
+        /// The pointer: it stands at the ray's origin and faces along it, so what hangs under it
+        /// follows the pointer.
+        /// </summary>
+        public Transform FPSPointerManagerTransform => _fpsPointerManagerTransform;
         public float EmulatedHeight { get; private set; }
         public RaycastHit Hit { get; private set; }
         public GameObject FocusedObject { get; private set; }
@@ -63,6 +70,8 @@ namespace XR.General
             bool isHit = Physics.Raycast(ray, out RaycastHit hit, _maxDistance, _raycastLayers) && !IsOnUI;
             Origin = ray.origin;
             GazeDirection = ray.direction;
+            _fpsPointerManagerTransform.position = Origin;
+            _fpsPointerManagerTransform.rotation = Quaternion.LookRotation(GazeDirection, Vector3.up);
             Hit = hit;
             Distance = isHit ? hit.distance : _maxDistance;
             FocusedObject = isHit ? hit.collider.gameObject : null;

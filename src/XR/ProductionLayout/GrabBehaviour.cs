@@ -6,7 +6,6 @@ using UnityEngine;
 using XR.ProductionLayout;
 using XR.ProductionLayout.ComponentManipulationAnalysis;
 using XR.Utility;
-using Logger = XR.Utility.Logger;
 using XR.UndoRedo;
 using XR.QuadTree;
 using XR.MultiUserClient;

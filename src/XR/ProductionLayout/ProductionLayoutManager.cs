@@ -1,9 +1,19 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
 using UnityEngine;
+using XR.Assembly;
+using XR.CADLoad;
+using XR.External;
 
 namespace XR.ProductionLayout
 {
     /// <summary>
-    /// Loads the production layout of a layout experience.
+    /// Loads the production layout of a layout experience: the shown model becomes the main layout
+    /// model (scenery), and each component that the experience's layout file names is loaded from
+    /// the model server and placed where the file puts it.
     /// </summary>
     public class ProductionLayoutManager : MonoBehaviour
     {
@@ -11,9 +21,80 @@ namespace XR.ProductionLayout
 
         public bool HasLayoutLoaded { get; private set; }
 
+        /// <summary>
+        /// Whether the layout is being authored, where components can be taken apart.
+        /// </summary>
+        public bool IsAuthoring { get; set; }
+
+        private IEnumerator LoadLayout()
+        {
+            AssemblyManager.Instance.RootNode.gameObject.AddComponent<SceneryAssembly>().Initialise(AssemblyManager.Instance.CadFile);
+            Task<Layout> layout = ReadLayoutAsync();
+            yield return new WaitUntil(() => layout.IsCompleted);
+            if (!layout.IsCompletedSuccessfully)
+            {
+                ApplicationManager.Instance.ErrorDisplay.ShowError("Layout", "The layout could not be loaded: " + layout.Exception.InnerException.Message);
+                yield break;
+            }
+            foreach (LayoutComponent component in layout.Result.Components ?? new LayoutComponent[0])
+            {
+                Task<(CADFile, GameObject)> model = LoadModelAsync(component);
+                yield return new WaitUntil(() => model.IsCompleted);
+                if (model.IsCompletedSuccessfully)
+                {
+                    Place(component, model.Result.Item1, model.Result.Item2);
+                }
+                else
+                {
+                    Debug.LogWarning("Layout component " + component.InstanceId + " could not be loaded: " + model.Exception.InnerException.Message);
+                }
+            }
+            HasLayoutLoaded = true;
+        }
+
+        private static async Task<Layout> ReadLayoutAsync()
+        {
+            string xml = await WebClientManager.Instance.GetExperienceFileAsync(ExperienceData.ModelId, ExperienceData.Experience.File);
+            using (StringReader reader = new StringReader(xml))
+            {
+                return (Layout)new XmlSerializer(typeof(Layout)).Deserialize(reader);
+            }
+        }
+
+        private static async Task<(CADFile, GameObject)> LoadModelAsync(LayoutComponent component)
+        {
+            CADFile file = (await WebClientManager.Instance.GetModelsAsync()).First(model => model.Id == component.ModelId);
+            return (file, await BaseLoadManager.Instance.LoadComponentAsync(file));
+        }
+
+        /// <summary>
+        /// Puts the model's top node under the component manager as the component.
+        /// </summary>
+        private static void Place(LayoutComponent component, CADFile file, GameObject model)
+        {
+            Transform top = model.transform.GetChild(0);
+            top.SetParent(ComponentManager.Instance.transform, false);
+            Destroy(model);
+            top.localPosition = component.Position;
+            top.localRotation = Quaternion.Euler(component.Rotation);
+            BaseLoadManager.Instance.SetModelLayers(top);
+            ComponentInstance instance = top.gameObject.AddComponent<ComponentInstance>();
+            instance.Initialise(file, component.InstanceId);
+            ComponentManager.Instance.AddLayoutData(component);
+            if (component.Group >= 0)
+            {
+                GroupingManager.Instance.AddToGroup(instance, component.Group);
+            }
+        }
+
         private void Awake()
         {
             Instance = this;
+        }
+
+        private void Start()
+        {
+            StartCoroutine(LoadLayout());
         }
     }
 }

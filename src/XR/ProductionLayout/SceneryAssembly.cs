@@ -1,13 +1,13 @@
-using UnityEngine;
 using XR.External;
 
 namespace XR.ProductionLayout
 {
     /// <summary>
-    /// A model placed in a layout as scenery, with the file it came from.
+    /// A model placed in a layout as scenery, with the file it came from: the main layout model is
+    /// one, with the shown model's file.
     /// </summary>
-    public class SceneryAssembly : MonoBehaviour
+    public class SceneryAssembly : LayoutModelInstance
     {
-        public CADFile CadFile { get; set; }
+        public void Initialise(CADFile file) => CadFile = file;
     }
 }

@@ -1,0 +1,10 @@
+namespace XR.UndoRedo
+{
+    /// <summary>
+    /// Takes the undoable actions that the session shares with the other users.
+    /// </summary>
+    public interface IUndoActionListener
+    {
+        void Move(BaseMoveAction action);
+    }
+}

@@ -1,0 +1,12 @@
+namespace XR.UndoRedo
+{
+    /// <summary>
+    /// The kinds of move that a grab records.
+    /// </summary>
+    public enum UndoActionType
+    {
+        Move,
+        MultiModelMove,
+        MoveScenery
+    }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using XR.ProductionLayout;
+using XR.UndoRedo;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// A production layout: the Gearbox's "Line 1", with four movable brackets (two of them group 1)
+/// and a locked one. A layout is licensed, so each test begins behind the check, with the calls
+/// the viewer makes once it has passed.
+/// </summary>
+public class LayoutTests : TestScene
+{
+    public LayoutTests()
+    {
+        ShowModel("Gearbox", "Line 1");
+    }
+
+    private static ComponentInstance Component(int instanceId) => Object.FindObjectsOfType<ComponentInstance>().Single(instance => instance.InstanceId == instanceId);
+
+    /// <summary>
+    /// The mouse command that puts the pointer on a point of the world, as the camera sees it.
+    /// </summary>
+    private static string PointAt(Vector3 point)
+    {
+        Vector3 local = Find("Player/FPSCamera").transform.InverseTransformPoint(point);
+        float tan = (float)Math.Tan(Math.PI / 6);
+        float x = 960f + 960f * local.x / local.z / (tan * 16f / 9f), y = 540f + 540f * local.y / local.z / tan;
+        return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", x, y);
+    }
+
+    /// <summary>
+    /// The pointer on the front of a bracket's base.
+    /// </summary>
+    private static string OnBase(int instanceId) => PointAt(Component(instanceId).transform.TransformPoint(new Vector3(0f, 0.05f, -0.2f)));
+
+    private static string Box(ComponentInstance instance)
+    {
+        Transform box = instance.transform.Find("<BoundingBox>");
+        return box != null && box.gameObject.activeSelf ? box.GetComponent<MeshRenderer>().material.name : null;
+    }
+
+    [Fact]
+    public void PickingTheLayoutPlacesItsComponentsWhereTheFilePutsThem()
+    {
+        Assert.True(ProductionLayoutManager.Instance.HasLayoutLoaded);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Object.FindObjectsOfType<ComponentInstance>().Select(instance => instance.InstanceId).OrderBy(id => id));
+        Assert.Equal(new Vector3(1.5f, 0f, 4f), Component(2).transform.position);
+        Assert.Equal(new Vector3(0f, 90f, 0f), Component(2).transform.eulerAngles);
+        Assert.Equal("Bracket", Component(2).CadFile.Name);
+        Assert.Equal(ComponentType.Locked, ComponentManager.Instance.GetLayoutData(Component(3).gameObject).Type);
+        Assert.Equal(new[] { 4, 5 }, GroupingManager.Instance.GetGroupedCollection(1).Select(member => member.ComponentInstance.InstanceId));
+        Assert.NotNull(Find("Viewer/Model/ModelContainer/Gearbox").GetComponent<SceneryAssembly>());
+    }
+
+    [Fact]
+    public void InGrabModeThePointerBoxesWhatItIsOn()
+    {
+        Run("click LayoutMenu/Grab", OnBase(1));
+        Assert.Equal("Move", Box(Component(1)));
+        Run(OnBase(3));
+        Assert.Null(Box(Component(1)));
+        Assert.Equal("Locked", Box(Component(3)));
+        Assert.Equal("Bracket - Locked", Text("Canvas/PointerTooltip/Text"));
+        Run(PointAt(new Vector3(0f, 1.5f, 3f)));
+        Assert.Equal("Hierarchy", Box(Find("Viewer/Model/ModelContainer/Gearbox/Shafts/Output/MESH_OutputShaft").GetComponent<ComponentInstance>()));
+        Run(OnBase(4));
+        Assert.True(Component(5).transform.Find("GroupIndicator").GetComponent<MeshRenderer>().enabled);
+        Run(OnBase(1));
+        Assert.False(Component(5).transform.Find("GroupIndicator").GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void DraggingAMovableComponentSlidesItOnTheFloorTurnsAndPushesItAndUndoPutsItBack()
+    {
+        ComponentInstance bracket = Component(1);
+        Vector3 start = bracket.transform.position;
+        Run("click LayoutMenu/Grab", OnBase(1), "hold Primary Click", PointAt(new Vector3(-1f, 0.05f, 3.8f)));
+        Assert.Equal(0f, bracket.transform.position.y, 3);
+        Assert.InRange(bracket.transform.position.x, -1.1f, -0.9f);
+        Run("axis Gesture Horizontal 1", "axis Gesture Horizontal 0", "frames 20");
+        Assert.Equal(270f, bracket.transform.eulerAngles.y, 2);
+        float z = bracket.transform.position.z;
+        Run("axis Gesture Vertical 1", "frames 10", "axis Gesture Vertical 0");
+        Assert.True(bracket.transform.position.z > z);
+        Run("release Primary Click");
+        Vector3 moved = bracket.transform.position;
+        Assert.NotEqual(start, moved);
+        Assert.Equal(Find("Layout/Components").transform, bracket.transform.parent);
+
+        Run("click Canvas/InteractionMenu/Modes/Undo");
+        Assert.Equal(start, bracket.transform.position);
+        Assert.Equal(0f, bracket.transform.eulerAngles.y, 2);
+        Run("click Canvas/InteractionMenu/Modes/Redo");
+        Assert.Equal(moved, bracket.transform.position);
+    }
+}
