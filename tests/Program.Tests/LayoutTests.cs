@@ -97,4 +97,128 @@ public class LayoutTests : TestScene
         Run("click Canvas/InteractionMenu/Modes/Redo");
         Assert.Equal(moved, bracket.transform.position);
     }
+
+    [Fact]
+    public void WithIncrementsOnADraggedComponentStandsOnTheStep()
+    {
+        LayoutBehaviour.Instance.SetIncrementModeOn();
+        Run("click LayoutMenu/Grab", OnBase(1), "hold Primary Click", PointAt(new Vector3(-1.03f, 0.05f, 3.77f)), "release Primary Click");
+        Vector3 position = Component(1).transform.position;
+        Assert.NotEqual(new Vector3(-1.5f, 0f, 4f), position);
+        Assert.Equal((Mathf.RoundToInt(position.x * 10f) / 10f, Mathf.RoundToInt(position.z * 10f) / 10f), (position.x, position.z));
+    }
+
+    [Fact]
+    public void TheSectionHoldButtonCarriesAComponentFixedToThePointer()
+    {
+        ComponentInstance bracket = Component(2);
+        Vector3 start = bracket.transform.position;
+        Run("click LayoutMenu/Grab", OnBase(2), "hold Section Hold Button", PointAt(new Vector3(1.5f, 1f, 4f)));
+        Assert.True(bracket.transform.position.y > 0.5f);
+        Run("release Section Hold Button");
+        Assert.Equal(Find("Layout/Components").transform, bracket.transform.parent);
+        Run("click Canvas/InteractionMenu/Modes/Undo");
+        Assert.Equal(start, bracket.transform.position);
+    }
+
+    [Fact]
+    public void GrabbingALockedComponentAsksToUnlockItAndConfirmUnlocksIt()
+    {
+        Run("click LayoutMenu/Grab", OnBase(3), "button Primary Click");
+        Assert.Equal("Unlock Bracket?", Text("UnlockPrompt/Header"));
+        Run("frames 30");
+        Assert.InRange(Find("UnlockPrompt/Progress").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.9f, 0.99f);
+        Run("click UnlockPrompt/Confirm");
+        Assert.False(Find("UnlockPrompt").activeSelf);
+        Assert.Equal(ComponentType.Movable, ComponentManager.Instance.GetLayoutData(Component(3).gameObject).Type);
+    }
+
+    [Fact]
+    public void AGroupWithALockedMemberAsksToUnlockAllOfItAndCancelOrTheTimeoutLeavesItLocked()
+    {
+        ComponentManager.Instance.GetLayoutDataById(4).Type = ComponentType.Locked;
+        Run("click LayoutMenu/Grab", OnBase(5), "button Primary Click");
+        Assert.Equal("Unlock 2 Components?", Text("UnlockPrompt/Header"));
+        Assert.True(Find("UnlockPrompt/GroupMessage").activeSelf);
+        Run("click UnlockPrompt/Cancel", OnBase(5));
+        Assert.False(Find("UnlockPrompt").activeSelf);
+        Run("button Primary Click");
+        Assert.True(Find("UnlockPrompt").activeSelf);
+        Run("frames 901");
+        Assert.False(Find("UnlockPrompt").activeSelf);
+        Assert.Equal(ComponentType.Locked, ComponentManager.Instance.GetLayoutDataById(4).Type);
+
+        Run("button Primary Click", "click UnlockPrompt/Confirm");
+        Assert.Equal(new[] { ComponentType.Movable, ComponentType.Movable }, new[] { 4, 5 }.Select(id => ComponentManager.Instance.GetLayoutDataById(id).Type));
+    }
+
+    [Fact]
+    public void TheArrowPadOverSceneryClimbsItsHierarchyAndTheNextGrabTakesTheLevel()
+    {
+        Transform shafts = Find("Viewer/Model/ModelContainer/Gearbox/Shafts").transform, housing = Find("Viewer/Model/ModelContainer/Gearbox/Housing").transform;
+        Vector3 start = shafts.position, housingStart = housing.position;
+        Run("click LayoutMenu/Grab", PointAt(new Vector3(0f, 1.5f, 3f)), "axis Gesture Vertical 1", "axis Gesture Vertical 0");
+        Assert.True(shafts.GetComponent<ComponentInstance>().IsBoundingBoxShowing);
+        Run("axis Gesture Vertical -1", "axis Gesture Vertical 0");
+        Assert.False(shafts.GetComponent<ComponentInstance>().IsBoundingBoxShowing);
+        Run("axis Gesture Vertical 1", "axis Gesture Vertical 0", "hold Section Hold Button", PointAt(new Vector3(0.5f, 1.5f, 3f)), "release Section Hold Button");
+        Assert.NotEqual(start, shafts.position);
+        Assert.Equal(housingStart, housing.position);
+        Run("click Canvas/InteractionMenu/Modes/Undo");
+        Assert.Equal(start, shafts.position);
+    }
+
+    [Fact]
+    public void InMultiSelectTheArrowPadAddsTheHoveredSceneryAndClearsTheSelection()
+    {
+        GrabBehaviour grab = Find("Layout").GetComponent<GrabBehaviour>();
+        Run("click LayoutMenu/Grab");
+        grab.SetMultiSelect(true);
+        Run(PointAt(new Vector3(0f, 1.5f, 3f)), "axis Gesture Vertical 1", "axis Gesture Vertical 0", PointAt(new Vector3(0f, 1.85f, 3f)));
+        ComponentInstance shaft = Find("Viewer/Model/ModelContainer/Gearbox/Shafts/Output/MESH_OutputShaft").GetComponent<ComponentInstance>();
+        Assert.True(shaft.IsBoundingBoxShowing);
+        Run("axis Gesture Vertical -1", "axis Gesture Vertical 0");
+        Assert.False(shaft.IsBoundingBoxShowing);
+    }
+
+    [Fact]
+    public void PickModeBoxesMovableComponentsAndRunsTheCallersActionOnAClick()
+    {
+        int picked = 0;
+        Find("Layout").GetComponent<SelectionBehaviour>().EnableSelection(() => picked++, new Color(1f, 0f, 0f), false);
+        Run(OnBase(1));
+        Assert.Equal(("Highlight(Clone)", new Color(1f, 0f, 0f)), (Box(Component(1)), Component(1).transform.Find("<BoundingBox>").GetComponent<MeshRenderer>().material.color));
+        Run("button Primary Click");
+        Assert.Equal(1, picked);
+        Run(PointAt(new Vector3(0f, 1.5f, 3f)));
+        Assert.Equal("Scenery cannot be selected.", Text("Canvas/PointerTooltip/Text"));
+    }
+
+    [Fact]
+    public void DeleteModeBoxesAndDeletesAClickedComponentButNotTheMainLayoutModel()
+    {
+        Run("click LayoutMenu/Delete", OnBase(1));
+        Assert.Equal("Delete", Box(Component(1)));
+        Run("button Primary Click", "frames 1");
+        Assert.Equal(4, Object.FindObjectsOfType<ComponentInstance>().Count(instance => instance.InstanceId > 0));
+        Assert.Null(ComponentManager.Instance.GetLayoutDataById(1));
+
+        Run(PointAt(new Vector3(0f, 1.5f, 3f)));
+        Assert.Equal("The main layout model cannot be deleted!", Text("Canvas/PointerTooltip/Text"));
+        Run("button Primary Click", "frames 1");
+        Assert.NotNull(Find("Viewer/Model/ModelContainer/Gearbox/Shafts/Output/MESH_OutputShaft"));
+    }
+
+    [Fact]
+    public void InTeleportModeMoveFasterAimsAndPrimaryClickTakesThePlayerThere()
+    {
+        NavigationBehaviourDesktop.Instance.OnTurboMeshStateChanged(true);
+        Vector3 target = Component(1).transform.TransformPoint(new Vector3(0f, 0.1f, -0.1f));
+        Run("hold Move Faster", PointAt(target), "frames 2");
+        Assert.True(Find("Player/TeleportMarker").activeSelf);
+        Run("button Primary Click", "release Move Faster", "frames 60");
+        Assert.InRange(Vector3.Distance(target, Find("Player").transform.position), 0f, 0.05f);
+        NavigationBehaviourDesktop.Instance.OnTurboMeshStateChanged(false);
+        Assert.Equal("Walk mode", Text("Canvas/Hud/NavigationModeHint"));
+    }
 }
