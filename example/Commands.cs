@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Commands
 {
-    public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | axis NAME VALUE | mouse X Y | scroll Y | click PATH | enter PATH | exit PATH | type PATH TEXT | frames N | show [PATH] | inspect PATH | quit";
+    public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | axis NAME VALUE | mouse X Y | scroll Y | click PATH | enter PATH | exit PATH | type PATH TEXT | slide PATH VALUE | choose PATH OPTION | frames N | show [PATH] | inspect PATH | quit";
 
     /// <summary>
     /// Whether "frames" runs its frames in real time, so that work off the main thread (downloads)
@@ -79,6 +79,20 @@ public static class Commands
                     return "no text field at " + pathAndText[0] + "\n";
                 }
                 return OnActive(pathAndText[0], go => EngineHost.Type(go, pathAndText.Length > 1 ? pathAndText[1] : ""));
+            case "slide":
+                int valueAt = argument.LastIndexOf(' ');
+                return OnActive(argument.Substring(0, valueAt), go =>
+                {
+                    go.GetComponent<Slider>().value = float.Parse(argument.Substring(valueAt + 1), CultureInfo.InvariantCulture);
+                    EngineHost.PointerUp(go);
+                });
+            case "choose":
+                string[] pathAndOption = argument.Split(' ', 2);
+                return OnActive(pathAndOption[0], go =>
+                {
+                    TMP_Dropdown dropdown = go.GetComponent<TMP_Dropdown>();
+                    dropdown.value = dropdown.options.FindIndex(option => option.text == pathAndOption[1]);
+                });
             case "show":
                 return Show(argument);
             default:
@@ -146,6 +160,14 @@ public static class Commands
         if (go.GetComponent<Toggle>() is Toggle toggle && toggle)
         {
             text.Append(toggle.isOn ? " (on)" : " (off)");
+        }
+        if (go.GetComponent<Slider>() is Slider slider && slider)
+        {
+            text.Append(" = ").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+        }
+        if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown && dropdown && dropdown.value >= 0 && dropdown.value < dropdown.options.Count)
+        {
+            text.Append(" [").Append(dropdown.options[dropdown.value].text).Append(']');
         }
         if (go.GetComponent<Selectable>() is Selectable selectable && selectable && !selectable.IsInteractable())
         {

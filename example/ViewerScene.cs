@@ -262,7 +262,6 @@ public static class ViewerScene
         Button("UndoAll", modes, 0f, -50f, "Undo All", undo.UndoAll);
         Button("Undo", modes, 0f, -100f, "Undo", undo.Undo);
         Button("Redo", modes, 60f, -100f, "Redo", undo.Redo);
-        Ui("LayoutManipulate", menu, 0f, -250f).AddComponent<MenuRowLayoutManipulate>();
         (string, GestureAction, string)[] gestures =
         {
             ("Select", GestureAction.Tap, "Click a part to select it."),

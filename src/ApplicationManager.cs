@@ -73,6 +73,11 @@ public class ApplicationManager : MonoBehaviour
     public XR.UndoRedo.IUndoActionListener UndoActionListener { get; set; }
 
     /// <summary>
+    /// The session's listener of layout changes; none outside a session.
+    /// </summary>
+    public XR.ProductionLayout.ILayoutActionListener LayoutActionListener { get; set; }
+
+    /// <summary>
     /// Which of the shown model's features the menus offer.
     /// </summary>
     public bool IsAnimationAvailable { get; private set; }

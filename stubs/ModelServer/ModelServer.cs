@@ -1,7 +1,9 @@
 // Stand-in for the product's model server: serves the models of a folder over HTTP on 127.0.0.1.
 // GET models lists them (JSON), GET models/ID sends a model's file, GET models/ID/items/NAME sends
 // the data of one of its items (JSON), GET models/ID/experiences/NAME the file of one of its
-// experiences (the file "MODEL.NAME.xml" beside the model's, such as a layout). A model is a text file: "id", "name" and "experience TYPE
+// experiences (the file "MODEL.NAME.xml" beside the model's, such as a layout), and POST
+// models/ID/experiences/NAME saves a layout as a new experience of the model, kept while the server
+// runs. A model is a text file: "id", "name" and "experience TYPE
 // NAME" lines head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
@@ -24,6 +26,7 @@ namespace Stubs
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string> _savedLayouts = new System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string>();
 
         public ModelServer(string folder)
         {
@@ -64,7 +67,19 @@ namespace Stubs
                 Model model = path.Length > 1 ? Models().FirstOrDefault(m => m.Id.ToString() == path[1]) : null;
                 if (path.Length == 1 && path[0] == "models")
                 {
-                    Send(context, 200, JsonSerializer.Serialize(Models().Select(m => m.Listing())));
+                    Send(context, 200, JsonSerializer.Serialize(Models().Select(m => m.Listing(_savedLayouts.Keys.Where(key => key.Item1 == m.Id).Select(key => key.Item2)))));
+                }
+                else if (model != null && path.Length == 4 && path[2] == "experiences" && context.Request.HttpMethod == "POST")
+                {
+                    using (StreamReader body = new StreamReader(context.Request.InputStream))
+                    {
+                        _savedLayouts[(model.Id, path[3])] = body.ReadToEnd();
+                    }
+                    Send(context, 200, "Saved");
+                }
+                else if (model != null && path.Length == 4 && path[2] == "experiences" && _savedLayouts.TryGetValue((model.Id, path[3]), out string saved))
+                {
+                    Send(context, 200, saved);
                 }
                 else if (model != null && path.Length == 2)
                 {
@@ -148,14 +163,14 @@ namespace Stubs
             public string Name { get; }
             public Dictionary<string, Dictionary<string, string>> Items { get; } = new Dictionary<string, Dictionary<string, string>>();
 
-            public object Listing()
+            public object Listing(IEnumerable<string> savedLayouts)
             {
                 float diameter = 0f;
                 for (int axis = 0; axis < 3 && _max[0] >= _min[0]; axis++)
                 {
                     diameter += (_max[axis] - _min[axis]) * (_max[axis] - _min[axis]);
                 }
-                return new { Id, Name, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences };
+                return new { Id, Name, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { ExperienceType = "Layout", Name = name, File = name })) };
             }
 
             private void Grow(float[] box)

@@ -72,3 +72,17 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine.Serialization
+{
+    /// <summary>
+    /// The name a serialized field had before; no effect here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+        }
+    }
+}

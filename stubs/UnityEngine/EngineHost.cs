@@ -278,6 +278,20 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The pointer lets go of an object: the up handlers on it and above it are called.
+        /// </summary>
+        public static void PointerUp(GameObject target)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                foreach (IPointerUpHandler handler in t.GetComponents<IPointerUpHandler>())
+                {
+                    Call(() => handler.OnPointerUp(new PointerEventData(EventSystem.current)));
+                }
+            }
+        }
+
+        /// <summary>
         /// The pointer enters an object: it leaves the one it was over, and the enter handlers on
         /// the object and above it are called.
         /// </summary>

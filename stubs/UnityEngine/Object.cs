@@ -47,7 +47,7 @@ namespace UnityEngine
             {
                 return (T)(Object)new Material(material) { name = material.name + "(Clone)" };
             }
-            return (T)Serialization.Instantiate(original, parent);
+            return (T)Serializer.Instantiate(original, parent);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace UnityEngine
                     }
                 }
             }
-            Serialization.FillDefaults(component, 0);
+            Serializer.FillDefaults(component, 0);
             EngineHost.Refresh(this);
             return component;
         }

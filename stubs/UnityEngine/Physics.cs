@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's cameras, colliders and raycasts: rays from the camera through a
 // screen point, tested against the world boxes of the colliders (and a mesh collider's triangles),
-// with layer masks.
+// with layer masks; and what is drawn: renderers, meshes, materials, sprites and the animator.
 using System;
 
 namespace UnityEngine
@@ -271,6 +271,18 @@ namespace UnityEngine
         public Color GetColor(string property) => _colors.TryGetValue(property, out Color value) ? value : Color.white;
 
         public void SetColor(string property, Color value) => _colors[property] = value;
+    }
+
+    /// <summary>
+    /// Plays an object's animations: here it holds the parameters that pick them.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private readonly System.Collections.Generic.Dictionary<string, int> _integers = new System.Collections.Generic.Dictionary<string, int>();
+
+        public void SetInteger(string name, int value) => _integers[name] = value;
+
+        public int GetInteger(string name) => _integers.TryGetValue(name, out int value) ? value : 0;
     }
 
     /// <summary>

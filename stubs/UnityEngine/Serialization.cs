@@ -11,7 +11,7 @@ namespace UnityEngine
     /// <summary>
     /// Copies serialized fields, and fills them as a new object in the inspector would be.
     /// </summary>
-    internal static class Serialization
+    internal static class Serializer
     {
         private const BindingFlags DeclaredFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 

@@ -1,5 +1,7 @@
-// Stand-in for TextMesh Pro's text and input field components: they hold text, with no drawing.
+// Stand-in for TextMesh Pro's text, input field and drop-down components: they hold text, with no
+// drawing.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -52,8 +54,11 @@ namespace TMPro
         [SerializeField] private TextEvent _onSelect = new TextEvent();
         [SerializeField] private TextEvent _onDeselect = new TextEvent();
         [SerializeField] private TextEvent _onEndEdit = new TextEvent();
+        [SerializeField] private TextEvent _onValueChanged = new TextEvent();
 
         public TextEvent onSelect => _onSelect;
+
+        public TextEvent onValueChanged => _onValueChanged;
 
         public TextEvent onDeselect => _onDeselect;
 
@@ -62,7 +67,14 @@ namespace TMPro
         public string text
         {
             get { return _text; }
-            set { _text = value; }
+            set
+            {
+                if (_text != value)
+                {
+                    _text = value;
+                    _onValueChanged.Invoke(value);
+                }
+            }
         }
 
         public void SetTextWithoutNotify(string text) => _text = text;
@@ -73,6 +85,73 @@ namespace TMPro
         {
             _onEndEdit.Invoke(_text);
             _onDeselect.Invoke(_text);
+        }
+    }
+
+    /// <summary>
+    /// A drop-down list of options: choosing one sets its value and tells onValueChanged.
+    /// </summary>
+    public class TMP_Dropdown : Selectable
+    {
+        /// <summary>
+        /// One option of the list.
+        /// </summary>
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData(string text)
+            {
+                this.text = text;
+            }
+
+            public string text { get; set; }
+        }
+
+        /// <summary>
+        /// The event of a choice, with its index.
+        /// </summary>
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        [SerializeField] private int _value;
+        [SerializeField] private DropdownEvent _onValueChanged = new DropdownEvent();
+        [SerializeField] private List<OptionData> _options = new List<OptionData>();
+
+        public List<OptionData> options
+        {
+            get { return _options; }
+            set { _options = value; }
+        }
+
+        public DropdownEvent onValueChanged => _onValueChanged;
+
+        public int value
+        {
+            get { return _value; }
+            set
+            {
+                if (_value != value)
+                {
+                    _value = value;
+                    _onValueChanged.Invoke(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Closes the open list; nothing is drawn here.
+        /// </summary>
+        public void Hide()
+        {
+        }
+
+        /// <summary>
+        /// Shows the chosen option's text; nothing is drawn here.
+        /// </summary>
+        public void RefreshShownValue()
+        {
         }
     }
 }

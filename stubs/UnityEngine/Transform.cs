@@ -97,7 +97,11 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 forward
+        {
+            get { return rotation * Vector3.forward; }
+            set { rotation = Quaternion.FromToRotation(Vector3.forward, value); }
+        }
 
         public Vector3 right => rotation * Vector3.right;
 

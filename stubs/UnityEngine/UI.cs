@@ -105,6 +105,52 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>
+    /// Receives the pointer letting go of it.
+    /// </summary>
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    /// <summary>
+    /// The kinds of event an event trigger passes on.
+    /// </summary>
+    public enum EventTriggerType
+    {
+        PointerUp
+    }
+
+    /// <summary>
+    /// Passes the pointer events it receives to the calls set for them, as the inspector sets them.
+    /// </summary>
+    public class EventTrigger : MonoBehaviour, IPointerUpHandler
+    {
+        /// <summary>
+        /// The calls for one kind of event.
+        /// </summary>
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        /// <summary>
+        /// An event that carries the event's data.
+        /// </summary>
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        [SerializeField] private List<Entry> _triggers = new List<Entry>();
+
+        public List<Entry> triggers => _triggers;
+
+        public void OnPointerUp(PointerEventData eventData) => _triggers.FindAll(entry => entry.eventID == EventTriggerType.PointerUp).ForEach(entry => entry.callback.Invoke(eventData));
+    }
+
+    /// <summary>
     /// Told when it becomes the selection.
     /// </summary>
     public interface ISelectHandler : IEventSystemHandler
@@ -511,6 +557,53 @@ namespace UnityEngine.UI
                 if (other != toggle && other.group == this)
                 {
                     other.isOn = false;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A handle dragged along a range: a change of value tells onValueChanged.
+    /// </summary>
+    public class Slider : Selectable
+    {
+        /// <summary>
+        /// The event of a value change.
+        /// </summary>
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float _minValue;
+        [SerializeField] private float _maxValue = 1f;
+        [SerializeField] private float _value;
+        [SerializeField] private SliderEvent _onValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged => _onValueChanged;
+
+        public float minValue
+        {
+            get { return _minValue; }
+            set { _minValue = value; }
+        }
+
+        public float maxValue
+        {
+            get { return _maxValue; }
+            set { _maxValue = value; }
+        }
+
+        public float value
+        {
+            get { return _value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, _minValue, _maxValue);
+                if (clamped != _value)
+                {
+                    _value = clamped;
+                    _onValueChanged.Invoke(clamped);
                 }
             }
         }

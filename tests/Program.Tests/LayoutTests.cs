@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using Theorem.InteractionMenu;
 using XR.ProductionLayout;
 using XR.UndoRedo;
 using Xunit;
@@ -47,7 +48,7 @@ public class LayoutTests : TestScene
     public void PickingTheLayoutPlacesItsComponentsWhereTheFilePutsThem()
     {
         Assert.True(ProductionLayoutManager.Instance.HasLayoutLoaded);
-        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Object.FindObjectsOfType<ComponentInstance>().Select(instance => instance.InstanceId).OrderBy(id => id));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Object.FindObjectsOfType<ComponentInstance>().Select(instance => instance.InstanceId).OrderBy(id => id));
         Assert.Equal(new Vector3(1.5f, 0f, 4f), Component(2).transform.position);
         Assert.Equal(new Vector3(0f, 90f, 0f), Component(2).transform.eulerAngles);
         Assert.Equal("Bracket", Component(2).CadFile.Name);
@@ -99,13 +100,43 @@ public class LayoutTests : TestScene
     }
 
     [Fact]
-    public void WithIncrementsOnADraggedComponentStandsOnTheStep()
+    public void TheIncrementOptionsSetTheStepThatADragSnapsTo()
     {
-        LayoutBehaviour.Instance.SetIncrementModeOn();
-        Run("click LayoutMenu/Grab", OnBase(1), "hold Primary Click", PointAt(new Vector3(-1.03f, 0.05f, 3.77f)), "release Primary Click");
+        Run("click LayoutMenu/Increments");
+        Assert.Equal(("20mm", "100mm", "500mm", "100mm"), (Text("LayoutMenu/IncrementalOptions/Small/Label"), Text("LayoutMenu/IncrementalOptions/Medium/Label"), Text("LayoutMenu/IncrementalOptions/Large/Label"), Text("LayoutMenu/IncrementalOptions/Slider/Value")));
+        Run("click LayoutMenu/IncrementalOptions/Large");
+        Assert.True(LayoutBehaviour.Instance.IncrementMove);
+        Assert.Equal(0.5f, MenuRowLayoutManipulate.Instance.IncrementalMoveValue, 5);
+        Run("slide LayoutMenu/IncrementalOptions/Slider 3");
+        Assert.Equal("30mm", Text("LayoutMenu/IncrementalOptions/Slider/Value"));
+        Assert.Equal(0.03f, MenuRowLayoutManipulate.Instance.IncrementalMoveValue, 5);
+        Run("type LayoutMenu/IncrementalOptions/CustomText/Field 9999");
+        Assert.Equal("500", Find("LayoutMenu/IncrementalOptions/CustomText/Field").GetComponent<TMPro.TMP_InputField>().text);
+        Assert.Equal(0.5f, MenuRowLayoutManipulate.Instance.IncrementalMoveValue, 5);
+
+        Run("click LayoutMenu/IncrementalOptions/Small", "click LayoutMenu/Grab", OnBase(1), "hold Primary Click", PointAt(new Vector3(-1.03f, 0.05f, 3.77f)), "release Primary Click");
         Vector3 position = Component(1).transform.position;
         Assert.NotEqual(new Vector3(-1.5f, 0f, 4f), position);
-        Assert.Equal((Mathf.RoundToInt(position.x * 10f) / 10f, Mathf.RoundToInt(position.z * 10f) / 10f), (position.x, position.z));
+        Assert.Equal(Mathf.RoundToInt(position.x * 50f) / 50f, position.x, 4);
+        Assert.Equal(Mathf.RoundToInt(position.z * 50f) / 50f, position.z, 4);
+    }
+
+    [Fact]
+    public void WithInchUnitsTheIncrementsAreInInches()
+    {
+        XR.Measurement.MeasurementConfiguration.DimensionUnits = XR.Measurement.MeasurementUnitType.Inches;
+        try
+        {
+            Run("click LayoutMenu/Increments", "click LayoutMenu/IncrementalOptions/Small");
+            Assert.Equal(("1\"", "6\"", "12\"", "10\""), (Text("LayoutMenu/IncrementalOptions/Small/Label"), Text("LayoutMenu/IncrementalOptions/Medium/Label"), Text("LayoutMenu/IncrementalOptions/Large/Label"), Text("LayoutMenu/IncrementalOptions/Slider/Value")));
+            Assert.Equal(0.0254f, MenuRowLayoutManipulate.Instance.IncrementalMoveValue, 5);
+            Run("type LayoutMenu/IncrementalOptions/CustomText/Field 9999");
+            Assert.Equal("50", Find("LayoutMenu/IncrementalOptions/CustomText/Field").GetComponent<TMPro.TMP_InputField>().text);
+        }
+        finally
+        {
+            XR.Measurement.MeasurementConfiguration.DimensionUnits = XR.Measurement.MeasurementUnitType.Millimeters;
+        }
     }
 
     [Fact]
@@ -200,7 +231,7 @@ public class LayoutTests : TestScene
         Run("click LayoutMenu/Delete", OnBase(1));
         Assert.Equal("Delete", Box(Component(1)));
         Run("button Primary Click", "frames 1");
-        Assert.Equal(4, Object.FindObjectsOfType<ComponentInstance>().Count(instance => instance.InstanceId > 0));
+        Assert.Equal(5, Object.FindObjectsOfType<ComponentInstance>().Count(instance => instance.InstanceId > 0));
         Assert.Null(ComponentManager.Instance.GetLayoutDataById(1));
 
         Run(PointAt(new Vector3(0f, 1.5f, 3f)));

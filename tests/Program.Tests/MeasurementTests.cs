@@ -113,7 +113,7 @@ public class MeasurementTests : TestScene
         Run("click Canvas/InteractionMenu/Measure/VertexSnap", "click Canvas/InteractionMenu/Measure/Measure");
         Measure(OnLeftArm, OnRightArm);
         Run("click Canvas/InteractionMenu/Models");
-        RunUntil(() => Find("Canvas/ModelSelection/Rows").transform.childCount == 3);
+        RunUntil(() => Find("Canvas/ModelSelection/Rows").transform.childCount == 4);
         Run("click Canvas/ModelSelection/Rows/Bracket/View", "frames 1");
         Assert.Empty(Rulers);
         Assert.True(Find("Canvas/InteractionMenu/Measure/VertexSnap").GetComponent<Toggle>().isOn);

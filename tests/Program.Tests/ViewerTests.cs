@@ -19,8 +19,8 @@ public class ViewerTests : TestScene
     [Fact]
     public void TheViewerListsTheServersModelsAndLoadsTheWorldScene()
     {
-        RunUntil(() => Rows.childCount == 3);
-        Assert.Equal(new[] { "Bracket", "Factory Tour", "Gearbox" }, Rows.Cast<Transform>().Select(row => row.name));
+        RunUntil(() => Rows.childCount == 4);
+        Assert.Equal(new[] { "Bracket", "Factory Tour", "Gearbox", "Operator" }, Rows.Cast<Transform>().Select(row => row.name));
         Assert.Equal(new[] { "View", "Assembly Steps", "Finishes" }, Rows.GetChild(0).Cast<Transform>().Skip(1).Select(button => button.name));
         Assert.Contains("WorldScene", EngineHost.LoadedScenes());
         Assert.InRange(NavigationBehaviourDesktop.Instance.MovementBounds.max.z, 20f, 20.2f);
@@ -47,7 +47,7 @@ public class ViewerTests : TestScene
     [Fact]
     public void PickingAModelChecksTheLicenceAndShowsTheRefusal()
     {
-        RunUntil(() => Rows.childCount == 3);
+        RunUntil(() => Rows.childCount == 4);
         Run("click Canvas/ModelSelection/Rows/Bracket/View");
         Assert.Equal("Checking for License...", Text("Canvas/ProgressPanel/Message"));
         RunUntil(() => Find("Canvas/ErrorPanel").activeSelf);
@@ -85,7 +85,7 @@ public class ViewerTests : TestScene
     {
         string package = Path.Combine(Managers.Get<FileCacheManager>().CachePath, "Factory Tour");
         File.Delete(package);
-        RunUntil(() => Rows.childCount == 3);
+        RunUntil(() => Rows.childCount == 4);
         Run("click Canvas/ModelSelection/Rows/Factory Tour/Factory Tour");
         RunUntil(() => EngineHost.Log.Contains("Log: Panorama package downloaded to " + package));
         Assert.Contains("ExperiencePanorama", EngineHost.LoadedScenes());

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Tallafen.Guides
@@ -10,6 +11,16 @@ namespace Tallafen.Guides
         public static GuidesManager Instance { get; private set; }
 
         public string Guide { get; private set; }
+
+        /// <summary>
+        /// Whether the guide is being authored rather than followed.
+        /// </summary>
+        public bool IsAuthorMode { get; private set; }
+
+        /// <summary>
+        /// Told when the guide switches between authoring and following.
+        /// </summary>
+        public event Action OnModeChange;
 
         public void LoadGuide(string guide) => Guide = guide;
 

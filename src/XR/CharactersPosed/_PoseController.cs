@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
-using XR.Tallafen.Guides;
+using Tallafen.Guides;
 using XR.ProductionLayout;
 
 namespace XR.CharactersPosed

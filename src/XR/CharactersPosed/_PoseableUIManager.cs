@@ -2,7 +2,7 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
-using XR.Tallafen.Guides;
+using Tallafen.Guides;
 using XR.MultiUserClient;
 using XR.ProductionLayout;
 

@@ -42,6 +42,20 @@ namespace XR.External
         /// </summary>
         public Task<string> GetExperienceFileAsync(Guid id, string file) => GetAsync("models/" + id + "/experiences/" + Uri.EscapeDataString(file), CancellationToken.None);
 
+        /// <summary>
+        /// Saves a layout as a new experience of a model.
+        /// </summary>
+        public async Task SaveExperienceAsync(Guid id, string name, string file)
+        {
+            using (HttpResponseMessage response = await _client.PostAsync("models/" + id + "/experiences/" + Uri.EscapeDataString(name), new StringContent(file)))
+            {
+                if (!response.IsSuccessStatusCode)
+                {
+                    throw new HttpRequestException(string.Format("The server answered {0} {1} for saving {2}", (int)response.StatusCode, response.ReasonPhrase, name));
+                }
+            }
+        }
+
         public async Task<Dictionary<string, string>> GetItemDataAsync(Guid id, string item)
         {
             string json = await GetAsync("models/" + id + "/items/" + Uri.EscapeDataString(item), CancellationToken.None);

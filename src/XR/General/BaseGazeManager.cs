@@ -41,6 +41,11 @@ namespace XR.General
         /// Where the ray hits, or its end when it hits nothing.
         /// </summary>
         public Vector3 Position { get; private set; }
+
+        /// <summary>
+        /// The normal of the surface hit, or zero when the ray hits nothing.
+        /// </summary>
+        public Vector3 Normal { get; private set; }
         public bool IsOnUI { get; set; }
         public bool IsOnDraggableUI { get; set; }
         public Vector3 Origin { get; private set; }
@@ -78,6 +83,7 @@ namespace XR.General
             IsHit = isHit;
             HitLayer = isHit ? FocusedObject.layer : -1;
             Position = Origin + GazeDirection * Distance;
+            Normal = isHit ? hit.normal : Vector3.zero;
             IsOnHologram = isHit && (_hologramLayers & (1 << FocusedObject.layer)) != 0;
 
             IGazeEnterExitHandler handler = isHit ? FocusedObject.GetComponentInParent<IGazeEnterExitHandler>() : null;

@@ -22,6 +22,18 @@ namespace XR.General
             _panel.SetActive(true);
         }
 
+        /// <summary>
+        /// Shows the error; one that is an error, not only a notice, is also logged as one.
+        /// </summary>
+        public void ShowError(string title, string message, bool error)
+        {
+            if (error)
+            {
+                Debug.LogError(title + ": " + message);
+            }
+            ShowError(title, message);
+        }
+
         public void SetCloseAction(Action closeAction) => _closeAction = closeAction;
 
         /// <summary>

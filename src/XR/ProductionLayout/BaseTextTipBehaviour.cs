@@ -7,12 +7,16 @@ namespace XR.ProductionLayout
     /// <summary>
     /// Base of the text tips: the text of a label, shown as a tip while the pointer is on it.
     /// </summary>
-    public abstract class BaseTextTipBehaviour : MonoBehaviour
+    public abstract class BaseTextTipBehaviour : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         [SerializeField] protected TMP_Text _text;
 
         public abstract void ShowTip(PointerEventData a);
 
         public abstract void HideTip(PointerEventData a);
+
+        public void OnPointerEnter(PointerEventData eventData) => ShowTip(eventData);
+
+        public void OnPointerExit(PointerEventData eventData) => HideTip(eventData);
     }
 }

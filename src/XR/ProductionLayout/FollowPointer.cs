@@ -1,8 +1,6 @@
 using UnityEngine;
 using XR.Measurement;
 using XR.General;
-using XR.Alignment;
-using XR.Selection;
 
 namespace XR.ProductionLayout
 {

@@ -52,7 +52,7 @@ namespace XR.ProductionLayout
         {
             get
             {
-                int unitIndex = MeasurementConfiguration.DimensionUnits == MeasurementConfiguration.Units.Metric ? 0 : 1; // 0 metric, 1 imperial
+                int unitIndex = MeasurementConfiguration.DimensionUnits != MeasurementUnitType.Inches ? 0 : 1; // 0 metric, 1 imperial
                 if (_incrementSetting < 3)
                 {
                     // One of the presets is made active by toggle.
@@ -102,7 +102,7 @@ namespace XR.ProductionLayout
         public void OnIncrementalMoveSliderValueChanged(float value)
         {
             int intValue = (int)value;
-            if (MeasurementConfiguration.DimensionUnits == MeasurementConfiguration.Units.Metric)
+            if (MeasurementConfiguration.DimensionUnits != MeasurementUnitType.Inches)
             {
                 intValue *= 10;
                 _incrementalMoveValueText.text = string.Format("{0}mm", intValue);
@@ -128,7 +128,7 @@ namespace XR.ProductionLayout
                 _customTextToggle.isOn = true;
 
                 // Convert textbox value to meters
-                float maxValue = MeasurementConfiguration.DimensionUnits == MeasurementConfiguration.Units.Metric ? _incrementalMoveSlider.maxValue * 10f : _incrementalMoveSlider.maxValue;
+                float maxValue = MeasurementConfiguration.DimensionUnits != MeasurementUnitType.Inches ? _incrementalMoveSlider.maxValue * 10f : _incrementalMoveSlider.maxValue;
                 float minValue = _incrementalMoveSlider.minValue;
 
                 // Clamp value to incremental move max value
@@ -162,7 +162,7 @@ namespace XR.ProductionLayout
         /// </summary>
         private void OnEnable()
         {
-            int unitIndex = MeasurementConfiguration.DimensionUnits == MeasurementConfiguration.Units.Metric ? 0 : 1; // 0 metric, 1 imperial
+            int unitIndex = MeasurementConfiguration.DimensionUnits != MeasurementUnitType.Inches ? 0 : 1; // 0 metric, 1 imperial
             string unit = unitIndex == 0 ? "mm" : "\"";
             smallLabel.text = _values[unitIndex][0].ToString() + unit;
             mediumLabel.text = _values[unitIndex][1].ToString() + unit;

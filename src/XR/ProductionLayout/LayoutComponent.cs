@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using UnityEngine;
 
 namespace XR.ProductionLayout
@@ -8,6 +9,7 @@ namespace XR.ProductionLayout
     /// and a turn in degrees), whether it can be moved, and its group (-1 for none).
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(LayoutComponentPoseable))]
     public class LayoutComponent
     {
         public int InstanceId { get; set; }
