@@ -81,6 +81,10 @@ public static class Commands
                 return OnActive(pathAndText[0], go => EngineHost.Type(go, pathAndText.Length > 1 ? pathAndText[1] : ""));
             case "slide":
                 int valueAt = argument.LastIndexOf(' ');
+                if (valueAt < 0 || EngineHost.Find(argument.Substring(0, valueAt))?.GetComponent<Slider>() == null)
+                {
+                    return "no slider at " + argument + "\n";
+                }
                 return OnActive(argument.Substring(0, valueAt), go =>
                 {
                     go.GetComponent<Slider>().value = float.Parse(argument.Substring(valueAt + 1), CultureInfo.InvariantCulture);
@@ -88,6 +92,10 @@ public static class Commands
                 });
             case "choose":
                 string[] pathAndOption = argument.Split(' ', 2);
+                if (pathAndOption.Length < 2 || EngineHost.Find(pathAndOption[0])?.GetComponent<TMP_Dropdown>() == null)
+                {
+                    return "no drop-down at " + pathAndOption[0] + "\n";
+                }
                 return OnActive(pathAndOption[0], go =>
                 {
                     TMP_Dropdown dropdown = go.GetComponent<TMP_Dropdown>();

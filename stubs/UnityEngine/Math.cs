@@ -286,7 +286,13 @@ namespace UnityEngine
             Vector3 to = toDirection.normalized;
             Vector3 axis = Vector3.Cross(from, to);
             float angle = (float)Math.Atan2(axis.magnitude, Vector3.Dot(from, to)) * Mathf.Rad2Deg;
-            return axis.sqrMagnitude < 1e-12f ? identity : AngleAxis(angle, axis);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                // Parallel: no turn, or a half turn about any axis square to the direction.
+                Vector3 square = Vector3.Cross(from, Math.Abs(from.x) < 0.9f ? Vector3.right : Vector3.up);
+                return Vector3.Dot(from, to) > 0f ? identity : AngleAxis(180f, square);
+            }
+            return AngleAxis(angle, axis);
         }
 
         public void ToAngleAxis(out float angle, out Vector3 axis)

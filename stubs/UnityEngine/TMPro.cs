@@ -99,12 +99,22 @@ namespace TMPro
         [Serializable]
         public class OptionData
         {
-            public OptionData(string text)
+            [SerializeField] private string _text;
+
+            public OptionData()
             {
-                this.text = text;
             }
 
-            public string text { get; set; }
+            public OptionData(string text)
+            {
+                _text = text;
+            }
+
+            public string text
+            {
+                get { return _text; }
+                set { _text = value; }
+            }
         }
 
         /// <summary>

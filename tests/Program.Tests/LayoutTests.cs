@@ -252,4 +252,75 @@ public class LayoutTests : TestScene
         NavigationBehaviourDesktop.Instance.OnTurboMeshStateChanged(false);
         Assert.Equal("Walk mode", Text("Canvas/Hud/NavigationModeHint"));
     }
+
+    [Fact]
+    public void SaveAsAsksForANameAndSavesTheLayoutAsItStandsAsANewExperience()
+    {
+        int saved = 0;
+        TMPro.TMP_InputField name = Find("SaveLayoutPanel/Name").GetComponent<TMPro.TMP_InputField>();
+        ProductionLayoutManager.Instance.SaveAsNewExperience(() => saved++);
+        Assert.Matches("^Layout_[0-9]{2}[A-Za-z]{3}[0-9]{2}-[0-9]{6}$", name.text);
+        Run("click SaveLayoutPanel/Cancel", "frames 5");
+        Assert.False(Find("SaveLayoutPanel").activeSelf);
+
+        ProductionLayoutManager.Instance.SaveAsNewExperience(() => saved++);
+        name.text = "Line/2";
+        Run("click SaveLayoutPanel/Save");
+        Assert.Equal(("Save As", "Custom Name can not contain the \"/\" character"), (Text("Canvas/ErrorPanel/Title"), Text("Canvas/ErrorPanel/Message")));
+        name.text = "";
+        Run("click SaveLayoutPanel/Save");
+        Assert.Equal("Custom Name can not be empty", Text("Canvas/ErrorPanel/Message"));
+        Assert.Equal(0, saved);
+
+        Component(1).transform.localPosition = new Vector3(-1f, 0f, 5f);
+        name.text = "Line 2";
+        Run("click SaveLayoutPanel/Save");
+        RunUntil(() => saved == 1);
+        XR.External.CADFile gearbox = XR.External.WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == "Gearbox");
+        Assert.Contains(gearbox.Experiences, experience => experience.Name == "Line 2" && experience.ExperienceType == XR.External.EExperienceType.Layout);
+        string file = XR.External.WebClientManager.Instance.GetExperienceFileAsync(gearbox.Id, "Line 2").Result;
+        Assert.Contains("<source>xr_client_save</source>", file);
+        Assert.Contains("<Position>\n      <x>-1</x>\n      <y>0</y>\n      <z>5</z>", file.Replace("\r", ""));
+    }
+
+    [Fact]
+    public void TheCursorFollowsThePointersHitAndHidesOverTheUi()
+    {
+        Run(OnBase(1));
+        Transform cursor = Find("Cursor3D").transform;
+        Assert.Equal(GazeManagerDesktop.Instance.Position, cursor.position);
+        Assert.Equal(new Vector3(0f, 0f, -1f), cursor.forward);
+        Run("enter Canvas/InteractionMenu/Select");
+        Assert.False(Find("Cursor3D/Marker").activeSelf);
+        Run("exit Canvas/InteractionMenu/Select");
+        Assert.True(Find("Cursor3D/Marker").activeSelf);
+    }
+
+    [Fact]
+    public void ALabelWithATextTipShowsItsTextInThePointerTooltip()
+    {
+        Run("mouse 100 1000", "enter LayoutMenu/Grab/Label");
+        Assert.True(Find("Canvas/PointerTooltip/Text").activeSelf);
+        Assert.Equal("Grab", Text("Canvas/PointerTooltip/Text"));
+        Run("exit LayoutMenu/Grab/Label");
+        Assert.False(Find("Canvas/PointerTooltip/Text").activeSelf);
+    }
+
+    [Fact]
+    public void APosedCharacterTakesItsPoseFromTheLayoutAndTheDropdownAndCanBeDeleted()
+    {
+        string controls = "Layout/Components/Operator/Poseable(Clone)";
+        Animator animator = Find(controls).GetComponent<Animator>();
+        LayoutComponentPoseable layoutData = (LayoutComponentPoseable)ComponentManager.Instance.GetLayoutDataById(6);
+        Assert.Equal((2, "2"), (animator.GetInteger("PoseIndex"), layoutData.Pose));
+        Assert.True(Find(controls + "/PoseUIManager/PoseUI/Maximized").activeInHierarchy);
+        Run("choose " + controls + "/PoseUIManager/PoseUI/Maximized/Poses Sitting");
+        Assert.Equal((1, "1"), (animator.GetInteger("PoseIndex"), layoutData.Pose));
+        Run("click " + controls + "/PoseUIManager/PoseUI/Maximize");
+        Assert.True(Find(controls + "/PoseUIManager/PoseUI/Minimized").activeSelf);
+        Assert.False(Find(controls + "/PoseUIManager/PoseUI/Maximized").activeSelf);
+        Run("click " + controls + "/PoseUIManager/PoseUI/Maximize", "click " + controls + "/PoseUIManager/PoseUI/Maximized/Delete");
+        Assert.Null(Find("Layout/Components/Operator"));
+        Assert.Null(ComponentManager.Instance.GetLayoutDataById(6));
+    }
 }
