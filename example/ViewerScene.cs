@@ -53,7 +53,7 @@ public static class ViewerScene
         UndoManager undo = app.AddComponent<UndoManager>();
         app.AddComponent<BaseAnimationManager>();
         app.AddComponent<BasePMIManager>();
-        app.AddComponent<BaseProductStructurePanel>();
+        app.AddComponent<BaseProductStructureManager>();
         Set(applicationManager, "_mediaCaptureManager", app.AddComponent<MediaCaptureManager>());
         UINavigationManager navigation = new GameObject("UINavigationManager").AddComponent<UINavigationManager>();
 
@@ -88,6 +88,7 @@ public static class ViewerScene
         overlay.SetActive(false);
         Set(canvas.gameObject.AddComponent<OverlayMenuManager>(), "_overlayMenu", overlay);
         BuildViewerPanels(canvas, applicationManager, interactionMenu, gaze);
+        ProductStructureBuilder.Build(canvas, menuGroup.transform);
 
         Set(navigation, "_sceneDefaultSelectable", controls);
         Set(navigation, "_listOfInputSubmitPairs", pairs);

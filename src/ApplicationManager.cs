@@ -21,6 +21,7 @@ public class ApplicationManager : MonoBehaviour
     [SerializeField] private ProgressPanelViewModel _progressIndicator;
     [SerializeField] private TooltipViewModel _pointerTooltip;
     [SerializeField] private MediaCaptureManager _mediaCaptureManager;
+    [SerializeField] private Color _defaultHighlightColour = new Color(1f, 0.6f, 0f);
 
     private PlayerManager _playerManager;
     private Action<PlayerManager> _onPlayerManagerReady;
@@ -66,6 +67,16 @@ public class ApplicationManager : MonoBehaviour
     /// Whether pointing at a layout's scenery shows no box around it.
     /// </summary>
     public bool IsHideSceneryBounds { get; set; }
+
+    /// <summary>
+    /// The colour that highlighted components are outlined in, unless given their own.
+    /// </summary>
+    public Color DefaultHighlightColour => _defaultHighlightColour;
+
+    /// <summary>
+    /// Whether the default highlight colour is one the user chose.
+    /// </summary>
+    public bool IsUserHighlightColour { get; private set; }
 
     /// <summary>
     /// The session's listener of undoable actions; none outside a session.
@@ -168,6 +179,12 @@ public class ApplicationManager : MonoBehaviour
     public void SetShrinkwrapAvailable(bool isAvailable) => IsShrinkwrapAvailable = isAvailable;
 
     public void SetProductStructureViewAvailable(bool isAvailable) => IsProductStructureViewAvailable = isAvailable;
+
+    public void SetDefaultHighlightColour(Color colour, bool isUserColour)
+    {
+        _defaultHighlightColour = colour;
+        IsUserHighlightColour = isUserColour;
+    }
 
     public void SetPMIAvailable(bool isAvailable) => IsPMIAvailable = isAvailable;
 

@@ -1,4 +1,6 @@
+using System;
 using UnityEngine;
+using XR.External;
 using XR.General;
 using XR.ModelSelect;
 using XR.ProductionLayout;
@@ -24,6 +26,11 @@ public class InteractionMenuManager : MonoBehaviour
     public InteractionMenuMode Mode { get; private set; }
 
     /// <summary>
+    /// Told of the new mode whenever the menu's mode is set.
+    /// </summary>
+    public event Action<InteractionMenuMode> MenuModeChanged;
+
+    /// <summary>
     /// The menu's buttons for the shown model: each calls the action that the viewer registered.
     /// </summary>
     public void ShowModelSelection() => ApplicationManager.Instance.OnShowModelSelection?.Invoke();
@@ -41,6 +48,7 @@ public class InteractionMenuManager : MonoBehaviour
     {
         Mode = mode;
         _menuCanvasGroup.gameObject.SetActive(mode != InteractionMenuMode.NoInteraction);
+        MenuModeChanged?.Invoke(mode);
     }
 
     /// <summary>

@@ -629,7 +629,12 @@ namespace UnityEngine
                 }
                 _messages[(type, message)] = method;
             }
-            if (method != null)
+            if (method != null && method.ReturnType == typeof(IEnumerator))
+            {
+                // A Start that yields runs as a coroutine, as the engine runs it.
+                Call(() => behaviour.StartCoroutine((IEnumerator)method.Invoke(behaviour, null)));
+            }
+            else if (method != null)
             {
                 Call(() => method.Invoke(behaviour, null));
             }

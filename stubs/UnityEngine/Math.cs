@@ -56,6 +56,10 @@ namespace UnityEngine
         public float y;
         public float z;
 
+        public Vector3(float x, float y) : this(x, y, 0f)
+        {
+        }
+
         public Vector3(float x, float y, float z)
         {
             this.x = x;
@@ -323,6 +327,25 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// A rectangle: its corner and size.
+    /// </summary>
+    public struct Rect
+    {
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public float x { get; set; }
+        public float y { get; set; }
+        public float width { get; set; }
+        public float height { get; set; }
+    }
+
+    /// <summary>
     /// An axis-aligned box.
     /// </summary>
     public struct Bounds
@@ -390,6 +413,14 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f);
+
+        public static bool operator ==(Color a, Color b) => a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a;
+
+        public static bool operator !=(Color a, Color b) => !(a == b);
+
+        public override bool Equals(object other) => other is Color colour && this == colour;
+
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:0.00}, {1:0.00}, {2:0.00}, {3:0.00})", r, g, b, a);
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Transform and RectTransform: a real hierarchy with local and
 // world position, rotation and scale.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -27,6 +28,17 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
 
         public Transform GetChild(int index) => _children[index];
+
+        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
+
+        public void SetSiblingIndex(int index)
+        {
+            if (_parent != null)
+            {
+                _parent._children.Remove(this);
+                _parent._children.Insert(Math.Min(index, _parent._children.Count), this);
+            }
+        }
 
         /// <summary>
         /// The descendant at a path of child names ("Arm/Hand"), or null.
@@ -176,6 +188,11 @@ namespace UnityEngine
             get { return _sizeDelta; }
             set { _sizeDelta = value; }
         }
+
+        /// <summary>
+        /// The rectangle in its own space: its size about its pivot.
+        /// </summary>
+        public Rect rect => new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y);
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {

@@ -291,6 +291,11 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The camera of a camera-space canvas; none for a screen overlay.
+        /// </summary>
+        public Camera worldCamera { get; set; }
+
+        /// <summary>
         /// Nothing to update: the stand-in keeps no drawn state.
         /// </summary>
         public static void ForceUpdateCanvases()
@@ -317,6 +322,11 @@ namespace UnityEngine
             get { return _interactable; }
             set { _interactable = value; }
         }
+
+        /// <summary>
+        /// Whether the pointer can reach the controls under it.
+        /// </summary>
+        public bool blocksRaycasts { get; set; } = true;
     }
 
     /// <summary>

@@ -63,6 +63,8 @@ public abstract class TestScene
             model.GetComponent<CADModelViewModel>().ShowModel();
             AssemblyManager.Instance.Root.transform.SetParent(Find("Viewer/Model/ModelContainer").transform, false);
             UndoManager.Instance.UndoAllAction = (Func<Vector3, Task>)Delegate.CreateDelegate(typeof(Func<Vector3, Task>), viewer, "ResetToInitialState");
+            ApplicationManager.Instance.SetProductStructureViewAvailable(true);
+            InteractionMenuManager.Instance.SetInteractionMenuMode(InteractionMenuMode.SingleUserVisualisation);
         }
         else
         {

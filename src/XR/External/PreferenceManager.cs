@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +14,11 @@ namespace XR.External
         [SerializeField] private List<string> _enabledPreferences = new List<string>();
 
         public static PreferenceManager Instance { get; private set; }
+
+        /// <summary>
+        /// Told when the preferences change.
+        /// </summary>
+        public event Action OnPreferencesChanged;
 
         public bool UnlockComponentQuestionPrompt => _unlockComponentQuestionPrompt;
 

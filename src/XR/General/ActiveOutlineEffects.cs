@@ -10,6 +10,8 @@ namespace XR.General
     {
         private static readonly List<Behaviour> _effects = new List<Behaviour>();
 
+        public static void Add(Behaviour effect) => _effects.Add(effect);
+
         public static void RemoveAll()
         {
             _effects.ForEach(Object.Destroy);

@@ -4,7 +4,6 @@ using Tallafen.Guides.AssemblyGroups;
 using Tallafen.Guides.UI;
 using Theorem.Panels;
 using XR.External;
-using XR.CollaborationLocking;
 using XR.Server;
 using XR.Utility;
 
@@ -76,7 +75,7 @@ namespace XR.ProductStructure
         /// With forceClearModels false the model listing entries survive and only the base panel
         /// content is cleared.
         /// </summary>
-        public void ClearPanel(bool forceClearModels = false)
+        public override void ClearPanel(bool forceClearModels = false)
         {
             if (forceClearModels)
             {

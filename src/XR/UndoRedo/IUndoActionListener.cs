@@ -6,5 +6,7 @@ namespace XR.UndoRedo
     public interface IUndoActionListener
     {
         void Move(BaseMoveAction action);
+
+        void OutlineColour(int instanceId, string nodeName, string newColour, string oldColour, string modelName);
     }
 }

@@ -22,6 +22,21 @@ namespace XR.Visibility
         }
 
         /// <summary>
+        /// Hides a component; the flags are whether the hide can be undone and is sent on to the
+        /// session, neither of which a single user has.
+        /// </summary>
+        public void Hide(GameObject component, bool addToUndo, bool sendToSession) => Hide(component);
+
+        /// <summary>
+        /// Shows a hidden component.
+        /// </summary>
+        public void Show(GameObject component, bool addToUndo, bool sendToSession)
+        {
+            _hidden.Remove(component);
+            component.SetActive(true);
+        }
+
+        /// <summary>
         /// Shows the component hidden last.
         /// </summary>
         public void Show()
