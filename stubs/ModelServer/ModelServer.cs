@@ -4,7 +4,7 @@
 // experiences (the file "MODEL.NAME.xml" beside the model's, such as a layout), and POST
 // models/ID/experiences/NAME saves a layout as a new experience of the model, kept while the server
 // runs. A model is a text file: "id", "name" and "experience TYPE
-// NAME" lines head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
+// NAME" lines (and "guide NAME", the guide that runs on its layout) head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
 using System.Collections.Generic;
@@ -134,6 +134,9 @@ namespace Stubs
                         case "name":
                             Name = line.Substring(5).Trim();
                             break;
+                        case "guide":
+                            Guide = line.Substring(6).Trim();
+                            break;
                         case "experience":
                             _experiences.Add(new { ExperienceType = words[1], Name = words[2], File = words[2] });
                             break;
@@ -161,6 +164,7 @@ namespace Stubs
             public string ExperienceFile(string name) => System.IO.Path.ChangeExtension(Path, null) + "." + name + ".xml";
 
             public string Name { get; }
+            public string Guide { get; }
             public Dictionary<string, Dictionary<string, string>> Items { get; } = new Dictionary<string, Dictionary<string, string>>();
 
             public object Listing(IEnumerable<string> savedLayouts)
@@ -170,7 +174,7 @@ namespace Stubs
                 {
                     diameter += (_max[axis] - _min[axis]) * (_max[axis] - _min[axis]);
                 }
-                return new { Id, Name, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { ExperienceType = "Layout", Name = name, File = name })) };
+                return new { Id, Name, Guide, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { ExperienceType = "Layout", Name = name, File = name })) };
             }
 
             private void Grow(float[] box)

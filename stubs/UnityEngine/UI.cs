@@ -20,6 +20,8 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> _calls = new List<Delegate>();
 
+        public void RemoveAllListeners() => _calls.Clear();
+
         internal UnityEventBase Copy(Dictionary<Object, Object> map)
         {
             UnityEventBase copy = (UnityEventBase)MemberwiseClone();

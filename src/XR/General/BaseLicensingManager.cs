@@ -18,7 +18,15 @@ namespace XR.General
 
         public static BaseLicensingManager Instance { get; private set; }
 
+        private readonly System.Collections.Generic.HashSet<EFeatureType> _licensedFeatures = new System.Collections.Generic.HashSet<EFeatureType>();
+
         public bool IsValid { get; private set; }
+
+        /// <summary>
+        /// Whether a check found this machine licensed to follow guides, and to author them.
+        /// </summary>
+        public bool GuidesOperatorLicense => _licensedFeatures.Contains(EFeatureType.GuidesOperator);
+        public bool GuidesAuthorLicense => _licensedFeatures.Contains(EFeatureType.GuidesAuthor);
 
         public string Error { get; private set; }
 
@@ -34,6 +42,10 @@ namespace XR.General
             {
                 JsonElement answer = JsonDocument.Parse(check.Result).RootElement;
                 IsValid = answer.GetProperty("IsValid").GetBoolean();
+                if (IsValid)
+                {
+                    _licensedFeatures.Add(feature);
+                }
                 Error = IsValid ? null : answer.GetProperty("Error").GetString();
             }
             catch (Exception e)

@@ -7,6 +7,8 @@ namespace XR.General
     {
         ProductBuild,
         ProductionLayout,
-        Visualization
+        Visualization,
+        GuidesOperator,
+        GuidesAuthor
     }
 }

@@ -19,6 +19,16 @@ namespace XR.General
             _panel.SetActive(true);
         }
 
+        /// <summary>
+        /// Shows the message, with a line of detail under it if one is given, and the percentage
+        /// only if asked.
+        /// </summary>
+        public void ShowProgress(string message, string detail, bool showPercentage)
+        {
+            ShowProgress(detail == null ? message : message + "\n" + detail);
+            _progress.gameObject.SetActive(showPercentage);
+        }
+
         public void SetProgress(float progress) => SetProgress(progress, false);
 
         public void SetProgress(float progress, bool isComplete)
