@@ -32,10 +32,6 @@ namespace XR.ProductStructure
 
         public static BaseProductStructurePanel Instance { get; private set; }
 
-        public bool IsAvailable { get; private set; }
-
-        public bool IsCollaborating { get; private set; }
-
         public virtual void Initialise()
         {
             SetPanelPositionMode(PanelPositioningMode.Fixed);
@@ -147,7 +143,6 @@ namespace XR.ProductStructure
         /// </summary>
         public void SetPanelIsAvailable(bool isAvailable)
         {
-            IsAvailable = isAvailable;
             _openControl.interactable = isAvailable;
             if (!isAvailable)
             {
@@ -160,7 +155,6 @@ namespace XR.ProductStructure
         /// </summary>
         public void SetCollaborationState(bool isCollaborating)
         {
-            IsCollaborating = isCollaborating;
             HostStateChanged(!isCollaborating || BaseNetworkClientMain.Instance == null || BaseNetworkClientMain.Instance.IsPresenter);
         }
 
