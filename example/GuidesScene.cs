@@ -1,6 +1,7 @@
 using Tallafen.Guides;
 using Tallafen.Guides.AutoPlayback;
 using Tallafen.Guides.UI;
+using Tallafen.Guides.Utility;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,15 +9,15 @@ using XR.General;
 using static Inspector;
 
 /// <summary>
-/// Builds the guides experience scene as its scene file would: the guide's managers, and its
-/// start, step, end and outline panels (the start panel reports on the viewer's progress and
-/// error panels).
+/// Builds the guides experience scene as its scene file would: the guide's managers, its start,
+/// step, end and outline panels (the start panel reports on the viewer's progress and error
+/// panels), and the author menu.
 /// </summary>
 public static class GuidesScene
 {
     public static void Build()
     {
-        new GameObject("Guides", typeof(GuidesManager), typeof(StepTracker), typeof(DifficultyManager), typeof(AutoPlaybackManager));
+        new GameObject("Guides", typeof(GuidesManager), typeof(StepTracker), typeof(DifficultyManager), typeof(AutoPlaybackManager), typeof(GestureManager), typeof(GuidesSettings));
         GuidesUI ui = Ui("GuidesUI", null, 960f, 540f).AddComponent<GuidesUI>();
         Set(ui, "_startPanel", StartPanel(ui.transform));
         StepPanel steps = Ui("StepPanel", ui.transform, 0f, -400f).AddComponent<StepPanel>();
@@ -31,6 +32,7 @@ public static class GuidesScene
         Toggle outlineToggle = Ui("Outline", stepPanel.transform, 300f, -50f).AddComponent<Toggle>();
         outlineToggle.isOn = true;
         outlineToggle.onValueChanged.AddListener(outline.SetOutlinePanelActive);
+        AuthorMenuBuilder.Build(ui.transform);
     }
 
     /// <summary>

@@ -28,6 +28,7 @@ public static class ProductStructureBuilder
         Set(listing, "_rows", Ui("Rows", listing.transform).transform);
         Set(listing, "_groupButtonPrefab", GroupButtonPrefab());
         Set(listing, "_modelButtonPrefab", ModelButtonPrefab());
+        Set(listing, "_groupNodePrefab", GroupNodePrefab());
         Set(panel, "_modelListingOverlay", listing);
         ProductStructureOverlay tree = Ui("ProductStructure", window.transform, 200f, 0f).AddComponent<ProductStructureOverlay>();
         Set(tree, "_rows", Ui("Rows", tree.transform).transform);
@@ -70,6 +71,19 @@ public static class ProductStructureBuilder
         Toggle lockToggle = Ui("Lock", row.transform, 150f, 0f).AddComponent<Toggle>();
         Set(group, "_lockToggle", lockToggle);
         return Set(group, "_lockToggleTooltip", lockToggle.gameObject.AddComponent<TooltipBehaviour>());
+    }
+
+    /// <summary>
+    /// A guide's group row: a click selects it.
+    /// </summary>
+    private static ProductStructurePanelGroupNode GroupNodePrefab()
+    {
+        GameObject row = Ui("GroupNode", null);
+        EngineHost.MakePrefab(row);
+        ProductStructurePanelGroupNode group = row.AddComponent<ProductStructurePanelGroupNode>();
+        row.AddComponent<Button>().onClick.AddListener(group.OnNodeSelected);
+        Set(group, "_groupNameText", Label("Name", row.transform, ""));
+        return Set(group, "_backgroundImage", row.AddComponent<Image>());
     }
 
     /// <summary>

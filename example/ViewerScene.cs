@@ -121,7 +121,7 @@ public static class ViewerScene
         Set(start, "modelVM", model);
         Set(start, "transitionManager", Child("Transition", viewer.transform).AddComponent<TransitionManager>());
         Set(start, "worldSceneVM", Child("WorldScene", viewer.transform).AddComponent<WorldSceneViewModel>());
-        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());
+        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());        Set(Child("AudioFeedback", viewer.transform).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" });
     }
 
     /// <summary>

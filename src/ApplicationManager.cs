@@ -25,6 +25,7 @@ public class ApplicationManager : MonoBehaviour
 
     private PlayerManager _playerManager;
     private Action<PlayerManager> _onPlayerManagerReady;
+    private Camera _currentViewCamera;
 
     public static ApplicationManager Instance { get; private set; }
 
@@ -115,6 +116,19 @@ public class ApplicationManager : MonoBehaviour
     public Action OnIsolate { get; set; }
 
     public event Action<Camera> OnViewingCameraChanged;
+
+    /// <summary>
+    /// The camera the user views through: the player's, until another is set (spectating).
+    /// </summary>
+    public Camera CurrentViewCamera
+    {
+        get { return _currentViewCamera != null ? _currentViewCamera : BaseGazeManager.Instance.FPSCamera; }
+        set
+        {
+            _currentViewCamera = value;
+            OnViewingCameraChanged?.Invoke(value);
+        }
+    }
 
     /// <summary>
     /// Told when a PlayerManager is ready. A handler added once one is ready is told at once, so

@@ -110,6 +110,20 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Stops a routine: it resumes no more.
+        /// </summary>
+        public void StopCoroutine(Coroutine routine) => routine._done = true;
+
+        /// <summary>
+        /// Starts the routine of this script named, private ones too.
+        /// </summary>
+        public Coroutine StartCoroutine(string methodName)
+        {
+            System.Reflection.MethodInfo method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            return StartCoroutine((IEnumerator)method.Invoke(this, null));
+        }
+
+        /// <summary>
         /// Calls a method of this script by name once the time has passed.
         /// </summary>
         public void Invoke(string methodName, float time)

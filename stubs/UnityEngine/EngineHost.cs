@@ -37,6 +37,11 @@ namespace UnityEngine
         public static List<string> Log { get; } = new List<string>();
 
         /// <summary>
+        /// The sounds played, a line each: the clip's name and where it was played.
+        /// </summary>
+        public static List<string> PlayedClips { get; } = new List<string>();
+
+        /// <summary>
         /// Destroys every object, as closing the player would, and clears the log and input.
         /// </summary>
         public static void Reset()
@@ -64,6 +69,8 @@ namespace UnityEngine
             EventSystem.current = null;
             Input.Clear();
             Log.Clear();
+            PlayedClips.Clear();
+            XR.XRSettings.isDeviceActive = false;
         }
 
         /// <summary>

@@ -314,6 +314,18 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3[] _positions = new Vector3[2];
 
+        public float startWidth { get; set; }
+
+        public float endWidth { get; set; }
+
+        public int positionCount
+        {
+            get { return _positions.Length; }
+            set { System.Array.Resize(ref _positions, value); }
+        }
+
+        public Vector3 GetPosition(int index) => _positions[index];
+
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
     }
 }

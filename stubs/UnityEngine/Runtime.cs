@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Time, Screen and Cursor: a fixed 1/60 s frame, a 1920x1080
-// window at 96 dpi, and the cursor state the program sets.
+// Stand-in for the Unity engine's Time, Screen, Cursor, audio and XR settings: a fixed 1/60 s frame, a
+// 1920x1080 window at 96 dpi, the cursor state the program sets, sounds listed, no headset.
 namespace UnityEngine
 {
     /// <summary>
@@ -53,5 +53,31 @@ namespace UnityEngine
         public static CursorLockMode lockState { get; set; }
 
         public static bool visible { get; set; } = true;
+    }
+
+    /// <summary>
+    /// A sound.
+    /// </summary>
+    public class AudioClip : Object
+    {
+    }
+
+    /// <summary>
+    /// Plays sounds: here a sound played is written to the host's list of sounds.
+    /// </summary>
+    public class AudioSource : Behaviour
+    {
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => EngineHost.PlayedClips.Add(clip.name + " at " + position);
+    }
+}
+
+namespace UnityEngine.XR
+{
+    /// <summary>
+    /// The XR (headset) settings: this stand-in has no headset unless the host connects one.
+    /// </summary>
+    public static class XRSettings
+    {
+        public static bool isDeviceActive { get; set; }
     }
 }

@@ -137,10 +137,23 @@ namespace UnityEngine
         /// <summary>
         /// Turns by an angle in degrees about an axis of the world or of the transform.
         /// </summary>
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             Quaternion turn = Quaternion.AngleAxis(angle, axis);
             rotation = relativeTo == Space.World ? turn * rotation : rotation * turn;
+        }
+
+        /// <summary>
+        /// Whether this transform is the parent, or under it.
+        /// </summary>
+        public bool IsChildOf(Transform parent)
+        {
+            Transform node = this;
+            while (node != null && node != parent)
+            {
+                node = node._parent;
+            }
+            return node != null;
         }
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)

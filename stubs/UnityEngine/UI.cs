@@ -619,5 +619,7 @@ namespace UnityEngine.UI
                 }
             }
         }
+
+        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp(input, _minValue, _maxValue);
     }
 }

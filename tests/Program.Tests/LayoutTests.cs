@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Theorem.InteractionMenu;
@@ -21,17 +19,6 @@ public class LayoutTests : TestScene
     }
 
     private static ComponentInstance Component(int instanceId) => Object.FindObjectsOfType<ComponentInstance>().Single(instance => instance.InstanceId == instanceId);
-
-    /// <summary>
-    /// The mouse command that puts the pointer on a point of the world, as the camera sees it.
-    /// </summary>
-    private static string PointAt(Vector3 point)
-    {
-        Vector3 local = Find("Player/FPSCamera").transform.InverseTransformPoint(point);
-        float tan = (float)Math.Tan(Math.PI / 6);
-        float x = 960f + 960f * local.x / local.z / (tan * 16f / 9f), y = 540f + 540f * local.y / local.z / tan;
-        return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", x, y);
-    }
 
     /// <summary>
     /// The pointer on the front of a bracket's base.

@@ -93,6 +93,17 @@ public abstract class TestScene
         }
     }
 
+    /// <summary>
+    /// The mouse command that puts the pointer on a point of the world, as the camera sees it.
+    /// </summary>
+    protected static string PointAt(Vector3 point)
+    {
+        Vector3 local = Find("Player/FPSCamera").transform.InverseTransformPoint(point);
+        float tan = (float)Math.Tan(Math.PI / 6);
+        float x = 960f + 960f * local.x / local.z / (tan * 16f / 9f), y = 540f + 540f * local.y / local.z / tan;
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", x, y);
+    }
+
     protected static int LogCount(string line) => EngineHost.Log.Count(logged => logged == line);
 
     protected static string Text(string path) => Find(path).GetComponent<TMPro.TMP_Text>().text;

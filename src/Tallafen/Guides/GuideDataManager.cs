@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
+using Tallafen.Guides.AssemblyGroups;
+using XR.General;
 
 namespace Tallafen.Guides
 {
@@ -20,6 +22,21 @@ namespace Tallafen.Guides
 
         [XmlElement("Task")]
         public List<GuideTask> Tasks { get; set; } = new List<GuideTask>();
+
+        [XmlElement("Group")]
+        public List<AssemblyNodeGroup> Groups { get; set; } = new List<AssemblyNodeGroup>();
+
+        [XmlElement("Constraints")]
+        public List<GuideObjectConstraints> Constraints { get; set; } = new List<GuideObjectConstraints>();
+
+        /// <summary>
+        /// Keeps the object's transform constraints with the guide, in place of any kept before.
+        /// </summary>
+        public void SaveConstraints(GuidesObject guidesObject)
+        {
+            Constraints.RemoveAll(saved => saved.ObjectName == guidesObject.Name);
+            Constraints.Add(new GuideObjectConstraints { ObjectName = guidesObject.Name, Constraints = guidesObject.CompInstance.Constraints });
+        }
 
         public string GetStepDescription(Guid stepId) => Tasks.SelectMany(task => task.Steps).First(step => step.StepID == stepId).Description;
     }
@@ -43,5 +60,16 @@ namespace Tallafen.Guides
         public Guid StepID { get; set; }
 
         public string Description { get; set; }
+    }
+
+    /// <summary>
+    /// The transform constraints an author set on an object of the guide.
+    /// </summary>
+    public class GuideObjectConstraints
+    {
+        [XmlAttribute("object")]
+        public string ObjectName { get; set; }
+
+        public TransformConstraints Constraints { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Tallafen.Guides;
+using Tallafen.Guides.AssemblyGroups;
 using UnityEngine;
 using XR.Assembly;
 
@@ -7,7 +9,8 @@ namespace XR.ProductStructure
 {
     /// <summary>
     /// The panel's list of the models shown: a group row for each model file ("BracketGroup"), then
-    /// a row for each of its models ("Bracket", or "Bracket 3" for a layout's component 3).
+    /// a row for each of its models ("Bracket", or "Bracket 3" for a layout's component 3), then a
+    /// row for each of the guide's groups.
     /// </summary>
     public class ModelListingOverlay : MonoBehaviour
     {
@@ -15,6 +18,7 @@ namespace XR.ProductStructure
         [SerializeField] private Transform _rows;
         [SerializeField] private ProductStructurePanelModelGroupButton _groupButtonPrefab;
         [SerializeField] private ProductStructurePanelModelButton _modelButtonPrefab;
+        [SerializeField] private ProductStructurePanelGroupNode _groupNodePrefab;
 
         public void SetVisibility(bool isVisible, bool isInteractable)
         {
@@ -38,6 +42,15 @@ namespace XR.ProductStructure
                     ProductStructurePanelModelButton modelButton = Instantiate(_modelButtonPrefab, _rows);
                     modelButton.name = assembly.Component != null ? group.Key + " " + assembly.Component.InstanceId : group.Key;
                     modelButton.Initialise(panel, assembly);
+                }
+            }
+            if (GuidesManager.Instance != null && GuidesManager.Instance.DataManager != null)
+            {
+                foreach (AssemblyNodeGroup nodeGroup in GuidesManager.Instance.DataManager.Groups)
+                {
+                    ProductStructurePanelGroupNode groupNode = Instantiate(_groupNodePrefab, _rows);
+                    groupNode.name = nodeGroup.Name;
+                    groupNode.Show((ProductStructurePanel)panel, nodeGroup, groupNode.transform.GetSiblingIndex());
                 }
             }
         }

@@ -4,6 +4,7 @@ using Theorem.SwapComponent;
 using UnityEngine;
 using XR.CADModel;
 using XR.External;
+using XR.General;
 
 namespace XR.ProductionLayout
 {
@@ -18,6 +19,7 @@ namespace XR.ProductionLayout
 
         private GameObject _boundingBox;
         private Transform _ghost;
+        private TransformConstraints _constraints;
 
         public Guid ModelId { get; set; }
 
@@ -38,6 +40,11 @@ namespace XR.ProductionLayout
         public bool IsTracking { get; private set; }
 
         public bool GhostCreated => _ghost != null;
+
+        /// <summary>
+        /// How the component may be moved and turned, its limits from the rotation it first had.
+        /// </summary>
+        public TransformConstraints Constraints => _constraints ??= new TransformConstraints(transform.rotation);
 
         public Vector3 ModelUp => transform.up;
 

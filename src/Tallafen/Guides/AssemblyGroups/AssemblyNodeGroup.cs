@@ -1,10 +1,13 @@
 namespace Tallafen.Guides.AssemblyGroups
 {
     /// <summary>
-    /// A named group of assembly nodes that a guide treats as one.
+    /// A named group of assembly nodes that a guide treats as one; the guide's file lists them.
     /// </summary>
     public class AssemblyNodeGroup : GuidesObject
     {
-        public string Name { get; set; }
+        public AssemblyNodeGroup()
+        {
+            ObjectType = GuideObjectType.AssemblyNodeGroup;
+        }
     }
 }

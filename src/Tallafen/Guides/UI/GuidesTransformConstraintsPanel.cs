@@ -44,7 +44,7 @@ namespace Tallafen.Guides.UI
                 SetPanelToDefaults();
             }
 
-            AuthorMenuInfoPanel.Instance.RebuildLayout();
+            _infoPanel.RebuildLayout();
         }
 
         public void SetRespectiveTab(PanelTab tab)

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays the program's feedback sounds where they happen.
+/// </summary>
+public class AudioFeedbackManager : MonoBehaviour
+{
+    [SerializeField] private AudioClip _failClip;
+
+    public static AudioFeedbackManager Instance { get; private set; }
+
+    /// <summary>
+    /// The sound of an action refused.
+    /// </summary>
+    public void Fail(Vector3 position) => AudioSource.PlayClipAtPoint(_failClip, position);
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+}
