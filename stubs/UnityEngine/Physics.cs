@@ -324,8 +324,6 @@ namespace UnityEngine
             set { System.Array.Resize(ref _positions, value); }
         }
 
-        public Vector3 GetPosition(int index) => _positions[index];
-
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
     }
 }

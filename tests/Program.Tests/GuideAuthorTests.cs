@@ -185,7 +185,7 @@ public class GuideAuthorTests : TestScene
         Run("click " + Panels + "Main/AddArea");
         Assert.Equal(("Area", "Shape"), (Text(Info + "Name"), Text(Info + "Type")));
         Assert.Equal(("None", "Straight", "Right Hand"), (Text(Shape + "Animation"), Text(Shape + "Curvature"), Text(Shape + "Hand")));
-        Transform area = GuidesManipulationHandler.ManipulatedObject.ActiveTransform;
+        Transform area = Find("Area").transform;
         Assert.Equal(new Vector3(0f, 0f, 2f), area.position);
 
         Run("click " + Shape + "AddLabel", "type " + Shape + "LabelInput/Field Stand here", "click " + Shape + "LabelInput/Done");

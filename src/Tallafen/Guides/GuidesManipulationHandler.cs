@@ -8,15 +8,14 @@ namespace Tallafen.Guides
     public static class GuidesManipulationHandler
     {
         private static Material _boxMaterial;
+        private static GuidesObject _manipulatedObject;
 
-        public static GuidesObject ManipulatedObject { get; private set; }
-
-        public static bool IsManipulating => ManipulatedObject != null;
+        public static bool IsManipulating => _manipulatedObject != null;
 
         public static void ManipulateObject(GuidesObject guidesObject)
         {
             EndManipulation();
-            ManipulatedObject = guidesObject;
+            _manipulatedObject = guidesObject;
             if (guidesObject.CompInstance != null)
             {
                 guidesObject.CompInstance.ShowBoundingBox(_boxMaterial ??= new Material("Manipulation Box"));
@@ -25,11 +24,11 @@ namespace Tallafen.Guides
 
         public static void EndManipulation()
         {
-            if (ManipulatedObject != null && ManipulatedObject.CompInstance != null)
+            if (_manipulatedObject != null && _manipulatedObject.CompInstance != null)
             {
-                ManipulatedObject.CompInstance.HideBoundingBox();
+                _manipulatedObject.CompInstance.HideBoundingBox();
             }
-            ManipulatedObject = null;
+            _manipulatedObject = null;
         }
     }
 }

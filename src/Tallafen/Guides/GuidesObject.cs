@@ -12,7 +12,7 @@ namespace Tallafen.Guides
     /// </summary>
     public class GuidesObject : IConstrainable
     {
-        public GuidesObject()
+        protected GuidesObject()
         {
         }
 
