@@ -68,6 +68,7 @@ public static class ViewerScene
         MeasurementBehaviour measurement = BuildMeasurement();
         GameObject player = new GameObject("Player");
         Set(gaze, "_fpsCamera", Child("FPSCamera", player.transform).AddComponent<Camera>());
+        gaze.FPSCamera.gameObject.tag = "MainCamera";
 
         Transform canvas = Ui("Canvas", null, 960f, 540f).transform;
         canvas.gameObject.AddComponent<Canvas>();

@@ -31,7 +31,7 @@ public class ApplicationManager : MonoBehaviour
 
     public float PlayerHeight => _playerHeight;
     public Transform PlayerTransform => _playerTransform;
-    public bool IsSpectating { get; private set; }
+    public bool IsSpectating { get; set; }
     public bool IsInPanoramic { get; set; }
     public bool PlayerManagerReady { get; private set; }
     public bool IsShowingAvatars { get; private set; } = true;
@@ -63,6 +63,19 @@ public class ApplicationManager : MonoBehaviour
     public bool IsSwapMaterialMode { get; set; }
     public bool IsShowInfoMode { get; set; }
     public bool IsTransitionMode { get; set; }
+
+    /// <summary>
+    /// Where a new comment goes, which the comments panel's placement toggles set: on the part
+    /// selected, attached to the part pointed at, or as a sticky note.
+    /// </summary>
+    public bool IsCommentsPartSelectMode { get; private set; }
+    public bool IsCommentsPartAttachMode { get; private set; }
+    public bool IsCommentsStickyNoteMode { get; private set; }
+
+    /// <summary>
+    /// Told when a comments placement mode is set.
+    /// </summary>
+    public event Action CommentsModeChanged;
 
     /// <summary>
     /// Whether pointing at a layout's scenery shows no box around it.
@@ -206,6 +219,24 @@ public class ApplicationManager : MonoBehaviour
     /// Leaves for the home scene, which replaces every loaded scene.
     /// </summary>
     public void Home() => SceneManager.LoadSceneAsync(_homeScene, LoadSceneMode.Single);
+
+    public void SetCommentsPartSelectMode(bool isOn)
+    {
+        IsCommentsPartSelectMode = isOn;
+        CommentsModeChanged?.Invoke();
+    }
+
+    public void SetCommentsPartAttachMode(bool isOn)
+    {
+        IsCommentsPartAttachMode = isOn;
+        CommentsModeChanged?.Invoke();
+    }
+
+    public void SetCommentsStickyNoteMode(bool isOn)
+    {
+        IsCommentsStickyNoteMode = isOn;
+        CommentsModeChanged?.Invoke();
+    }
 
     public void SetIsShowingAvatars(bool isShowingAvatars) => IsShowingAvatars = isShowingAvatars;
 

@@ -6,6 +6,7 @@ using UnityEngine;
 public class AudioFeedbackManager : MonoBehaviour
 {
     [SerializeField] private AudioClip _failClip;
+    [SerializeField] private AudioClip _tapClip;
 
     public static AudioFeedbackManager Instance { get; private set; }
 
@@ -13,6 +14,11 @@ public class AudioFeedbackManager : MonoBehaviour
     /// The sound of an action refused.
     /// </summary>
     public void Fail(Vector3 position) => AudioSource.PlayClipAtPoint(_failClip, position);
+
+    /// <summary>
+    /// The sound of a press taken.
+    /// </summary>
+    public void Tap(Vector3 position) => AudioSource.PlayClipAtPoint(_tapClip, position);
 
     private void Awake()
     {

@@ -1,8 +1,6 @@
-using UnityEngine.UI;
-
 /// <summary>
 /// The program's button component: a click invokes its onClick when it is interactable.
 /// </summary>
-public class ButtonBehaviour : Button
+public class ButtonBehaviour : XR.UI.BaseTSButton
 {
 }

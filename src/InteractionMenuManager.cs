@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Theorem.InteractionMenu;
 using UnityEngine;
 using XR.External;
 using XR.General;
@@ -15,6 +17,8 @@ public class InteractionMenuManager : MonoBehaviour
     [SerializeField] private ProgressPanelViewModel _progressIndicator;
     [SerializeField] private QuestionDialogViewModel _questionDlg;
 
+    private readonly Dictionary<string, List<InteractionMenuToggle>> _interactionToggleGroups = new Dictionary<string, List<InteractionMenuToggle>>();
+
     public static InteractionMenuManager Instance { get; private set; }
 
     public SelectModelViewModel SelectModelViewModel => _selectModelViewModel;
@@ -23,7 +27,7 @@ public class InteractionMenuManager : MonoBehaviour
 
     public QuestionDialogViewModel QuestionDlg => _questionDlg;
 
-    public InteractionMenuMode Mode { get; private set; }
+    public InteractionMenuMode InteractionMenuMode { get; private set; }
 
     /// <summary>
     /// Told of the new mode whenever the menu's mode is set.
@@ -46,7 +50,7 @@ public class InteractionMenuManager : MonoBehaviour
     /// </summary>
     public void SetInteractionMenuMode(InteractionMenuMode mode)
     {
-        Mode = mode;
+        InteractionMenuMode = mode;
         _menuCanvasGroup.gameObject.SetActive(mode != InteractionMenuMode.NoInteraction);
         MenuModeChanged?.Invoke(mode);
     }
@@ -58,6 +62,39 @@ public class InteractionMenuManager : MonoBehaviour
     {
         _menuCanvasGroup.interactable = !blockUIInteraction;
     }
+
+    /// <summary>
+    /// The toggles of a group are exclusive: one turned on turns the others of its group off.
+    /// </summary>
+    public void AddToInteractionToggleGroup(string key, List<InteractionMenuToggle> toggles)
+    {
+        if (!_interactionToggleGroups.ContainsKey(key))
+        {
+            _interactionToggleGroups[key] = new List<InteractionMenuToggle>();
+        }
+        _interactionToggleGroups[key].AddRange(toggles);
+    }
+
+    public void RemoveFromInteractionToggleGroup(string key, List<InteractionMenuToggle> toggles)
+    {
+        if (_interactionToggleGroups.TryGetValue(key, out List<InteractionMenuToggle> group))
+        {
+            group.RemoveAll(toggles.Contains);
+        }
+    }
+
+    public void InteractionToggleTurnedOn(string key, InteractionMenuToggle toggle)
+    {
+        if (_interactionToggleGroups.TryGetValue(key, out List<InteractionMenuToggle> group))
+        {
+            group.FindAll(other => other != toggle).ForEach(other => other.SetToggleState(false));
+        }
+    }
+
+    /// <summary>
+    /// While the user spectates, the menu's controls cannot be used.
+    /// </summary>
+    public void OnSpectatingStateChanged(bool isSpectating) => SetBlockUIInteractionState(isSpectating);
 
     private void Awake()
     {

@@ -3,7 +3,10 @@
 // the data of one of its items (JSON), GET models/ID/experiences/NAME the file of one of its
 // experiences (the file "MODEL.NAME.xml" beside the model's, such as a layout), and POST
 // models/ID/experiences/NAME saves a layout as a new experience of the model, kept while the server
-// runs. A model is a text file: "id", "name" and "experience TYPE
+// runs. POST models/ID/comments keeps a comment on the model (JSON: the comment, and its media
+// file in base 64) with a new id and date, GET models/ID/comments?component=PATH lists the comments
+// on that component and under it, GET models/ID/comments/COMMENTID sends a comment's media file.
+// A model is a text file: "id", "name" and "experience TYPE
 // NAME" lines (and "guide NAME", the guide that runs on its layout) head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
@@ -15,6 +18,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 namespace Stubs
@@ -26,6 +30,7 @@ namespace Stubs
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
+        private readonly List<(Guid Model, JsonObject Comment, byte[] Media)> _comments = new List<(Guid, JsonObject, byte[])>();
         private readonly System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string> _savedLayouts = new System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string>();
 
         public ModelServer(string folder)
@@ -81,6 +86,22 @@ namespace Stubs
                 {
                     Send(context, 200, saved);
                 }
+                else if (model != null && path.Length == 3 && path[2] == "comments" && context.Request.HttpMethod == "POST")
+                {
+                    Send(context, 200, KeepComment(model.Id, context.Request.InputStream));
+                }
+                else if (model != null && path.Length == 3 && path[2] == "comments")
+                {
+                    string component = context.Request.QueryString["component"] ?? "";
+                    lock (_comments)
+                    {
+                        Send(context, 200, new JsonArray(_comments.Where(kept => kept.Model == model.Id && IsOn((string)kept.Comment["ComponentInstanceId"], component)).Select(kept => kept.Comment.DeepClone()).ToArray()).ToJsonString());
+                    }
+                }
+                else if (model != null && path.Length == 4 && path[2] == "comments" && Media(path[3]) != null)
+                {
+                    Send(context, 200, Media(path[3]));
+                }
                 else if (model != null && path.Length == 2)
                 {
                     Send(context, 200, File.ReadAllText(model.Path));
@@ -100,9 +121,37 @@ namespace Stubs
             }
         }
 
-        private static void Send(HttpListenerContext context, int status, string body)
+        /// <summary>
+        /// Keeps the comment of a request with a new id and the time it came, and answers it.
+        /// </summary>
+        private string KeepComment(Guid model, Stream request)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            JsonNode body = JsonNode.Parse(request);
+            JsonObject comment = body["Comment"].AsObject();
+            comment["Id"] = Guid.NewGuid();
+            comment["CreatedDate"] = DateTime.Now;
+            JsonNode media = body["Media"];
+            lock (_comments)
+            {
+                _comments.Add((model, (JsonObject)comment.DeepClone(), media == null ? null : Convert.FromBase64String((string)media)));
+            }
+            return comment.ToJsonString();
+        }
+
+        private static bool IsOn(string commented, string component) => commented == component || commented.StartsWith(component + "/");
+
+        private byte[] Media(string comment)
+        {
+            lock (_comments)
+            {
+                return _comments.Where(kept => kept.Comment["Id"].ToString() == comment).Select(kept => kept.Media).FirstOrDefault();
+            }
+        }
+
+        private static void Send(HttpListenerContext context, int status, string body) => Send(context, status, Encoding.UTF8.GetBytes(body));
+
+        private static void Send(HttpListenerContext context, int status, byte[] bytes)
+        {
             context.Response.StatusCode = status;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();

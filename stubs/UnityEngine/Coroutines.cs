@@ -56,6 +56,21 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// Waits for a time; here real time goes as frame time.
+    /// </summary>
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly float _end;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            _end = Time.time + time;
+        }
+
+        public override bool keepWaiting => Time.time < _end;
+    }
+
+    /// <summary>
     /// Waits while the condition holds.
     /// </summary>
     public sealed class WaitWhile : CustomYieldInstruction

@@ -16,6 +16,8 @@ namespace UnityEngine
 
         public static void LogWarning(object message) => EngineHost.WriteLog("Warning", message?.ToString());
 
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+
         public static void LogError(object message) => EngineHost.WriteLog("Error", message?.ToString());
 
         public static void LogException(Exception exception)

@@ -42,7 +42,14 @@ namespace UnityEngine
         public static List<string> PlayedClips { get; } = new List<string>();
 
         /// <summary>
-        /// Destroys every object, as closing the player would, and clears the log and input.
+        /// Whether the machine has a microphone (it has one unless the host takes it away): without
+        /// one, Microphone has no device and the screen recorder does not start.
+        /// </summary>
+        public static bool HasMicrophone { get; set; } = true;
+
+        /// <summary>
+        /// Destroys every object, as closing the player would, clears the log and input, and gives
+        /// back the microphone (stopping its recording and the screen recorder's).
         /// </summary>
         public static void Reset()
         {
@@ -71,6 +78,9 @@ namespace UnityEngine
             Log.Clear();
             PlayedClips.Clear();
             XR.XRSettings.isDeviceActive = false;
+            HasMicrophone = true;
+            Microphone.Clear();
+            ScreenRecording.ScreenRecorder.Clear();
         }
 
         /// <summary>
@@ -362,7 +372,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: Start where due, Update, LateUpdate, then the destructions asked for.
+        /// Runs one frame: Start where due, Update, LateUpdate, the playing videos, then the
+        /// destructions asked for.
         /// </summary>
         public static void Frame()
         {
@@ -386,6 +397,7 @@ namespace UnityEngine
             SendToEnabled("Update");
             ResumeCoroutines(false);
             SendToEnabled("LateUpdate");
+            Video.VideoPlayer.AdvancePlaying();
             ResumeCoroutines(true);
             // What an OnDestroy asks to destroy goes in the same pass.
             while (_toDestroy.Count > 0)

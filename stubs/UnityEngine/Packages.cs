@@ -26,5 +26,10 @@ namespace Unity.Netcode
         /// True on the object of this machine's own player.
         /// </summary>
         public bool IsLocalPlayer { get; internal set; }
+
+        /// <summary>
+        /// The session's id of the object.
+        /// </summary>
+        public ulong NetworkObjectId { get; internal set; }
     }
 }

@@ -35,6 +35,11 @@ namespace UnityEngine
     {
         [SerializeField] private float _fieldOfView = 60f;
 
+        /// <summary>
+        /// The first enabled camera tagged MainCamera.
+        /// </summary>
+        public static Camera main => Array.Find(FindObjectsOfType<Camera>(), camera => camera.enabled && camera.CompareTag("MainCamera"));
+
         public Ray ScreenPointToRay(Vector3 position)
         {
             float tan = (float)Math.Tan(_fieldOfView * Mathf.Deg2Rad / 2f);
@@ -42,6 +47,11 @@ namespace UnityEngine
             float y = (2f * position.y / Screen.height - 1f) * tan;
             return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1f));
         }
+
+        /// <summary>
+        /// Takes the other camera's settings: here its field of view.
+        /// </summary>
+        public void CopyFrom(Camera other) => _fieldOfView = other._fieldOfView;
     }
 
     /// <summary>
@@ -290,6 +300,9 @@ namespace UnityEngine
     /// </summary>
     public class Sprite : Object
     {
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     /// <summary>

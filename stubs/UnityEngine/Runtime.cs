@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's Time, Screen, Cursor, audio and XR settings: a fixed 1/60 s frame, a
-// 1920x1080 window at 96 dpi, the cursor state the program sets, sounds listed, no headset.
+// Stand-in for the Unity engine's Time, Screen, Cursor, audio source and XR settings: a fixed 1/60 s
+// frame, a 1920x1080 window at 96 dpi, the cursor state the program sets, sounds played listed (the
+// clips themselves are in Media.cs), no headset.
 namespace UnityEngine
 {
     /// <summary>
@@ -56,17 +57,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A sound.
-    /// </summary>
-    public class AudioClip : Object
-    {
-    }
-
-    /// <summary>
     /// Plays sounds: here a sound played is written to the host's list of sounds.
     /// </summary>
     public class AudioSource : Behaviour
     {
+        public AudioClip clip { get; set; }
+
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => EngineHost.PlayedClips.Add(clip.name + " at " + position);
     }
 }

@@ -1,11 +1,9 @@
 using UnityEngine;
-using Theorem.InputDevices;
 
 using XR.Assembly;
 using XR.General;
 
 using AssemblyManager = XR.Assembly.AssemblyManager;
-using General;
 
 namespace XR.Comments
 {

@@ -1,4 +1,3 @@
-using General;
 using System;
 using System.Collections.Generic;
 using Theorem.InteractionMenu;

@@ -6,7 +6,6 @@ using XR.General;
 using XR.MediaCapture;
 using XR.Menus;
 using XR.MultiUserClient;
-using XR.NetworkParts;
 using XR.ProductionLayout;
 
 namespace XR.Comments

@@ -15,6 +15,9 @@ namespace XR.External
         MultiUserHost,
         MultiUserHostProductionLayout,
         MultiUserHostLayouts = MultiUserHostProductionLayout,
-        MultiUserClient
+        MultiUserClient,
+        AssemblyAddModuleNavigation,
+        AssemblyModuleSelected,
+        AssemblyMovingComponent
     }
 }

@@ -24,6 +24,11 @@ namespace XR.External
 
         public bool IsTrue(string preference) => _enabledPreferences.Contains(preference);
 
+        /// <summary>
+        /// Whether a text comment can be dictated.
+        /// </summary>
+        public bool EnableTextDictation => IsTrue("EnableTextDictation");
+
         private void Awake()
         {
             Instance = this;

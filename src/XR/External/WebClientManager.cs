@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace XR.External
 {
@@ -14,7 +15,7 @@ namespace XR.External
     /// </summary>
     public class WebClientManager
     {
-        private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() } };
+        private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter(), new Vector3Converter() } };
 
         private readonly HttpClient _client;
 
@@ -62,6 +63,34 @@ namespace XR.External
             return JsonSerializer.Deserialize<Dictionary<string, string>>(json);
         }
 
+        /// <summary>
+        /// The comments on a component of a model and on the components under it.
+        /// </summary>
+        public async Task<SessionComment[]> GetCommentsAsync(Guid modelId, string component)
+        {
+            string json = await GetAsync("models/" + modelId + "/comments?component=" + Uri.EscapeDataString(component), CancellationToken.None);
+            return JsonSerializer.Deserialize<SessionComment[]>(json, _json);
+        }
+
+        /// <summary>
+        /// Uploads a comment with its picture, audio or video (none for text); the server gives it
+        /// its id and date, and answers the comment it keeps.
+        /// </summary>
+        public async Task<SessionComment> UploadCommentAsync(Guid modelId, SessionComment comment, byte[] media)
+        {
+            string body = JsonSerializer.Serialize(new { Comment = comment, Media = media }, _json);
+            using (HttpResponseMessage response = await _client.PostAsync("models/" + modelId + "/comments", new StringContent(body)))
+            {
+                if (!response.IsSuccessStatusCode)
+                {
+                    throw new HttpRequestException(string.Format("The server answered {0} {1} for the comment", (int)response.StatusCode, response.ReasonPhrase));
+                }
+                return JsonSerializer.Deserialize<SessionComment>(await response.Content.ReadAsStringAsync(), _json);
+            }
+        }
+
+        public Task<byte[]> GetCommentMediaAsync(Guid modelId, Guid commentId) => GetBytesAsync("models/" + modelId + "/comments/" + commentId, CancellationToken.None);
+
         private async Task<string> GetAsync(string path, CancellationToken token)
         {
             return System.Text.Encoding.UTF8.GetString(await GetBytesAsync(path, token));
@@ -79,6 +108,23 @@ namespace XR.External
                     throw new HttpRequestException(string.Format("The server answered {0} {1} for {2}", (int)response.StatusCode, response.ReasonPhrase, path));
                 }
                 return await response.Content.ReadAsByteArrayAsync(token);
+            }
+        }
+    
+        /// <summary>
+        /// A point as the server keeps it: [x, y, z].
+        /// </summary>
+        private sealed class Vector3Converter : JsonConverter<Vector3>
+        {
+            public override Vector3 Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+            {
+                float[] xyz = JsonSerializer.Deserialize<float[]>(ref reader);
+                return new Vector3(xyz[0], xyz[1], xyz[2]);
+            }
+
+            public override void Write(Utf8JsonWriter writer, Vector3 value, JsonSerializerOptions options)
+            {
+                JsonSerializer.Serialize(writer, new[] { value.x, value.y, value.z });
             }
         }
     }

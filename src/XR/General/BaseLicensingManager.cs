@@ -28,6 +28,11 @@ namespace XR.General
         public bool GuidesOperatorLicense => _licensedFeatures.Contains(EFeatureType.GuidesOperator);
         public bool GuidesAuthorLicense => _licensedFeatures.Contains(EFeatureType.GuidesAuthor);
 
+        /// <summary>
+        /// Whether a check found this machine licensed to read and write comments.
+        /// </summary>
+        public bool CommentsLicense => _licensedFeatures.Contains(EFeatureType.Comments);
+
         public string Error { get; private set; }
 
         /// <summary>

@@ -9,6 +9,7 @@ namespace XR.General
         ProductionLayout,
         Visualization,
         GuidesOperator,
-        GuidesAuthor
+        GuidesAuthor,
+        Comments
     }
 }

@@ -9,7 +9,14 @@ namespace XR.MultiUserClient
     /// </summary>
     public class BaseNetworkClientMain : MonoBehaviour
     {
+        [SerializeField] private GameObject _spectatingUserPrefab;
+
         public static BaseNetworkClientMain Instance { get; private set; }
+
+        /// <summary>
+        /// What stands where this user was while they spectate.
+        /// </summary>
+        public GameObject SpectatingUserPrefab => _spectatingUserPrefab;
 
         public bool IsPresenter { get; private set; }
 

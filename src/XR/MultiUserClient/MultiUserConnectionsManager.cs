@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,6 +12,11 @@ namespace XR.MultiUserClient
         private readonly Dictionary<ulong, ClientNetworkBehaviour> _connections = new Dictionary<ulong, ClientNetworkBehaviour>();
 
         public static MultiUserConnectionsManager Instance { get; private set; }
+
+        /// <summary>
+        /// Told when a user leaves the session.
+        /// </summary>
+        public event Action<ClientNetworkBehaviour> UserDisconnected;
 
         public Dictionary<ulong, ClientNetworkBehaviour> GetCurrentConnections() => _connections;
 

@@ -9,6 +9,8 @@ namespace XR.MultiUserClient
     {
         [SerializeField] private GameObject _avatar;
 
+        public string UserName { get; set; }
+
         public void SetAvatarState(bool isShowing) => _avatar.SetActive(isShowing);
     }
 }

@@ -5,7 +5,7 @@ namespace XR.RoomTransition
     /// <summary>
     /// Moves the player between the inside and the outside of a model: it knows the model's box.
     /// </summary>
-    public class TransitionManager : MonoBehaviour
+    public class TransitionManager : BaseTransitionManager
     {
         public Bounds ModelBounds { get; private set; }
 
