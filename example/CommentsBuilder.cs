@@ -162,13 +162,15 @@ public static class CommentsBuilder
 
     private static CommentsSettingsPanel BuildSettings(Transform window)
     {
-        GameObject panel = Ui("Settings", window, 300f, 0f);
+        GameObject panel = Ui("SettingsPanel", window, 300f, 0f);
         panel.SetActive(false);
         CommentsSettingsPanel settings = panel.AddComponent<CommentsSettingsPanel>();
         Set(settings, "_showTogglesCanvasGroup", Ui("ShowToggles", panel.transform).AddComponent<CanvasGroup>());
         GameObject size = Ui("Size", panel.transform, 0f, -50f);
         Set(settings, "_sliderCanvasGroup", size.AddComponent<CanvasGroup>());
         Slider slider = size.AddComponent<Slider>();
+        slider.minValue = 0.5f;
+        slider.maxValue = 3f;
         slider.onValueChanged.AddListener(settings.SetPlacedCommentsScale);
         Set(settings, "_placedCommentsSizeSlider", slider);
         Button("Back", panel.transform, 0f, -100f, "Back", settings.OnBackButtonPressed);

@@ -122,7 +122,7 @@ public static class ViewerScene
         Set(start, "modelVM", model);
         Set(start, "transitionManager", Child("Transition", viewer.transform).AddComponent<TransitionManager>());
         Set(start, "worldSceneVM", Child("WorldScene", viewer.transform).AddComponent<WorldSceneViewModel>());
-        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());        Set(Child("AudioFeedback", viewer.transform).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" });
+        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());        Set(Set(Child("AudioFeedback", viewer.transform).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" }), "_tapClip", new AudioClip { name = "Tap" });
     }
 
     /// <summary>

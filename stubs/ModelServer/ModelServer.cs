@@ -128,7 +128,7 @@ namespace Stubs
         {
             JsonNode body = JsonNode.Parse(request);
             JsonObject comment = body["Comment"].AsObject();
-            comment["Id"] = Guid.NewGuid();
+            comment["Id"] = Guid.NewGuid().ToString();
             comment["CreatedDate"] = DateTime.Now;
             JsonNode media = body["Media"];
             lock (_comments)
@@ -144,7 +144,7 @@ namespace Stubs
         {
             lock (_comments)
             {
-                return _comments.Where(kept => kept.Comment["Id"].ToString() == comment).Select(kept => kept.Media).FirstOrDefault();
+                return _comments.Where(kept => (string)kept.Comment["Id"] == comment).Select(kept => kept.Media).FirstOrDefault();
             }
         }
 

@@ -55,8 +55,8 @@ namespace XR.Comments
         /// </summary>
         private bool _inReviewTab = true;
 
-        protected override ITSToggle PartAttachTSToggle => _partSelectToggle;
-        protected override ITSToggle PartSelectTSToggle => _partAttachToggle;
+        protected override ITSToggle PartAttachTSToggle => _partAttachToggle;
+        protected override ITSToggle PartSelectTSToggle => _partSelectToggle;
         protected override ITSToggle StickyNoteTSToggle => _stickyNoteToggle;
 
         /// <summary>

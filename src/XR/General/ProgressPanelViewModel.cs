@@ -29,7 +29,10 @@ namespace XR.General
             _progress.gameObject.SetActive(showPercentage);
         }
 
-        public void SetProgress(float progress) => SetProgress(progress, false);
+        /// <summary>
+        /// The panel closes once the progress is full.
+        /// </summary>
+        public void SetProgress(float progress) => SetProgress(progress, progress >= 1f);
 
         public void SetProgress(float progress, bool isComplete)
         {
