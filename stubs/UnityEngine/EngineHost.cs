@@ -80,7 +80,6 @@ namespace UnityEngine
             XR.XRSettings.isDeviceActive = false;
             HasMicrophone = true;
             Microphone.Clear();
-            ScreenRecording.ScreenRecorder.Clear();
         }
 
         /// <summary>

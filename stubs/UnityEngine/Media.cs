@@ -172,57 +172,29 @@ namespace UnityEngine
         public float length => (float)samples / frequency;
 
         /// <summary>
-        /// A silent clip of the given size; null, with an error logged, when a size is not positive.
-        /// The stream flag changes nothing here.
+        /// A silent clip of the given size.
         /// </summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            if (lengthSamples <= 0 || channels <= 0 || frequency <= 0)
-            {
-                Debug.LogError("AudioClip.Create: length, channels and frequency must be greater than zero");
-                return null;
-            }
-            return new AudioClip
-            {
-                name = name,
-                samples = lengthSamples,
-                channels = channels,
-                frequency = frequency,
-                _data = new float[lengthSamples * channels]
-            };
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _data = new float[lengthSamples * channels] };
         }
 
         /// <summary>
-        /// Copies the clip's values from a sample on into the array; false when they would run past
-        /// the clip's end.
+        /// Copies the clip's values from a sample on into the array.
         /// </summary>
         public bool GetData(float[] data, int offsetSamples)
         {
-            if (!InRange(data, offsetSamples))
-            {
-                return false;
-            }
             Array.Copy(_data, offsetSamples * channels, data, 0, data.Length);
             return true;
         }
 
         /// <summary>
-        /// Copies the array into the clip from a sample on; false when it would run past the clip's end.
+        /// Copies the array into the clip from a sample on.
         /// </summary>
         public bool SetData(float[] data, int offsetSamples)
         {
-            if (!InRange(data, offsetSamples))
-            {
-                return false;
-            }
             Array.Copy(data, 0, _data, offsetSamples * channels, data.Length);
             return true;
-        }
-
-        private bool InRange(float[] data, int offsetSamples)
-        {
-            return data != null && offsetSamples >= 0 && offsetSamples <= samples
-                && (long)offsetSamples * channels + data.Length <= _data.Length;
         }
     }
 
@@ -254,18 +226,13 @@ namespace UnityEngine
                 Debug.LogError("Microphone: no device found");
                 return null;
             }
-            AudioClip clip = AudioClip.Create(DeviceName, lengthSec * frequency, 1, frequency, false);
-            if (clip == null)
-            {
-                return null;
-            }
-            _clip = clip;
+            _clip = AudioClip.Create(DeviceName, lengthSec * frequency, 1, frequency, false);
             _loop = loop;
             _lengthSec = lengthSec;
             _start = Time.time;
             _ended = false;
             _endPosition = 0;
-            return clip;
+            return _clip;
         }
 
         public static void End(string deviceName)
@@ -333,110 +300,63 @@ namespace UnityEngine.Video
         private static readonly List<VideoPlayer> _playing = new List<VideoPlayer>();
 
         [SerializeField] private string _url;
+        private bool _isPrepared;
+        private bool _isPlaying;
+        private double _length;
         private double _time;
 
         public delegate void EventHandler(VideoPlayer source);
 
-        public event EventHandler prepareCompleted;
-
         public event EventHandler loopPointReached;
 
         /// <summary>
-        /// The file to play, as a path or a file:// address; a new one stops the player and
-        /// unprepares it.
+        /// The file to play; a new one is prepared again.
         /// </summary>
         public string url
         {
             get { return _url; }
             set
             {
-                if (_url != value)
-                {
-                    _url = value;
-                    isPrepared = false;
-                    isPlaying = false;
-                    isPaused = false;
-                    length = 0;
-                    _time = 0;
-                }
+                _url = value;
+                _isPrepared = false;
+                _isPlaying = false;
+                _time = 0;
             }
         }
 
-        public bool isPrepared { get; private set; }
-
-        public bool isPlaying { get; private set; }
-
-        public bool isPaused { get; private set; }
-
         /// <summary>
-        /// The video's length in seconds, once prepared.
-        /// </summary>
-        public double length { get; private set; }
-
-        /// <summary>
-        /// Where the video is, in seconds: never below 0, nor past the length once prepared.
-        /// </summary>
-        public double time
-        {
-            get { return _time; }
-            set { _time = Math.Max(0, isPrepared ? Math.Min(value, length) : value); }
-        }
-
-        /// <summary>
-        /// Reads the video's length and raises prepareCompleted, when the url names an existing file.
+        /// Reads the video's length, when the url names an existing file.
         /// </summary>
         public void Prepare()
         {
-            string path = FilePath();
-            if (path == null || !File.Exists(path))
+            if (File.Exists(_url))
             {
-                return;
+                _length = ScreenRecording.ScreenRecorder.ReadLength(_url);
+                _isPrepared = true;
             }
-            length = ScreenRecording.ScreenRecorder.ReadLength(path);
-            isPrepared = true;
-            _time = Math.Min(_time, length);
-            EngineHost.Call(() => prepareCompleted?.Invoke(this));
         }
 
         /// <summary>
-        /// Plays from the current time (from the start when at the end), preparing first if needed.
+        /// Plays from where it is (from the start when at the end), preparing first if needed.
         /// </summary>
         public void Play()
         {
-            if (!isPrepared)
+            if (!_isPrepared)
             {
                 Prepare();
             }
-            if (!isPrepared)
+            if (_isPrepared)
             {
-                return;
-            }
-            if (_time >= length && length > 0)
-            {
-                _time = 0;
-            }
-            isPlaying = true;
-            isPaused = false;
-            if (!_playing.Contains(this))
-            {
+                _time = _time >= _length ? 0 : _time;
+                _isPlaying = true;
+                _playing.Remove(this);
                 _playing.Add(this);
             }
         }
 
         public void Pause()
         {
-            if (isPlaying)
-            {
-                isPlaying = false;
-                isPaused = true;
-            }
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            isPaused = false;
-            _time = 0;
+            _isPlaying = false;
         }
 
         /// <summary>
@@ -445,37 +365,20 @@ namespace UnityEngine.Video
         /// </summary>
         internal static void AdvancePlaying()
         {
+            _playing.RemoveAll(player => player._destroyed || !player._isPlaying);
             foreach (VideoPlayer player in _playing.ToArray())
             {
-                if (player._destroyed || !player.isPlaying)
-                {
-                    _playing.Remove(player);
-                }
-                else if (player.isActiveAndEnabled)
+                if (player.isActiveAndEnabled)
                 {
                     player._time += Time.deltaTime;
-                    if (player._time >= player.length)
+                    if (player._time >= player._length)
                     {
-                        player._time = player.length;
-                        player.isPlaying = false;
-                        _playing.Remove(player);
+                        player._time = player._length;
+                        player._isPlaying = false;
                         EngineHost.Call(() => player.loopPointReached?.Invoke(player));
                     }
                 }
             }
-        }
-
-        private string FilePath()
-        {
-            if (string.IsNullOrEmpty(_url))
-            {
-                return null;
-            }
-            if (_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(_url, UriKind.Absolute, out Uri uri))
-            {
-                return uri.LocalPath;
-            }
-            return _url;
         }
     }
 }
@@ -495,71 +398,30 @@ namespace ScreenRecording
         private static string _path;
         private static float _start;
 
-        public static bool IsRecording { get; private set; }
-
         /// <summary>
-        /// Starts recording to a file; false, and nothing written, when there is no microphone, no
-        /// path, or a recording already running.
+        /// Starts recording to a file; false, and nothing written, when there is no microphone.
         /// </summary>
         public static bool StartRecording(string path)
         {
-            if (!UnityEngine.EngineHost.HasMicrophone || string.IsNullOrEmpty(path) || IsRecording)
-            {
-                return false;
-            }
             _path = path;
             _start = UnityEngine.Time.time;
-            IsRecording = true;
-            return true;
+            return UnityEngine.EngineHost.HasMicrophone;
         }
 
         /// <summary>
-        /// Stops the recording and writes its file, making its folder if needed.
+        /// Stops the recording and writes its file.
         /// </summary>
         public static void StopRecording()
         {
-            if (!IsRecording)
-            {
-                return;
-            }
-            IsRecording = false;
             // Time.time is a float sum of 1/60 s frames: the time is taken in whole engine frames, so
             // that two seconds of frames give exactly 60 video frames.
             int frames = (int)(Math.Round((UnityEngine.Time.time - _start) * 60.0) * FramesPerSecond / 60.0);
-            string folder = Path.GetDirectoryName(Path.GetFullPath(_path));
-            Directory.CreateDirectory(folder);
             File.WriteAllText(_path, "VIDEO " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + " " + frames + " frames at " + FramesPerSecond + " fps\n");
         }
 
         /// <summary>
-        /// A recording's length in seconds: its frames over 30; 0 for a file that is not one.
+        /// A recording's length in seconds: its frames over 30.
         /// </summary>
-        internal static double ReadLength(string path)
-        {
-            try
-            {
-                string[] words = File.ReadAllText(path).Trim().Split(' ');
-                if (words.Length == 7 && words[0] == "VIDEO" && words[3] == "frames" && int.TryParse(words[2], out int frames) && frames >= 0)
-                {
-                    return (double)frames / FramesPerSecond;
-                }
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-            return 0;
-        }
-
-        /// <summary>
-        /// Forgets a running recording without writing it, as closing the player would.
-        /// </summary>
-        internal static void Clear()
-        {
-            IsRecording = false;
-            _path = null;
-        }
+        internal static double ReadLength(string path) => double.Parse(File.ReadAllText(path).Split(' ')[2]) / FramesPerSecond;
     }
 }

@@ -22,7 +22,6 @@ namespace XR.Comments
 
         public virtual void Show(string fileName)
         {
-            _videoPlayer.Stop();
             _videoPlayer.url = fileName;
             SetInterfaceState(DisplayState.ReadyToPlay);
         }

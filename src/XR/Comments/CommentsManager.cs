@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using XR.Assembly;
 using XR.General;
 
 using AssemblyManager = XR.Assembly.AssemblyManager;
