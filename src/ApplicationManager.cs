@@ -26,12 +26,15 @@ public class ApplicationManager : MonoBehaviour
     private PlayerManager _playerManager;
     private Action<PlayerManager> _onPlayerManagerReady;
     private Camera _currentViewCamera;
+    private IProgressIndicator _progressIndicatorOverride;
 
     public static ApplicationManager Instance { get; private set; }
 
     public float PlayerHeight => _playerHeight;
     public Transform PlayerTransform => _playerTransform;
     public bool IsSpectating { get; set; }
+    public bool ShowMultiUserLobby { get; set; }
+    public bool IsEverythingLoaded { get; private set; }
     public bool IsInPanoramic { get; set; }
     public bool PlayerManagerReady { get; private set; }
     public bool IsShowingAvatars { get; private set; } = true;
@@ -43,7 +46,7 @@ public class ApplicationManager : MonoBehaviour
     public string CustomUrl => _customUrl;
     public IModelSelection ModelSelectionMenu => _modelSelectionMenu;
     public IErrorDisplay ErrorDisplay => _errorDisplay;
-    public IProgressIndicator ProgressIndicator => _progressIndicator;
+    public IProgressIndicator ProgressIndicator => _progressIndicatorOverride ?? _progressIndicator;
     public TooltipViewModel PointerTooltip => _pointerTooltip;
     public MediaCaptureManager MediaCaptureManager => _mediaCaptureManager;
 
@@ -103,6 +106,11 @@ public class ApplicationManager : MonoBehaviour
     public XR.ProductionLayout.ILayoutActionListener LayoutActionListener { get; set; }
 
     /// <summary>
+    /// The session's listener of the parts hidden and shown; none outside a session.
+    /// </summary>
+    public XR.Visibility.IHideShowActionListener HideShowActionListener { get; set; }
+
+    /// <summary>
     /// Which of the shown model's features the menus offer.
     /// </summary>
     public bool IsAnimationAvailable { get; private set; }
@@ -127,6 +135,16 @@ public class ApplicationManager : MonoBehaviour
     public Action OnHideMenu { get; set; }
     public Action OnShowMenu { get; set; }
     public Action OnIsolate { get; set; }
+
+    /// <summary>
+    /// The session's actions: what the presenter hides, shows and selects reaches the others
+    /// through them; authoring starts a layout.
+    /// </summary>
+    public Action<string> OnComponentHidden { get; set; }
+    public Action<string> OnComponentShown { get; set; }
+    public Action OnComponentAllShown { get; set; }
+    public Action<string> OnComponentSelected { get; set; }
+    public Action OnStartAuthoringMode { get; set; }
 
     public event Action<Camera> OnViewingCameraChanged;
 
@@ -191,6 +209,24 @@ public class ApplicationManager : MonoBehaviour
     public void ComponentShow() => OnShowComponent?.Invoke();
 
     public void ComponentShowAll() => OnShowAllComponents?.Invoke();
+
+    public void ComponentHidden(string instanceName) => OnComponentHidden?.Invoke(instanceName);
+
+    public void ComponentShown(string instanceName) => OnComponentShown?.Invoke(instanceName);
+
+    public void ComponentAllShown() => OnComponentAllShown?.Invoke();
+
+    public void ComponentSelected(string instanceName) => OnComponentSelected?.Invoke(instanceName);
+
+    public void ShowMenu() => OnShowMenu?.Invoke();
+
+    public void SetEverythingLoaded(bool isLoaded) => IsEverythingLoaded = isLoaded;
+
+    /// <summary>
+    /// The session's progress indicator, used instead of the viewer's; null gives the viewer's
+    /// back.
+    /// </summary>
+    public void SetProgressIndicator(IProgressIndicator progressIndicator) => _progressIndicatorOverride = progressIndicator;
 
     public void SetCurrentBaseCADFile(CADFile file) => CurrentBaseCADFile = file;
 

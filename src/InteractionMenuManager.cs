@@ -16,6 +16,7 @@ public class InteractionMenuManager : MonoBehaviour
     [SerializeField] private SelectModelViewModel _selectModelViewModel;
     [SerializeField] private ProgressPanelViewModel _progressIndicator;
     [SerializeField] private QuestionDialogViewModel _questionDlg;
+    [SerializeField] private SaveSessionViewModel _saveSessionVM;
 
     private readonly Dictionary<string, List<InteractionMenuToggle>> _interactionToggleGroups = new Dictionary<string, List<InteractionMenuToggle>>();
 
@@ -26,6 +27,8 @@ public class InteractionMenuManager : MonoBehaviour
     public IProgressIndicator ProgressIndicatorInterface => _progressIndicator;
 
     public QuestionDialogViewModel QuestionDlg => _questionDlg;
+
+    public SaveSessionViewModel SaveSessionVM => _saveSessionVM;
 
     public InteractionMenuMode InteractionMenuMode { get; private set; }
 

@@ -34,6 +34,7 @@ using XR.UI;
 using XR.UndoRedo;
 using XR.Visibility;
 using XRServer;
+using AsyncOperation = UnityEngine.AsyncOperation;
 
 [RequireComponent(typeof(AudioSource))]
 public class MultiUserManager : MonoBehaviour

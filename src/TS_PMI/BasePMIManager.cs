@@ -13,10 +13,14 @@ namespace TS_PMI
 
         public static BasePMIManager Instance { get; private set; }
 
-        public void ManageNewPMIExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> pmi)
+        /// <summary>
+        /// Takes a model's PMI; gives how many the model now has.
+        /// </summary>
+        public int ManageNewPMIExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> pmi)
         {
             _pmi.AddRange(pmi);
             ApplicationManager.Instance.SetPMIAvailable(_pmi.Count > 0);
+            return _pmi.Count;
         }
 
         public void ClearPMIPanels()

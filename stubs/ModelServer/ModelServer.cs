@@ -6,7 +6,8 @@
 // runs. POST models/ID/comments keeps a comment on the model (JSON: the comment, and its media
 // file in base 64) with a new id and date, GET models/ID/comments?component=PATH lists the comments
 // on that component and under it, GET models/ID/comments/COMMENTID sends a comment's media file.
-// A model is a text file: "id", "name" and "experience TYPE
+// GET sessions lists the sessions saved, and POST sessions saves one (JSON: its name, model and
+// experience), kept while the server runs. A model is a text file: "id", "name" and "experience TYPE
 // NAME" lines (and "guide NAME", the guide that runs on its layout) head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
@@ -30,6 +31,7 @@ namespace Stubs
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
+        private readonly List<JsonNode> _sessions = new List<JsonNode>();
         private readonly List<(Guid Model, JsonObject Comment, byte[] Media)> _comments = new List<(Guid, JsonObject, byte[])>();
         private readonly System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string> _savedLayouts = new System.Collections.Concurrent.ConcurrentDictionary<(Guid, string), string>();
 
@@ -70,7 +72,20 @@ namespace Stubs
                 }
                 string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
                 Model model = path.Length > 1 ? Models().FirstOrDefault(m => m.Id.ToString() == path[1]) : null;
-                if (path.Length == 1 && path[0] == "models")
+                if (path.Length == 1 && path[0] == "sessions")
+                {
+                    lock (_sessions)
+                    {
+                        if (context.Request.HttpMethod == "POST")
+                        {
+                            JsonNode session = JsonNode.Parse(context.Request.InputStream);
+                            _sessions.RemoveAll(saved => (string)saved["name"] == (string)session["name"]);
+                            _sessions.Add(session);
+                        }
+                        Send(context, 200, new JsonArray(_sessions.Select(saved => saved.DeepClone()).ToArray()).ToJsonString());
+                    }
+                }
+                else if (path.Length == 1 && path[0] == "models")
                 {
                     Send(context, 200, JsonSerializer.Serialize(Models().Select(m => m.Listing(_savedLayouts.Keys.Where(key => key.Item1 == m.Id).Select(key => key.Item2)))));
                 }

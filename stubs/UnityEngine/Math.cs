@@ -169,6 +169,14 @@ namespace UnityEngine
         public float z;
         public float w;
 
+        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 1f - 1e-6f;
+
+        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+
+        public override bool Equals(object other) => other is Quaternion q && this == q;
+
+        public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode();
+
         public Quaternion(float x, float y, float z, float w)
         {
             this.x = x;

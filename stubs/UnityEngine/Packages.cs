@@ -1,5 +1,7 @@
-// Stand-ins for two packages the program uses beside the engine: Standard Assets' cross-platform
-// input (read from the engine's input axes) and Netcode for GameObjects' network behaviour.
+// Stand-ins for three packages the program uses beside the engine: Standard Assets' cross-platform
+// input (read from the engine's input axes), Netcode for GameObjects' network behaviour and
+// variables, and Dissonance's voice client.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SessionServer")]
 namespace UnityStandardAssets.CrossPlatformInput
 {
     using UnityEngine;
@@ -28,8 +30,42 @@ namespace Unity.Netcode
         public bool IsLocalPlayer { get; internal set; }
 
         /// <summary>
+        /// True on an object this machine owns.
+        /// </summary>
+        public bool IsOwner { get; internal set; }
+
+        /// <summary>
         /// The session's id of the object.
         /// </summary>
         public ulong NetworkObjectId { get; internal set; }
+    }
+}
+
+namespace Unity.Netcode
+{
+    /// <summary>
+    /// A value the session keeps in step for every user.
+    /// </summary>
+    public class NetworkVariable<T>
+    {
+        public T Value { get; set; }
+    }
+}
+
+namespace Dissonance
+{
+    using UnityEngine;
+
+    /// <summary>
+    /// The voice chat's client in the session: here it carries no voice.
+    /// </summary>
+    public class DissonanceClient : MonoBehaviour
+    {
+        public static DissonanceClient Instance { get; private set; }
+
+        private void Awake()
+        {
+            Instance = this;
+        }
     }
 }

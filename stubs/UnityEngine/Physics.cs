@@ -29,11 +29,22 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// What a camera draws behind everything.
+    /// </summary>
+    public enum CameraClearFlags
+    {
+        Skybox,
+        SolidColor
+    }
+
+    /// <summary>
     /// A camera: a perspective view of 60 degrees over the whole screen.
     /// </summary>
     public class Camera : Behaviour
     {
         [SerializeField] private float _fieldOfView = 60f;
+
+        public CameraClearFlags clearFlags { get; set; }
 
         /// <summary>
         /// The first enabled camera tagged MainCamera.

@@ -63,6 +63,8 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
 
+        public void Play() => EngineHost.PlayedClips.Add(clip.name);
+
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => EngineHost.PlayedClips.Add(clip.name + " at " + position);
     }
 }

@@ -44,6 +44,8 @@ namespace UnityEngine.SceneManagement
     {
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => EngineHost.QueueSceneLoad(sceneName, mode);
 
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => EngineHost.QueueSceneLoad(sceneName, mode);
+
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             return GetSceneByName(sceneName).isLoaded ? EngineHost.QueueSceneUnload(sceneName) : null;

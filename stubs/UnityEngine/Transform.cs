@@ -85,6 +85,12 @@ namespace UnityEngine
             set { _localRotation = value; }
         }
 
+        public void SetLocalPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            localPosition = position;
+            localRotation = rotation;
+        }
+
         public Vector3 localScale
         {
             get { return _localScale; }

@@ -15,10 +15,14 @@ namespace XR.Animation
 
         public void SetActiveState(bool isActive) => enabled = isActive;
 
-        public void ManageNewAnimationExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> animations)
+        /// <summary>
+        /// Takes a model's animations; gives how many the model now has.
+        /// </summary>
+        public int ManageNewAnimationExperience(int modelId, Transform modelRoot, CADFile file, List<Experience> animations)
         {
             _animations.AddRange(animations);
             ApplicationManager.Instance.SetAnimationAvailable(_animations.Count > 0);
+            return _animations.Count;
         }
 
         public void ClearAnimationPanels()

@@ -15,6 +15,8 @@ namespace XR.Assembly
 
         public Guid Id { get; private set; }
 
+        public string Name => CadFile != null ? CadFile.Name : string.Empty;
+
         public CADFile CadFile { get; private set; }
 
         public GameObject Root { get; private set; }
@@ -38,14 +40,15 @@ namespace XR.Assembly
         }
 
         /// <summary>
-        /// Fills the dictionary with the model's components by instance name.
+        /// Fills the dictionary with the model's components by instance name, and gives it.
         /// </summary>
-        public void GetAllComponents(Dictionary<string, MeshNodeViewModel> components)
+        public Dictionary<string, MeshNodeViewModel> GetAllComponents(Dictionary<string, MeshNodeViewModel> components)
         {
             foreach (KeyValuePair<string, MeshNodeViewModel> component in AssemblyDictionary.Instance.Components)
             {
                 components[component.Key] = component.Value;
             }
+            return components;
         }
 
         /// <summary>

@@ -33,11 +33,18 @@ namespace XR.CADLoad
 
         public bool IsComplete { get; private set; } = true;
 
+        /// <summary>
+        /// Whether a load runs that can be cancelled, and whether the last load failed.
+        /// </summary>
+        public bool CanCancel => !IsComplete;
+        public bool IsError { get; private set; }
+
         public async Task<LoadManagerResult> ManageAsync(CADFile file)
         {
             CancellationTokenSource cancel = new CancellationTokenSource();
             _cancel = cancel;
             IsComplete = false;
+            IsError = false;
             try
             {
                 await BuildAsync(file, true, cancel.Token);
@@ -45,6 +52,7 @@ namespace XR.CADLoad
             }
             catch (Exception e)
             {
+                IsError = true;
                 return new LoadManagerResult(cancel.IsCancellationRequested ? "The load of " + file.Name + " was cancelled." : "Could not load " + file.Name + ": " + e.Message);
             }
             finally

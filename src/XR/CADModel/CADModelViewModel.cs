@@ -48,6 +48,13 @@ namespace XR.CADModel
             ResetScale();
         }
 
+        /// <summary>
+        /// Shows the model without its menu, as a user who does not present sees it.
+        /// </summary>
+        public void SetModel() => _model.SetActive(true);
+
+        public void ResetRotation() => ResetOrientation();
+
         public void ResetScale() => transform.localScale = Vector3.one;
 
         public void ResetOrientation() => transform.localRotation = Quaternion.identity;

@@ -34,7 +34,7 @@ namespace XR.CADModel
         /// </summary>
         public Vector3 CentreR => transform.InverseTransformPoint(RendererBounds.center);
 
-        public void SetParent(Transform parent) => transform.SetParent(parent, false);
+        public void SetParent(Transform parent, bool worldPositionStays = false) => transform.SetParent(parent, worldPositionStays);
 
         public string GetName() => InstanceName;
 

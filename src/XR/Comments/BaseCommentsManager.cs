@@ -33,6 +33,8 @@ namespace XR.Comments
         private SessionComment _capturedComment;
         private Texture2D _capturedImage;
         private PlacedCommentAttachPoint _draftNote;
+        private bool _hasComments;
+        private OutlineEffect _highlight;
 
         public static BaseCommentsManager Instance { get; private set; }
 
@@ -40,6 +42,13 @@ namespace XR.Comments
         public AudioCaptureManager CurrentAudioCaptureManager { get; private set; }
 
         public bool HasPlacedComments => _placedComments.Count > 0;
+
+        /// <summary>
+        /// Whether the shown model's last listing had comments.
+        /// </summary>
+        public bool HasComments => _hasComments;
+
+        public CommentsViewModel CommentsViewModel => _commentsVM;
 
         /// <summary>
         /// The size of the comments placed on the model.
@@ -215,6 +224,39 @@ namespace XR.Comments
         /// </summary>
         public Task<byte[]> GetCommentMediaAsync(SessionComment comment) => WebClientManager.Instance.GetCommentMediaAsync(AssemblyManager.Instance.Id, comment.Id);
 
+        /// <summary>
+        /// The model and experience of this session as saved on the server, where its comments
+        /// are; none for a session never saved.
+        /// </summary>
+        public async Task<CommentedModelResult> GetCommentedModelAsync()
+        {
+            (SessionData[] sessions, string error) = await WebClientManager.Instance.GetSavedSessionsAsync(true, System.Threading.CancellationToken.None);
+            SessionData session = Array.Find(sessions ?? new SessionData[0], saved => saved.name == MultiUserGlobalData.SessionName);
+            return session == null ? new CommentedModelResult() : new CommentedModelResult { modelId = session.modelId, experienceName = session.experienceName };
+        }
+
+        /// <summary>
+        /// Outlines the component the presenter selected, by its name.
+        /// </summary>
+        public void SetHighlight(string instanceName)
+        {
+            RemoveHighlight();
+            Transform component = Array.Find(Top.GetComponentsInChildren<Transform>(), node => node.name == instanceName);
+            if (component != null)
+            {
+                _highlight = OutlineEffect.Ensure(component.gameObject);
+                _highlight.enabled = true;
+            }
+        }
+
+        public void RemoveHighlight()
+        {
+            if (_highlight != null)
+            {
+                _highlight.enabled = false;
+            }
+        }
+
         protected void SetImageData(Texture2D image)
         {
             _capturedImage = image;
@@ -283,6 +325,7 @@ namespace XR.Comments
                 yield break;
             }
             RemovePlacedComments();
+            _hasComments = fetch.Result.Length > 0;
             foreach (SessionComment comment in fetch.Result)
             {
                 if (comment.PlacementType == "AttachedToPart" || comment.PlacementType == "StickyNote")

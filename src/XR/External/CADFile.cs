@@ -18,6 +18,8 @@ namespace XR.External
 
         public Experience[] Experiences { get; set; }
 
+        public Experience GetExperienceByName(string name) => Experiences == null ? null : System.Array.Find(Experiences, experience => experience.Name == name);
+
         /// <summary>
         /// The guide that runs on this model's layout, if any.
         /// </summary>

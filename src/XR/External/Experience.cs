@@ -1,3 +1,5 @@
+using System;
+
 namespace XR.External
 {
     /// <summary>
@@ -11,12 +13,23 @@ namespace XR.External
 
         public Experience(Experience other)
         {
+            Id = other.Id;
             ExperienceType = other.ExperienceType;
             Name = other.Name;
             File = other.File;
         }
 
+        public Guid Id { get; set; }
+
         public EExperienceType ExperienceType { get; set; }
+
+        /// <summary>
+        /// The kind by its name.
+        /// </summary>
+        public string Type
+        {
+            set { ExperienceType = (EExperienceType)Enum.Parse(typeof(EExperienceType), value); }
+        }
 
         public string Name { get; set; }
 

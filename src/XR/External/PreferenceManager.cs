@@ -29,6 +29,15 @@ namespace XR.External
         /// </summary>
         public bool EnableTextDictation => IsTrue("EnableTextDictation");
 
+        /// <summary>
+        /// The session's preferences: verbose logs, the model listing fetched by pages, a layout
+        /// saved with the session's comments, and the full laser pointer.
+        /// </summary>
+        public bool IsVerboseDebug => IsTrue("IsVerboseDebug");
+        public bool UsePagedModelListing => IsTrue("UsePagedModelListing");
+        public bool CommentsSaveLayout => IsTrue("CommentsSaveLayout");
+        public bool ShowFullLaserPointer => IsTrue("ShowFullLaserPointer");
+
         private void Awake()
         {
             Instance = this;

@@ -89,6 +89,33 @@ namespace XR.External
             }
         }
 
+        /// <summary>
+        /// The sessions saved on the server, or the error that stopped the listing.
+        /// </summary>
+        public async Task<(SessionData[], string)> GetSavedSessionsAsync(bool includeShared, CancellationToken token)
+        {
+            try
+            {
+                return (JsonSerializer.Deserialize<SessionData[]>(await GetAsync("sessions", token), _json), null);
+            }
+            catch (Exception e)
+            {
+                return (null, e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Saves a session with its model and experience; gives the error, or null once saved.
+        /// </summary>
+        public async Task<string> SaveSessionAsync(string name, Guid modelId, string experienceName)
+        {
+            string body = JsonSerializer.Serialize(new SessionData { name = name, modelId = modelId, experienceName = experienceName }, _json);
+            using (HttpResponseMessage response = await _client.PostAsync("sessions", new StringContent(body)))
+            {
+                return response.IsSuccessStatusCode ? null : string.Format("The server answered {0} {1} for saving {2}", (int)response.StatusCode, response.ReasonPhrase, name);
+            }
+        }
+
         public Task<byte[]> GetCommentMediaAsync(Guid modelId, Guid commentId) => GetBytesAsync("models/" + modelId + "/comments/" + commentId, CancellationToken.None);
 
         private async Task<string> GetAsync(string path, CancellationToken token)

@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
+using XR.External;
 
 namespace XR.General
 {
@@ -59,7 +60,25 @@ namespace XR.General
             }
         }
 
-        public void ClearError() => Error = null;
+        /// <summary>
+        /// Forgets the last check's error, and gives it.
+        /// </summary>
+        public string ClearError()
+        {
+            string error = Error;
+            Error = null;
+            return error;
+        }
+
+        /// <summary>
+        /// Checks the feature an experience needs: snapshots are the product build, a layout the
+        /// production layout, the rest visualisation.
+        /// </summary>
+        public IEnumerator CheckFeatureLicenseByExperience(EMainExperienceType experience)
+        {
+            EFeatureType feature = experience == EMainExperienceType.Snapshots ? EFeatureType.ProductBuild : experience == EMainExperienceType.Layout ? EFeatureType.ProductionLayout : EFeatureType.Visualization;
+            return CheckFeatureLicense(feature);
+        }
 
         private void Awake()
         {

@@ -10,6 +10,8 @@ namespace XR.General
         Visualization,
         GuidesOperator,
         GuidesAuthor,
-        Comments
+        Comments,
+        DesignReview,
+        Unsupported
     }
 }

@@ -5,7 +5,11 @@ namespace XR.General
     /// </summary>
     public interface IProgressIndicator
     {
+        string Message { get; }
+
         void ShowProgress(string message);
+
+        void ShowProgress(string message, string detail, bool showPercentage);
 
         void SetProgress(float progress);
 

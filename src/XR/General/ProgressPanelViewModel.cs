@@ -13,6 +13,11 @@ namespace XR.General
         [SerializeField] private TextMeshProUGUI _message;
         [SerializeField] private TextMeshProUGUI _progress;
 
+        /// <summary>
+        /// The message shown; empty once the panel closes.
+        /// </summary>
+        public string Message => _panel.activeSelf ? _message.text : string.Empty;
+
         public void ShowProgress(string message)
         {
             _message.text = message;

@@ -22,6 +22,8 @@ namespace XR.ModelSelect
         [SerializeField] private ButtonBehaviour _buttonPrefab;
         [SerializeField] private bool _useLayoutHeightOffset;
 
+        private Action _closeAction;
+
         public event Action<CADFile, Experience, bool, Action<Transform>> ModelSelected;
 
         public event Action ExitScene;
@@ -39,6 +41,17 @@ namespace XR.ModelSelect
         }
 
         public void EnableMenu() => _menu.interactable = true;
+
+        public void SetCloseAction(Action closeAction) => _closeAction = closeAction;
+
+        /// <summary>
+        /// The close button: the selection hides and its close action runs.
+        /// </summary>
+        public void Close()
+        {
+            _menu.gameObject.SetActive(false);
+            _closeAction?.Invoke();
+        }
 
         public void SelectedModelLoaded(CADFile file) => _menu.gameObject.SetActive(false);
 

@@ -1,5 +1,4 @@
 using Theorem.Collaboration;
-using Theorem.Core;
 using System;
 using UnityEngine;
 using XR.General;

@@ -41,10 +41,15 @@ namespace XR.SwapMaterial
         }
 
         /// <summary>
-        /// Empties the panel: no component is selected and no configuration offered.
+        /// Empties the panel: no component is selected and no configuration offered; the
+        /// materials are given back too when asked.
         /// </summary>
-        public void ResetMaterialPanel()
+        public void ResetMaterialPanel(bool resetMaterials = false)
         {
+            if (resetMaterials)
+            {
+                ResetAllMaterials(false);
+            }
             Selection = null;
             _selectionText.text = "";
             _configurationsText.text = "";

@@ -85,11 +85,12 @@ namespace XR.UndoRedo
         /// <summary>
         /// Forgets the model's history: there is nothing left to undo.
         /// </summary>
-        public void Clear()
+        public Task Clear()
         {
             _undoAllAction = null;
             _undoActions.Clear();
             _redoActions.Clear();
+            return Task.CompletedTask;
         }
 
         private void Awake()

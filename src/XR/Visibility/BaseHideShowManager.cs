@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using XR.CADModel;
 
@@ -14,32 +15,34 @@ namespace XR.Visibility
 
         public static BaseHideShowManager Instance { get; private set; }
 
-        public void Hide(GameObject component)
+        public Task Hide(GameObject component)
         {
             component.SetActive(false);
             _hidden.Remove(component);
             _hidden.Add(component);
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Hides a component; the flags are whether the hide can be undone and is sent on to the
         /// session, neither of which a single user has.
         /// </summary>
-        public void Hide(GameObject component, bool addToUndo, bool sendToSession) => Hide(component);
+        public Task Hide(GameObject component, bool addToUndo, bool sendToSession) => Hide(component);
 
         /// <summary>
         /// Shows a hidden component.
         /// </summary>
-        public void Show(GameObject component, bool addToUndo, bool sendToSession)
+        public Task Show(GameObject component, bool addToUndo, bool sendToSession)
         {
             _hidden.Remove(component);
             component.SetActive(true);
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Shows the component hidden last.
         /// </summary>
-        public void Show()
+        public void Show(bool addToUndo = true)
         {
             if (_hidden.Count > 0)
             {

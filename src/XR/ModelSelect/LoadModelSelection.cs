@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace XR.ModelSelect
+{
+    /// <summary>
+    /// The choice of a model to load.
+    /// </summary>
+    public class LoadModelSelection : MonoBehaviour
+    {
+    }
+}
