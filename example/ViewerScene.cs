@@ -39,7 +39,17 @@ public static class ViewerScene
     /// </summary>
     public const int RulerLayer = 9;
 
-    public static void Build()
+    public static void Build() => Build((canvas, undo) =>
+    {
+        BuildViewer(canvas, undo);
+        BuildAxes();
+    });
+
+    /// <summary>
+    /// The scene's managers, player, canvas, menus and panels, with the root that runs them: the
+    /// viewer's, or the session's.
+    /// </summary>
+    public static void Build(System.Action<Transform, UndoManager> buildRoot)
     {
         new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModuleWrapper));
         GameObject app = new GameObject("ApplicationManager");
@@ -93,8 +103,7 @@ public static class ViewerScene
 
         Set(navigation, "_sceneDefaultSelectable", controls);
         Set(navigation, "_listOfInputSubmitPairs", pairs);
-        BuildViewer(canvas, undo);
-        BuildAxes();
+        buildRoot(canvas, undo);
     }
 
     /// <summary>

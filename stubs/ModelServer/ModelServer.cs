@@ -202,7 +202,7 @@ namespace Stubs
                             Guide = line.Substring(6).Trim();
                             break;
                         case "experience":
-                            _experiences.Add(new { ExperienceType = words[1], Name = words[2], File = words[2] });
+                            _experiences.Add(new { Id = ExperienceId(Id, words[2]), ExperienceType = words[1], Name = words[2], File = words[2] });
                             break;
                         case "part":
                             item = words[1].Split('/').Last();
@@ -238,8 +238,13 @@ namespace Stubs
                 {
                     diameter += (_max[axis] - _min[axis]) * (_max[axis] - _min[axis]);
                 }
-                return new { Id, Name, Guide, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { ExperienceType = "Layout", Name = name, File = name })) };
+                return new { Id, Name, Guide, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { Id = ExperienceId(Id, name), ExperienceType = "Layout", Name = name, File = name })) };
             }
+
+            /// <summary>
+            /// An experience's id, the same each time for a model's experience of that name.
+            /// </summary>
+            private static Guid ExperienceId(Guid model, string name) => new Guid(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(model + "/" + name)));
 
             private void Grow(float[] box)
             {

@@ -26,7 +26,7 @@ namespace XRServer
 
         public string SelectedComponent { get; private set; }
 
-        internal List<NetworkedBehaviourManager> Managers => _members.ConvertAll(member => member.Actions);
+        internal List<NetworkedBehaviourManager> Managers => _members.FindAll(member => member.Actions != null).ConvertAll(member => member.Actions);
 
         public static SessionServer Start()
         {
@@ -67,6 +67,22 @@ namespace XRServer
         }
 
         /// <summary>
+        /// Another user joins, from another machine: only their user object is here.
+        /// </summary>
+        public UserNetworkBehaviour AddRemoteUser(string userName)
+        {
+            Member member = new Member { PresenterChanged = isPresenter => { }, SessionEnded = () => { } };
+            member.User = Spawn<UserNetworkBehaviour>("User " + userName, member);
+            member.User._server = this;
+            _members.Add(member);
+            if (AnswersPresenter)
+            {
+                SetPresenter(_members[0]);
+            }
+            return member.User;
+        }
+
+        /// <summary>
         /// The user leaves: their objects go, their session ends, and if they presented the next
         /// user presents.
         /// </summary>
@@ -88,7 +104,7 @@ namespace XRServer
 
         internal void Load(string modelId, ExperienceType tallafenType, string tallafenId, bool useLayoutHeightOffset, string[] additionalExperienceIds)
         {
-            foreach (Member member in _members.ToArray())
+            foreach (Member member in _members.FindAll(joined => joined.ModelBehaviour != null))
             {
                 member.ModelBehaviour.LoadModel(tallafenType, additionalExperienceIds, modelId, tallafenId, useLayoutHeightOffset);
             }
@@ -97,13 +113,13 @@ namespace XRServer
         internal void SelectComponent(string instanceName)
         {
             SelectedComponent = instanceName;
-            _members.ForEach(member => member.ModelBehaviour.ComponentSelected(instanceName));
+            _members.FindAll(member => member.ModelBehaviour != null).ForEach(member => member.ModelBehaviour.ComponentSelected(instanceName));
         }
 
         internal void SetTransform(CADModelNetworkBehaviour from, Vector3 position, Vector3 rotation, float scale)
         {
             _transform = (position, rotation, scale);
-            _members.FindAll(member => member.Model != from).ForEach(member => member.ModelBehaviour.SetTransform(position, rotation, scale));
+            _members.FindAll(member => member.Model != from && member.ModelBehaviour != null).ForEach(member => member.ModelBehaviour.SetTransform(position, rotation, scale));
         }
 
         /// <summary>

@@ -34,6 +34,7 @@ namespace XR.Comments
         private Texture2D _capturedImage;
         private PlacedCommentAttachPoint _draftNote;
         private bool _hasComments;
+        private bool _hasInitialised;
         private OutlineEffect _highlight;
 
         public static BaseCommentsManager Instance { get; private set; }
@@ -48,7 +49,10 @@ namespace XR.Comments
         /// </summary>
         public bool HasComments => _hasComments;
 
-        public CommentsViewModel CommentsViewModel => _commentsVM;
+        /// <summary>
+        /// The view model, once the comments are initialised.
+        /// </summary>
+        public CommentsViewModel CommentsViewModel => _hasInitialised ? _commentsVM : null;
 
         /// <summary>
         /// The size of the comments placed on the model.
@@ -91,6 +95,7 @@ namespace XR.Comments
         /// </summary>
         public virtual void InitialiseComments()
         {
+            _hasInitialised = true;
             _cam = Camera.main.transform;
             _commentsVM.Initialise((CommentsManager)this, _commentsPanel);
             ApplicationManager.Instance.CommentsModeChanged -= OnCommentsModeChanged;
