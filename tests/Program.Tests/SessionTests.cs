@@ -21,12 +21,17 @@ public class SessionTests : TestScene
 
     private static MultiUserManager Session => MultiUserManager.Instance;
 
-    private static void StartSession(Action beforeJoining = null)
+    /// <summary>
+    /// Each session has a name of its own: the model server keeps the sessions saved.
+    /// </summary>
+    private static string StartSession(Action beforeJoining = null)
     {
-        Scenes.StartSession("Review", Guid.Empty, null);
+        string name = "Review " + Guid.NewGuid();
+        Scenes.StartSession(name, Guid.Empty, null);
         beforeJoining?.Invoke();
         RunUntil(() => NetworkClientMain.Instance.IsConnected || NetworkClientMain.Instance.IsError);
         Run("frames 2");
+        return name;
     }
 
     private static Guid ModelId(string name) => WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == name).Id;
@@ -35,21 +40,23 @@ public class SessionTests : TestScene
 
     /// <summary>
     /// What follows the checks: the user who picked is the load's originator, and the load that
-    /// arrives loads the model and starts the experience, then asks for the session's state.
+    /// arrives (loading marked incomplete before its check) loads the model and starts the
+    /// experience, then asks for the session's state. A layout's loading is completed by its scene.
     /// </summary>
     private static void LoadBehindTheChecks(Guid model, EMainExperienceType type = EMainExperienceType.Visualization, Guid experience = default, params Guid[] additive)
     {
+        ApplicationManager.Instance.SetEverythingLoaded(false);
         typeof(MultiUserManager).GetField("_isOriginatorOfLoad", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Session, true);
         Session.StartCoroutine(Session.LoadModel(model, additive.ToList()));
         NetworkClientMain.Instance.ExperienceBehaviour.StartExperience(type, experience.ToString(), false);
         NetworkClientMain.Instance.RequestState(type != EMainExperienceType.Layout);
-        RunUntil(() => !Session.IsLoading && ApplicationManager.Instance.IsEverythingLoaded || Find("Canvas/ErrorPanel").activeSelf);
+        RunUntil(() => !Session.IsLoading && (ApplicationManager.Instance.IsEverythingLoaded || type == EMainExperienceType.Layout) || Find("Canvas/ErrorPanel").activeSelf);
     }
 
     [Fact]
     public void EnteringShowsConnectingUntilTheServerAnswersAndFailsWithoutServerOrPresenter()
     {
-        Scenes.StartSession("Review", Guid.Empty, null);
+        Scenes.StartSession("Entering " + Guid.NewGuid(), Guid.Empty, null);
         Assert.Equal("Connecting to server...", Text("Canvas/ProgressPanel/Message"));
         RunUntil(() => Find("Canvas/ModelSelection/Rows/Bracket") != null);
         Assert.False(Find("Canvas/ProgressPanel").activeSelf);
@@ -106,5 +113,99 @@ public class SessionTests : TestScene
         Session.StartCoroutine(Session.LoadModel(Guid.NewGuid(), new List<Guid>()));
         RunUntil(() => Find("Canvas/ErrorPanel").activeSelf);
         Assert.Equal("Unrecognised File ID", Text("Canvas/ErrorPanel/Title"));
+    }
+
+    [Fact]
+    public void ALayoutLoadsItsSceneAndTheHostMenuInitialisesCommentsAndIsUnloadedOnSwitchingAuthoringAsksTheServer()
+    {
+        StartSession();
+        Guid gearbox = ModelId("Gearbox");
+        LoadBehindTheChecks(gearbox, EMainExperienceType.Layout, ExperienceOf("Gearbox", "Line 1").Id);
+        RunUntil(() => XR.ProductionLayout.ProductionLayoutManager.Instance != null && XR.ProductionLayout.ProductionLayoutManager.Instance.HasLayoutLoaded);
+        Assert.Contains("ExperienceLayout", EngineHost.LoadedScenes());
+        Assert.Equal(InteractionMenuMode.MultiUserHostProductionLayout, InteractionMenuManager.Instance.InteractionMenuMode);
+        Assert.NotNull(BaseCommentsManager.Instance.CommentsViewModel);
+
+        LoadBehindTheChecks(gearbox);
+        Assert.DoesNotContain("ExperienceLayout", EngineHost.LoadedScenes());
+        Assert.Equal(InteractionMenuMode.MultiUserHost, InteractionMenuManager.Instance.InteractionMenuMode);
+
+        ApplicationManager.Instance.OnStartAuthoringMode();
+        RunUntil(() => Find("Canvas/ErrorPanel").activeSelf);
+        Assert.Equal(("Experience License Check", "This machine holds no licence for ProductionLayout."), (Text("Canvas/ErrorPanel/Title"), Text("Canvas/ErrorPanel/Message")));
+    }
+
+    [Fact]
+    public void TheMenuActsOnTheModelAndAUserWhoDoesNotPresentAskingForTheSelectionLeaves()
+    {
+        StartSession();
+        LoadBehindTheChecks(Bracket);
+        Transform model = Find("Session/Model").transform;
+        model.localScale = Vector3.one * 2f;
+        model.localRotation = Quaternion.Euler(0f, 40f, 0f);
+        ApplicationManager.Instance.OnResetScale();
+        ApplicationManager.Instance.OnResetOrientation();
+        Assert.Equal((Vector3.one, Quaternion.identity), (model.localScale, model.localRotation));
+        ApplicationManager.Instance.OnSetViewDirection(XR.CADModel.ViewDirection.Back);
+        Assert.Equal(Quaternion.Euler(0f, 180f, 0f), model.localRotation);
+        ApplicationManager.Instance.OnShowMetaData(true, Bracket, "MESH_Base");
+        RunUntil(() => Text("Canvas/MetaDataPanel/Data").Contains("Steel"));
+
+        StartSession(() => SessionServer.Instance.AddRemoteUser("Ann"));
+        ApplicationManager.Instance.OnShowModelSelection();
+        RunUntil(() => Find("Canvas/SaveSession").activeSelf);
+        Run("click Canvas/SaveSession/No");
+        RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));
+        Assert.True(ApplicationManager.Instance.ShowMultiUserLobby);
+    }
+
+    [Fact]
+    public void ThePresentersUndoAllPutsTheModelBackAndShowsEveryPart()
+    {
+        StartSession();
+        LoadBehindTheChecks(Bracket);
+        Transform model = Find("Session/Model").transform;
+        Vector3 loaded = model.localPosition;
+        GameObject arm = AssemblyManager.Instance.RootNode.transform.Find("LeftArm").gameObject;
+        XR.Visibility.BaseHideShowManager.Instance.Hide(arm);
+        model.localPosition += Vector3.right;
+        model.localScale = Vector3.one * 3f;
+        Run("click Canvas/InteractionMenu/Modes/UndoAll");
+        Assert.Equal((loaded, Vector3.one), (model.localPosition, model.localScale));
+        Assert.True(arm.activeSelf);
+    }
+
+    [Fact]
+    public void LeavingAsksToSaveSavesClosesAndReturnsToTheLobbyAndAutoSavingDoesNotAsk()
+    {
+        string name = StartSession();
+        LoadBehindTheChecks(Bracket);
+        Run("click Canvas/InteractionMenu/Models", "click Canvas/ModelSelection/Exit");
+        RunUntil(() => Find("Canvas/SaveSession").activeSelf);
+        Run("click Canvas/SaveSession/Yes");
+        RunUntil(() => Text("Canvas/ProgressPanel/Message") == "Closing session...");
+        RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));
+        Assert.True(ApplicationManager.Instance.ShowMultiUserLobby);
+        (SessionData[] sessions, string error) = WebClientManager.Instance.GetSavedSessionsAsync(true, default).Result;
+        Assert.Equal(Bracket, sessions.First(session => session.name == name).modelId);
+
+        name = StartSession();
+        LoadBehindTheChecks(Bracket);
+        System.Collections.IEnumerator save = Session.AutoSaveCurrentSession();
+        Session.StartCoroutine(save);
+        RunUntil(() => EngineHost.Log.Contains("Warning: AutoSavedSession Complete"));
+        Session.ExitSession();
+        RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));
+        Assert.Contains(WebClientManager.Instance.GetSavedSessionsAsync(true, default).Result.Item1, session => session.name == name);
+    }
+
+    [Fact]
+    public void ALostConnectionShowsTheServerErrorAndClosingItLeaves()
+    {
+        StartSession();
+        Session.ClientDisconnected();
+        Assert.Equal(("Server Error", "Communication with the server has been lost.\nLeaving session."), (Text("Canvas/ErrorPanel/Title"), Text("Canvas/ErrorPanel/Message")));
+        Run("click Canvas/ErrorPanel/Close");
+        RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));
     }
 }
