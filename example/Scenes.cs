@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The scenes the program loads by name, and the player's start: the first scene loaded (the
@@ -26,7 +27,9 @@ public static class Scenes
         XR.External.MultiUserGlobalData.SessionName = sessionName;
         XR.External.MultiUserGlobalData.ModelId = modelId;
         XR.External.MultiUserGlobalData.Experience = experience;
-        Start("Session", true);
+        Start("SessionApplication", true);
+        SceneManager.LoadSceneAsync("Session", LoadSceneMode.Additive);
+        EngineHost.Frame();
     }
 
     private static void Start(string scene, bool withSessionServer)
@@ -39,6 +42,7 @@ public static class Scenes
         }
         EngineHost.NameLayer(ViewerScene.ModelLayer, "CADModel");
         EngineHost.RegisterScene("Viewer", ViewerScene.Build);
+        EngineHost.RegisterScene("SessionApplication", SessionScene.BuildApplication);
         EngineHost.RegisterScene("Session", SessionScene.Build);
         EngineHost.RegisterScene("WorldScene", global::WorldScene.Build);
         EngineHost.RegisterScene("ExperienceLayout", LayoutScene.Build);

@@ -12,17 +12,21 @@ using XR.Visibility;
 using static Inspector;
 
 /// <summary>
-/// Builds the multi-user session's scene as the scene file would: the viewer's managers, player,
-/// canvas and menus, with the session's root in place of the viewer's: MultiUserManager, the
-/// session's client and client manager, the model's view model and container, the comments,
-/// the save dialog, and the managers the session calls.
+/// Builds the multi-user session as the scene files would. The application's scene holds the
+/// viewer's managers, player, canvas and menus, and is loaded first (the comments manager reads
+/// the gaze manager as it is made); the session's scene is loaded beside it with the session's
+/// root in place of the viewer's: MultiUserManager, the session's client and client manager, the
+/// model's view model and container, the comments, the save dialog, and the managers the session
+/// calls.
 /// </summary>
 public static class SessionScene
 {
-    public static void Build() => ViewerScene.Build(BuildSession);
+    public static void BuildApplication() => ViewerScene.Build((canvas, undo) => { });
 
-    private static void BuildSession(Transform canvas, UndoManager undo)
+    public static void Build()
     {
+        Transform canvas = EngineHost.Find("Canvas").transform;
+        UndoManager undo = EngineHost.Find("ApplicationManager").GetComponent<UndoManager>();
         GameObject session = new GameObject("Session");
         CADModelViewModel model = Child("Model", session.transform).AddComponent<CADModelViewModel>();
         model.transform.localPosition = new Vector3(0f, 1.2f, 3f);

@@ -21,38 +21,6 @@ public class SessionTests : TestScene
 
     private static MultiUserManager Session => MultiUserManager.Instance;
 
-    /// <summary>
-    /// Each session has a name of its own: the model server keeps the sessions saved.
-    /// </summary>
-    private static string StartSession(Action beforeJoining = null)
-    {
-        string name = "Review " + Guid.NewGuid();
-        Scenes.StartSession(name, Guid.Empty, null);
-        beforeJoining?.Invoke();
-        RunUntil(() => NetworkClientMain.Instance.IsConnected || NetworkClientMain.Instance.IsError);
-        Run("frames 2");
-        return name;
-    }
-
-    private static Guid ModelId(string name) => WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == name).Id;
-
-    private static Experience ExperienceOf(string model, string name) => WebClientManager.Instance.GetModelsAsync().Result.First(file => file.Name == model).GetExperienceByName(name);
-
-    /// <summary>
-    /// What follows the checks: the user who picked is the load's originator, and the load that
-    /// arrives (loading marked incomplete before its check) loads the model and starts the
-    /// experience, then asks for the session's state. A layout's loading is completed by its scene.
-    /// </summary>
-    private static void LoadBehindTheChecks(Guid model, EMainExperienceType type = EMainExperienceType.Visualization, Guid experience = default, params Guid[] additive)
-    {
-        ApplicationManager.Instance.SetEverythingLoaded(false);
-        typeof(MultiUserManager).GetField("_isOriginatorOfLoad", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Session, true);
-        Session.StartCoroutine(Session.LoadModel(model, additive.ToList()));
-        NetworkClientMain.Instance.ExperienceBehaviour.StartExperience(type, experience.ToString(), false);
-        NetworkClientMain.Instance.RequestState(type != EMainExperienceType.Layout);
-        RunUntil(() => !Session.IsLoading && (ApplicationManager.Instance.IsEverythingLoaded || type == EMainExperienceType.Layout) || Find("Canvas/ErrorPanel").activeSelf);
-    }
-
     [Fact]
     public void EnteringShowsConnectingUntilTheServerAnswersAndFailsWithoutServerOrPresenter()
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using XR.MultiUserClient;
 using System.Threading.Tasks;
 using UnityEngine;
 using XR.Assembly;
@@ -76,6 +77,38 @@ public abstract class TestScene
         AssemblyManager.Instance.GetAllComponents(components);
         Find("Viewer/HideShow").GetComponent<HideShowManager>().SetInitialInstances(components);
         return model;
+    }
+
+    /// <summary>
+    /// Each session has a name of its own: the model server keeps the sessions saved.
+    /// </summary>
+    protected static string StartSession(Action beforeJoining = null)
+    {
+        string name = "Review " + Guid.NewGuid();
+        Scenes.StartSession(name, Guid.Empty, null);
+        beforeJoining?.Invoke();
+        RunUntil(() => NetworkClientMain.Instance.IsConnected || NetworkClientMain.Instance.IsError);
+        Run("frames 2");
+        return name;
+    }
+
+    protected static Guid ModelId(string name) => WebClientManager.Instance.GetModelsAsync().Result.First(model => model.Name == name).Id;
+
+    protected static Experience ExperienceOf(string model, string name) => WebClientManager.Instance.GetModelsAsync().Result.First(file => file.Name == model).GetExperienceByName(name);
+
+    /// <summary>
+    /// What follows the checks: the user who picked is the load's originator, and the load that
+    /// arrives (loading marked incomplete before its check) loads the model and starts the
+    /// experience, then asks for the session's state. A layout's loading is completed by its scene.
+    /// </summary>
+    protected static void LoadBehindTheChecks(Guid model, EMainExperienceType type = EMainExperienceType.Visualization, Guid experience = default, params Guid[] additive)
+    {
+        ApplicationManager.Instance.SetEverythingLoaded(false);
+        typeof(MultiUserManager).GetField("_isOriginatorOfLoad", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(MultiUserManager.Instance, true);
+        MultiUserManager.Instance.StartCoroutine(MultiUserManager.Instance.LoadModel(model, additive.ToList()));
+        NetworkClientMain.Instance.ExperienceBehaviour.StartExperience(type, experience.ToString(), false);
+        NetworkClientMain.Instance.RequestState(type != EMainExperienceType.Layout);
+        RunUntil(() => !MultiUserManager.Instance.IsLoading && (ApplicationManager.Instance.IsEverythingLoaded || type == EMainExperienceType.Layout) || Find("Canvas/ErrorPanel").activeSelf);
     }
 
     /// <summary>
