@@ -108,6 +108,8 @@ namespace XRServer
 
         public bool IsActiveHost { get; internal set; }
 
+        public string UserName { get; internal set; }
+
         public void LoadServerRpc(string modelId, ExperienceType tallafenType, string tallafenId, bool useLayoutHeightOffset = false, string[] additionalExperienceIds = null)
         {
             _server.Load(modelId, tallafenType, tallafenId, useLayoutHeightOffset, additionalExperienceIds);

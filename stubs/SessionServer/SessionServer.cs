@@ -46,12 +46,11 @@ namespace XRServer
         /// </summary>
         public UserNetworkBehaviour Join(IClientServer client, string userName, Action<bool> presenterChanged, Action sessionEnded)
         {
-            Member member = new Member { PresenterChanged = presenterChanged, SessionEnded = sessionEnded };
-            member.User = Spawn<UserNetworkBehaviour>("User " + userName, member);
-            member.User._server = this;
+            Member member = new Member { Client = client, PresenterChanged = presenterChanged, SessionEnded = sessionEnded };
+            member.User = SpawnUser(userName, member);
             member.User.IsLocalPlayer = true;
-            client.CreateBehaviour<IUserBehaviour>(member.User);
             _members.Add(member);
+            _members.ForEach(joined => client.CreateBehaviour<IUserBehaviour>(joined.User));
             if (AnswersPresenter)
             {
                 SetPresenter(_members[0]);
@@ -67,14 +66,15 @@ namespace XRServer
         }
 
         /// <summary>
-        /// Another user joins, from another machine: only their user object is here.
+        /// Another user joins, from another machine: their user object, where they stand, is
+        /// made known to the users here.
         /// </summary>
         public UserNetworkBehaviour AddRemoteUser(string userName)
         {
             Member member = new Member { PresenterChanged = isPresenter => { }, SessionEnded = () => { } };
-            member.User = Spawn<UserNetworkBehaviour>("User " + userName, member);
-            member.User._server = this;
+            member.User = SpawnUser(userName, member);
             _members.Add(member);
+            _members.FindAll(joined => joined.Client != null).ForEach(joined => joined.Client.CreateBehaviour<IUserBehaviour>(member.User));
             if (AnswersPresenter)
             {
                 SetPresenter(_members[0]);
@@ -148,6 +148,14 @@ namespace XRServer
             }
         }
 
+        private UserNetworkBehaviour SpawnUser(string userName, Member member)
+        {
+            UserNetworkBehaviour user = Spawn<UserNetworkBehaviour>("User " + userName, member);
+            user._server = this;
+            user.UserName = userName;
+            return user;
+        }
+
         private T Spawn<T>(string name, Member member) where T : NetworkBehaviour
         {
             T behaviour = new GameObject(name).AddComponent<T>();
@@ -161,6 +169,7 @@ namespace XRServer
         /// </summary>
         private sealed class Member
         {
+            public IClientServer Client;
             public UserNetworkBehaviour User;
             public NetworkedBehaviourManager Actions;
             public CADModelNetworkBehaviour Model;

@@ -34,10 +34,24 @@ namespace Unity.Netcode
         /// </summary>
         public bool IsOwner { get; internal set; }
 
+        private ulong _networkObjectId;
+
         /// <summary>
-        /// The session's id of the object.
+        /// The session's id of the object, which every network behaviour on it shares (a behaviour
+        /// added later takes it from the others).
         /// </summary>
-        public ulong NetworkObjectId { get; internal set; }
+        public ulong NetworkObjectId
+        {
+            get
+            {
+                if (_networkObjectId == 0)
+                {
+                    _networkObjectId = System.Array.Find(GetComponents<NetworkBehaviour>(), behaviour => behaviour._networkObjectId != 0)?._networkObjectId ?? 0;
+                }
+                return _networkObjectId;
+            }
+            internal set { _networkObjectId = value; }
+        }
     }
 }
 

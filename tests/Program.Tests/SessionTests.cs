@@ -176,4 +176,40 @@ public class SessionTests : TestScene
         Run("click Canvas/ErrorPanel/Close");
         RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));
     }
+
+    private static ClientNetworkBehaviour Joined(string userName)
+    {
+        UserNetworkBehaviour user = SessionServer.Instance.AddRemoteUser(userName);
+        user.transform.position = new Vector3(4f, 1.7f, -2f);
+        return user.GetComponent<ClientNetworkBehaviour>();
+    }
+
+    [Fact]
+    public void SpectatingAnotherUserViewsFromTheirAvatarUntilStoppedOrTheyLeave()
+    {
+        StartSession();
+        ClientNetworkBehaviour ann = Joined("Ann");
+        MultiUserSpectate.Instance.StartSpectatingUser(ann);
+        Assert.Equal(new Vector3(4f, 1.7f, -2f), ApplicationManager.Instance.CurrentViewCamera.transform.position);
+        Assert.Equal("Spectating User Ann", Text("Canvas/SpectatingOverlay/Status"));
+        MultiUserSpectate.Instance.StopSpectating();
+        Assert.Same(Find("Player/FPSCamera").GetComponent<Camera>(), ApplicationManager.Instance.CurrentViewCamera);
+
+        MultiUserSpectate.Instance.StartSpectatingUser(ann);
+        SessionServer.Instance.Leave(ann.GetComponent<UserNetworkBehaviour>());
+        Run("frames 1");
+        Assert.False(Find("Canvas/SpectatingOverlay").activeSelf);
+        Assert.False(ApplicationManager.Instance.IsSpectating);
+    }
+
+    [Fact]
+    public void ShowAvatarsShowsAndHidesTheOtherUsersAvatar()
+    {
+        StartSession();
+        ClientNetworkBehaviour ann = Joined("Ann");
+        Run("click Canvas/InteractionMenu/Settings/ShowAvatars");
+        Assert.False(ann.transform.Find("Avatar").gameObject.activeSelf);
+        Run("click Canvas/InteractionMenu/Settings/ShowAvatars");
+        Assert.True(ann.transform.Find("Avatar").gameObject.activeSelf);
+    }
 }

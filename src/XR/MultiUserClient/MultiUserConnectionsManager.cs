@@ -20,6 +20,17 @@ namespace XR.MultiUserClient
 
         public Dictionary<ulong, ClientNetworkBehaviour> GetCurrentConnections() => _connections;
 
+        public void AddConnection(ClientNetworkBehaviour user) => _connections[user.NetworkObjectId] = user;
+
+        /// <summary>
+        /// A user leaving is told to the listeners.
+        /// </summary>
+        public void RemoveConnection(ClientNetworkBehaviour user)
+        {
+            _connections.Remove(user.NetworkObjectId);
+            UserDisconnected?.Invoke(user);
+        }
+
         private void Awake()
         {
             Instance = this;

@@ -12,5 +12,17 @@ namespace XR.MultiUserClient
         public string UserName { get; set; }
 
         public void SetAvatarState(bool isShowing) => _avatar.SetActive(isShowing);
+
+        /// <summary>
+        /// A user made in the session has a blank avatar where they stand.
+        /// </summary>
+        private void Awake()
+        {
+            if (_avatar == null)
+            {
+                _avatar = new GameObject("Avatar");
+                _avatar.transform.SetParent(transform, false);
+            }
+        }
     }
 }
