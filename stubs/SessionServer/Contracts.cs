@@ -96,6 +96,12 @@ namespace XRServer
         void SetTransform(Vector3 position, Vector3 rotation, float scale);
 
         void ComponentSelected(string instanceName);
+
+        void ComponentHidden(string instanceName);
+
+        void ComponentShown(string instanceName);
+
+        void ComponentAllShown();
     }
 
     /// <summary>
@@ -161,6 +167,8 @@ namespace XRServer
         {
             _server.Managers.ForEach(manager => manager.AnyActionReceived?.Invoke(behaviourType, modelRef, actionId, bools, ints, strings, vector3s));
         }
+
+        public void SetInstanceVisibilityServerRpc(bool isVisible, string instanceName) => _server.SetVisibility(this, isVisible, instanceName);
 
         public void IntStringActionServerRpc(int behaviourType, int modelRef, int actionId, int value, string text)
         {

@@ -69,17 +69,18 @@ namespace XRServer
         /// Another user joins, from another machine: their user object, where they stand, is
         /// made known to the users here.
         /// </summary>
-        public UserNetworkBehaviour AddRemoteUser(string userName)
+        public RemoteUser AddRemoteUser(string userName)
         {
-            Member member = new Member { PresenterChanged = isPresenter => { }, SessionEnded = () => { } };
-            member.User = SpawnUser(userName, member);
+            RemoteUser remote = new RemoteUser(this);
+            Member member = new Member { PresenterChanged = isPresenter => { }, SessionEnded = () => { }, ModelBehaviour = remote.Model };
+            member.User = remote.User = SpawnUser(userName, member);
             _members.Add(member);
             _members.FindAll(joined => joined.Client != null).ForEach(joined => joined.Client.CreateBehaviour<IUserBehaviour>(member.User));
             if (AnswersPresenter)
             {
                 SetPresenter(_members[0]);
             }
-            return member.User;
+            return remote;
         }
 
         /// <summary>
@@ -110,6 +111,29 @@ namespace XRServer
             }
         }
 
+        /// <summary>
+        /// A part the presenter hid or showed reaches the other users' models.
+        /// </summary>
+        internal void SetVisibility(NetworkedBehaviourManager from, bool isVisible, string instanceName)
+        {
+            foreach (Member member in _members.FindAll(joined => joined.Actions != from && joined.ModelBehaviour != null))
+            {
+                if (isVisible)
+                {
+                    member.ModelBehaviour.ComponentShown(instanceName);
+                }
+                else
+                {
+                    member.ModelBehaviour.ComponentHidden(instanceName);
+                }
+            }
+        }
+
+        internal void SendFrom(ICADModel from, Action<ICADModel> send)
+        {
+            _members.FindAll(member => member.ModelBehaviour != null && member.ModelBehaviour != from).ForEach(member => send(member.ModelBehaviour));
+        }
+
         internal void SelectComponent(string instanceName)
         {
             SelectedComponent = instanceName;
@@ -118,8 +142,16 @@ namespace XRServer
 
         internal void SetTransform(CADModelNetworkBehaviour from, Vector3 position, Vector3 rotation, float scale)
         {
+            SetTransform(_members.Find(member => member.Model == from).ModelBehaviour, position, rotation, scale);
+        }
+
+        /// <summary>
+        /// The model transform a user sends reaches the other users' models.
+        /// </summary>
+        internal void SetTransform(ICADModel from, Vector3 position, Vector3 rotation, float scale)
+        {
             _transform = (position, rotation, scale);
-            _members.FindAll(member => member.Model != from && member.ModelBehaviour != null).ForEach(member => member.ModelBehaviour.SetTransform(position, rotation, scale));
+            SendFrom(from, model => model.SetTransform(position, rotation, scale));
         }
 
         /// <summary>

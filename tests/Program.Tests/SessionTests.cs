@@ -179,7 +179,7 @@ public class SessionTests : TestScene
 
     private static ClientNetworkBehaviour Joined(string userName)
     {
-        UserNetworkBehaviour user = SessionServer.Instance.AddRemoteUser(userName);
+        UserNetworkBehaviour user = SessionServer.Instance.AddRemoteUser(userName).User;
         user.transform.position = new Vector3(4f, 1.7f, -2f);
         return user.GetComponent<ClientNetworkBehaviour>();
     }
@@ -211,5 +211,59 @@ public class SessionTests : TestScene
         Assert.False(ann.transform.Find("Avatar").gameObject.activeSelf);
         Run("click Canvas/InteractionMenu/Settings/ShowAvatars");
         Assert.True(ann.transform.Find("Avatar").gameObject.activeSelf);
+    }
+
+    private static GameObject Part(string name) => AssemblyManager.Instance.RootNode.transform.Find(name).gameObject;
+
+    /// <summary>
+    /// The load locks the cursor; the user frees it and points at the part.
+    /// </summary>
+    private static void PointAtPart(string name)
+    {
+        PlayerManager.Instance.MouseLocked = false;
+        Run(PointAt(Part(name).GetComponent<XR.CADModel.MeshNodeViewModel>().RendererBounds.center), "frames 1");
+    }
+
+    [Fact]
+    public void ThePresentersHideByKeyReachesTheOthersAndTheirKeysDoNothing()
+    {
+        StartSession();
+        RemoteUser ann = SessionServer.Instance.AddRemoteUser("Ann");
+        LoadBehindTheChecks(Bracket);
+        PointAtPart("LeftArm");
+        Run("button Hide Component", "frames 1");
+        Assert.False(Part("LeftArm").activeSelf);
+        Assert.Contains("LeftArm", ann.Model.HiddenComponents);
+
+        StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
+        LoadBehindTheChecks(Bracket);
+        PointAtPart("Base");
+        Run("button Hide Component", "frames 1");
+        Assert.True(Part("Base").activeSelf);
+        ann.HideComponent("LeftArm");
+        Assert.False(Part("LeftArm").activeSelf);
+        ann.SelectComponent("Base");
+        Assert.True(Part("Base").GetComponent<XR.General.OutlineEffect>().enabled);
+    }
+
+    [Fact]
+    public void ThePresentersModelMovesReachTheServerAndTheOtherUsersModelFollowsWhatItReceives()
+    {
+        StartSession();
+        RemoteUser ann = SessionServer.Instance.AddRemoteUser("Ann");
+        LoadBehindTheChecks(Bracket);
+        Transform container = Find("Session/Model/ModelContainer").transform;
+        container.localPosition = new Vector3(1f, 0f, 0f);
+        Run("frames 6");
+        Assert.Equal(new Vector3(1f, 0f, 0f), ann.Model.Position);
+
+        StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
+        LoadBehindTheChecks(Bracket);
+        container = Find("Session/Model/ModelContainer").transform;
+        ann.MoveModel(new Vector3(0f, 2f, 0f), Vector3.zero, 1f);
+        Run("frames 3");
+        Assert.InRange(container.localPosition.y, 0.1f, 1.9f);
+        Run("frames 120");
+        Assert.Equal(new Vector3(0f, 2f, 0f), container.localPosition);
     }
 }

@@ -37,6 +37,19 @@ namespace XR.MultiUserClient
             SessionServer.Instance?.Leave(LocalUserBehaviour);
         }
 
+        /// <summary>
+        /// The model and the pointers are hosted by the presenter.
+        /// </summary>
+        private void OnPresenterChanged(bool isPresenter)
+        {
+            if (ModelBehaviour != null)
+            {
+                ModelBehaviour.IsHosting = isPresenter;
+            }
+            _pointers.ForEach(pointer => pointer.IsHosting = isPresenter);
+            SetPresenter(isPresenter);
+        }
+
         protected override void Awake()
         {
             base.Awake();
@@ -54,7 +67,7 @@ namespace XR.MultiUserClient
                 Error = "No session server answered.";
                 yield break;
             }
-            LocalUserBehaviour = SessionServer.Instance.Join(_clientManager, _userName, SetPresenter, () => HasShutdown = true);
+            LocalUserBehaviour = SessionServer.Instance.Join(_clientManager, _userName, OnPresenterChanged, () => HasShutdown = true);
             IsConnected = true;
         }
     }

@@ -1,11 +1,31 @@
 using UnityEngine;
+using XR.Visibility;
+using XRServer;
 
 namespace XR.MultiUserClient
 {
     /// <summary>
-    /// Shares the parts hidden and shown with the session's other users.
+    /// Shares the parts the presenter hides and shows with the session's other users: it is the
+    /// application's listener of them while it lives.
     /// </summary>
-    public class NetworkedHideShowBehaviour : MonoBehaviour
+    public class NetworkedHideShowBehaviour : MonoBehaviour, IHideShowActionListener
     {
+        public void SetInstanceVisibility(bool isVisible, string instanceName)
+        {
+            GetComponent<NetworkedBehaviourManager>().SetInstanceVisibilityServerRpc(isVisible, instanceName);
+        }
+
+        private void Awake()
+        {
+            ApplicationManager.Instance.HideShowActionListener = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (ApplicationManager.Instance != null && ApplicationManager.Instance.HideShowActionListener == (IHideShowActionListener)this)
+            {
+                ApplicationManager.Instance.HideShowActionListener = null;
+            }
+        }
     }
 }
