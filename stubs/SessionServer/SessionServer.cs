@@ -59,6 +59,7 @@ namespace XRServer
             member.Model._server = this;
             member.Model.IsOwner = member.User.IsActiveHost;
             member.ModelBehaviour = client.CreateBehaviour<ICADModel>(member.Model);
+            SpawnPointer(member);
             member.Actions = Spawn<NetworkedBehaviourManager>("Actions " + userName, member);
             member.Actions._server = this;
             client.CreateBehaviour<INetworkedActionManager>(member.Actions);
@@ -76,6 +77,7 @@ namespace XRServer
             member.User = remote.User = SpawnUser(userName, member);
             _members.Add(member);
             _members.FindAll(joined => joined.Client != null).ForEach(joined => joined.Client.CreateBehaviour<IUserBehaviour>(member.User));
+            SpawnPointer(member);
             if (AnswersPresenter)
             {
                 SetPresenter(_members[0]);
@@ -178,6 +180,16 @@ namespace XRServer
                 }
                 member.PresenterChanged(member == presenter);
             }
+        }
+
+        /// <summary>
+        /// A user's primary pointer, whose behaviour each client here makes.
+        /// </summary>
+        private void SpawnPointer(Member member)
+        {
+            PointerNetworkBehaviour pointer = Spawn<PointerNetworkBehaviour>("Pointer " + member.User.UserName, member);
+            pointer.IsPrimaryPointer.Value = true;
+            _members.FindAll(joined => joined.Client != null).ForEach(joined => joined.Client.CreateBehaviour<IPointerBehaviour>(pointer));
         }
 
         private UserNetworkBehaviour SpawnUser(string userName, Member member)

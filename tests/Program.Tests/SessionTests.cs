@@ -266,4 +266,51 @@ public class SessionTests : TestScene
         Run("frames 120");
         Assert.Equal(new Vector3(0f, 2f, 0f), container.localPosition);
     }
+
+    [Fact]
+    public void TheServersObjectsGetTheClientsComponentsAndEachActionTypeItsBehaviour()
+    {
+        StartSession();
+        Assert.NotNull(NetworkClientMain.Instance.LocalUserBehaviour.GetComponent<ClientNetworkBehaviour>());
+        Assert.True(NetworkClientMain.Instance.ModelBehaviour.IsHosting);
+        PointerNetworkBehaviour pointer = UnityEngine.Object.FindObjectsOfType<PointerNetworkBehaviour>()[0];
+        Assert.Equal(LaserVisualState.ReticleOnly, pointer.CurrentLaserVisualState.Value);
+        Assert.True(pointer.GetComponentInChildren<PointerBehaviour>().IsHosting);
+        Assert.Equal(typeof(NetworkedHideShowBehaviour), NetworkClientMain.Instance.ClientManager.GetNetworkBehaviour(NetworkedActionType.HideShow));
+        Assert.NotNull(NetworkClientMain.Instance.ExperienceBehaviour.GetComponent<XR.ProductionLayout.NetworkedLayoutBehaviour>());
+        Assert.NotNull(NetworkClientMain.Instance.ExperienceBehaviour.GetComponent<NetworkedUndoBehaviour>());
+    }
+
+    [Fact]
+    public void TransmittingThePointerSetsItsStateAndTellsItsListeners()
+    {
+        StartSession();
+        bool told = false;
+        Session.TransmittingPointerAction += isTransmitting => told = isTransmitting;
+        Session.TransmitClientPointer(true);
+        Assert.True(Session.IsTransmittingPointer && told);
+    }
+
+    [Fact]
+    public void ThePresentersClickHidesOrShowsInfoByModeAndHoverShowsTheTooltipAnotherUserOnlyGetsInfo()
+    {
+        StartSession();
+        LoadBehindTheChecks(Bracket);
+        Run("click Canvas/InteractionMenu/Modes/SelectToHide");
+        PointAtPart("LeftArm");
+        Assert.True(Find("Canvas/PointerTooltip/Text").activeSelf);
+        Run("hold Primary Click", "release Primary Click");
+        Assert.False(Part("LeftArm/MESH_LeftArm").activeSelf);
+
+        StartSession(() => SessionServer.Instance.AddRemoteUser("Ann"));
+        LoadBehindTheChecks(Bracket);
+        Run("click Canvas/InteractionMenu/Modes/SelectToHide");
+        PointAtPart("LeftArm");
+        Run("hold Primary Click", "release Primary Click");
+        Assert.True(Part("LeftArm/MESH_LeftArm").activeSelf);
+        Run("click Canvas/InteractionMenu/Modes/ShowInfo");
+        PointAtPart("LeftArm");
+        Run("hold Primary Click", "release Primary Click");
+        RunUntil(() => Text("Canvas/MetaDataPanel/Data").Contains("Aluminium"));
+    }
 }
