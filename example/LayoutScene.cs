@@ -23,6 +23,7 @@ public static class LayoutScene
         ProductionLayoutManager manager = Set(layout.AddComponent<ProductionLayoutManager>(), "_poseablePrefab", PoseablePrefab());
         Set(manager, "_saveCustomNamePanel", BuildSavePanel());
         Child("Components", layout.transform).AddComponent<ComponentManager>();
+        layout.AddComponent<LayoutActionHandler>();
         Set(layout.AddComponent<GroupingManager>(), "_groupMaterial", new Material("Group"));
         GameObject floorIndicator = Child("FloorIndicator", layout.transform);
         floorIndicator.AddComponent<MeshRenderer>();

@@ -165,7 +165,12 @@ namespace XRServer
 
         public void AnyActionServerRpc(int behaviourType, int modelRef, int actionId, bool[] bools, int[] ints, string[] strings, Vector3[] vector3s)
         {
-            _server.Managers.ForEach(manager => manager.AnyActionReceived?.Invoke(behaviourType, modelRef, actionId, bools, ints, strings, vector3s));
+            _server.Managers.ForEach(manager => manager.Receive(behaviourType, modelRef, actionId, bools, ints, strings, vector3s));
+        }
+
+        internal void Receive(int behaviourType, int modelRef, int actionId, bool[] bools, int[] ints, string[] strings, Vector3[] vector3s)
+        {
+            AnyActionReceived?.Invoke(behaviourType, modelRef, actionId, bools, ints, strings, vector3s);
         }
 
         public void SetInstanceVisibilityServerRpc(bool isVisible, string instanceName) => _server.SetVisibility(this, isVisible, instanceName);

@@ -29,6 +29,14 @@ namespace XRServer
 
         public void MoveModel(Vector3 position, Vector3 rotation, float scale) => _server.SetTransform(Model, position, rotation, scale);
 
+        /// <summary>
+        /// An action of theirs, such as a layout's, for every user's action manager.
+        /// </summary>
+        public void SendAnyAction(int behaviourType, int modelRef, int actionId, bool[] bools, int[] ints, string[] strings, Vector3[] vector3s)
+        {
+            _server.Managers.ForEach(manager => manager.Receive(behaviourType, modelRef, actionId, bools, ints, strings, vector3s));
+        }
+
         public void Leave() => _server.Leave(User);
     }
 

@@ -313,4 +313,30 @@ public class SessionTests : TestScene
         Run("hold Primary Click", "release Primary Click");
         RunUntil(() => Text("Canvas/MetaDataPanel/Data").Contains("Aluminium"));
     }
+
+    [Fact]
+    public void InALayoutPointCloudsAndTheProjectComeBackThroughTheServerAndThePresentersPoseReachesThisUser()
+    {
+        RemoteUser ann = null;
+        StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
+        LoadBehindTheChecks(ModelId("Gearbox"), EMainExperienceType.Layout, ExperienceOf("Gearbox", "Line 1").Id);
+        RunUntil(() => XR.ProductionLayout.ProductionLayoutManager.Instance != null && XR.ProductionLayout.ProductionLayoutManager.Instance.HasLayoutLoaded);
+        string controls = "Layout/Components/Operator/Poseable(Clone)";
+        Assert.False(Find(controls + "/PoseUIManager/PoseUI").activeSelf);
+        ann.SendAnyAction((int)BHVR_TYPE.LAYOUT_ACTION, 0, (int)Theorem.Collaboration.LayoutAction.PoseChange, new bool[0], new[] { 6, 1 }, new string[0], new Vector3[0]);
+        Assert.Equal(1, Find(controls).GetComponent<Animator>().GetInteger("PoseIndex"));
+
+        XR.ProductionLayout.NetworkedLayoutBehaviour layout = NetworkClientMain.Instance.ExperienceBehaviour.GetComponent<XR.ProductionLayout.NetworkedLayoutBehaviour>();
+        XR.ProductionLayout.LayoutActionHandler handler = Find("Layout").GetComponent<XR.ProductionLayout.LayoutActionHandler>();
+        Guid cloud = Guid.NewGuid();
+        layout.PointCloudAdd(3, cloud, 2);
+        layout.OpenCintooProject("Hall");
+        Assert.Equal(((cloud, 2u), "Hall"), (handler.PointClouds[3], handler.CintooProject));
+        layout.PointCloudRemove(3);
+        layout.CloseCintooProject();
+        Assert.Equal((0, ""), (handler.PointClouds.Count, handler.CintooProject));
+
+        ann.Leave();
+        Assert.True(Find(controls + "/PoseUIManager/PoseUI").activeSelf);
+    }
 }

@@ -1,4 +1,6 @@
+using System;
 using UnityEngine;
+using XR.CharactersPosed;
 using XR.ProductionLayout;
 using XRServer;
 
@@ -6,7 +8,8 @@ namespace Theorem.Collaboration
 {
     /// <summary>
     /// Shares the layout's actions: what the user's action manager receives for the layout is
-    /// performed on the layout's action handler.
+    /// performed on the layout's action handler; a posed character's pose change is sent, and one
+    /// received poses the character. It is the application's listener of the layout's changes.
     /// </summary>
     public class BaseNetworkedLayoutBehaviour : MonoBehaviour
     {
@@ -15,7 +18,16 @@ namespace Theorem.Collaboration
 
         public virtual void PerformAnyAction(int modelRef, int actionId, bool[] bools, int[] ints, string[] strings, Vector3[] vector3s)
         {
-            Debug.LogWarning("Layout action not handled: " + actionId);
+            if (actionId != (int)LayoutAction.PoseChange)
+            {
+                Debug.LogWarning("Layout action not handled: " + actionId);
+                return;
+            }
+            PoseController poseable = Array.Find(FindObjectsOfType<PoseController>(), controller => controller.ComponentInstance.InstanceId == ints[0]);
+            if (poseable != null)
+            {
+                poseable.ChangePose(ints[1]);
+            }
         }
 
         public virtual void PerformIntStringAction(int modelRef, int actionId, int value, string text)
@@ -25,10 +37,12 @@ namespace Theorem.Collaboration
 
         public void PoseablePoseChange(int instanceId, int poseIndex)
         {
+            _networkedBehaviourManager.AnyActionServerRpc((int)BHVR_TYPE.LAYOUT_ACTION, 0, (int)LayoutAction.PoseChange, new bool[0], new[] { instanceId, poseIndex }, new string[0], new Vector3[0]);
         }
 
         private void Awake()
         {
+            ApplicationManager.Instance.LayoutActionListener = this as ILayoutActionListener;
             _networkedBehaviourManager = GetComponent<NetworkedBehaviourManager>();
             _networkedBehaviourManager.AnyActionReceived += (type, modelRef, actionId, bools, ints, strings, vector3s) =>
             {

@@ -6,6 +6,7 @@ namespace Theorem.Collaboration
     public enum LayoutAction
     {
         AddPointCloud,
-        RemovePointCloud
+        RemovePointCloud,
+        PoseChange
     }
 }
