@@ -225,7 +225,7 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void ThePresentersHideByKeyReachesTheOthersAndTheirKeysDoNothing()
+    public void ThePresentersHideAndShowByKeyReachTheOthersWithUndoAndTheirKeysDoNothing()
     {
         StartSession();
         RemoteUser ann = SessionServer.Instance.AddRemoteUser("Ann");
@@ -234,6 +234,14 @@ public class SessionTests : TestScene
         Run("button Hide Component", "frames 1");
         Assert.False(Part("LeftArm").activeSelf);
         Assert.Contains("LeftArm", ann.Model.HiddenComponents);
+        Run("button Show Component", "frames 1");
+        Assert.True(Part("LeftArm").activeSelf);
+        Assert.Empty(ann.Model.HiddenComponents);
+        Run("click Canvas/InteractionMenu/Modes/Undo");
+        Assert.False(Part("LeftArm").activeSelf);
+        Run("button Show All Components", "frames 1");
+        Assert.True(Part("LeftArm").activeSelf);
+        Assert.Empty(ann.Model.HiddenComponents);
 
         StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
         LoadBehindTheChecks(Bracket);

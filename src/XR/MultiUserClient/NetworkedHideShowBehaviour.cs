@@ -10,9 +10,15 @@ namespace XR.MultiUserClient
     /// </summary>
     public class NetworkedHideShowBehaviour : MonoBehaviour, IHideShowActionListener
     {
+        /// <summary>
+        /// Only the presenter's changes are shared; the others' copy the presenter's.
+        /// </summary>
         public void SetInstanceVisibility(bool isVisible, string instanceName)
         {
-            GetComponent<NetworkedBehaviourManager>().SetInstanceVisibilityServerRpc(isVisible, instanceName);
+            if (NetworkClientMain.Instance.IsPresenter)
+            {
+                GetComponent<NetworkedBehaviourManager>().SetInstanceVisibilityServerRpc(isVisible, instanceName);
+            }
         }
 
         private void Awake()

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
 using XR.CADModel;
+using XR.UndoRedo;
 
 namespace XR.Visibility
 {
@@ -24,18 +25,24 @@ namespace XR.Visibility
         }
 
         /// <summary>
-        /// Hides a component; the flags are whether the hide can be undone and is sent on to the
-        /// session, neither of which a single user has.
+        /// Hides a component; the flags are whether the session's listener is told (it shares what
+        /// the presenter does) and whether the hide can be undone.
         /// </summary>
-        public Task Hide(GameObject component, bool addToUndo, bool sendToSession) => Hide(component);
+        public Task Hide(GameObject component, bool notifySession, bool addToUndo)
+        {
+            Hide(component);
+            Changed(new List<GameObject> { component }, false, notifySession, addToUndo);
+            return Task.CompletedTask;
+        }
 
         /// <summary>
-        /// Shows a hidden component.
+        /// Shows a hidden component, with the same flags.
         /// </summary>
-        public Task Show(GameObject component, bool addToUndo, bool sendToSession)
+        public Task Show(GameObject component, bool notifySession, bool addToUndo)
         {
             _hidden.Remove(component);
             component.SetActive(true);
+            Changed(new List<GameObject> { component }, true, notifySession, addToUndo);
             return Task.CompletedTask;
         }
 
@@ -46,9 +53,7 @@ namespace XR.Visibility
         {
             if (_hidden.Count > 0)
             {
-                GameObject component = _hidden[_hidden.Count - 1];
-                _hidden.RemoveAt(_hidden.Count - 1);
-                component.SetActive(true);
+                Show(_hidden[_hidden.Count - 1], true, addToUndo);
             }
         }
 
@@ -57,8 +62,10 @@ namespace XR.Visibility
         /// </summary>
         public void ShowAll(bool addToUndo = true)
         {
+            List<GameObject> shown = new List<GameObject>(_hidden);
             _hidden.ForEach(component => component.SetActive(true));
             _hidden.Clear();
+            Changed(shown, true, true, addToUndo);
             foreach (MeshNodeViewModel instance in _initialInstances.Values)
             {
                 instance.gameObject.SetActive(true);
@@ -72,6 +79,22 @@ namespace XR.Visibility
         {
             _hidden.Clear();
             _initialInstances = new Dictionary<string, MeshNodeViewModel>();
+        }
+
+        /// <summary>
+        /// Tells the session's listener of the components shown or hidden, and keeps the change
+        /// for undo.
+        /// </summary>
+        private static void Changed(List<GameObject> components, bool isVisible, bool notifySession, bool addToUndo)
+        {
+            if (notifySession && ApplicationManager.Instance.HideShowActionListener != null)
+            {
+                components.ForEach(component => ApplicationManager.Instance.HideShowActionListener.SetInstanceVisibility(isVisible, component.name));
+            }
+            if (addToUndo && components.Count > 0)
+            {
+                UndoManager.Instance.Add(new HideShowAction(components, isVisible));
+            }
         }
 
         public void SetInitialInstances(Dictionary<string, MeshNodeViewModel> instances) => _initialInstances = instances;
