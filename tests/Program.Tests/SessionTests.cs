@@ -84,7 +84,7 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void ALayoutLoadsItsSceneAndTheHostMenuInitialisesCommentsAndIsUnloadedOnSwitchingAuthoringAsksTheServer()
+    public void ALayoutLoadsItsSceneAndTheHostMenuInitialisesCommentsTurnsTheHideKeysOffAndIsUnloadedOnSwitchingAuthoringAsksTheServer()
     {
         StartSession();
         Guid gearbox = ModelId("Gearbox");
@@ -93,6 +93,10 @@ public class SessionTests : TestScene
         Assert.Contains("ExperienceLayout", EngineHost.LoadedScenes());
         Assert.Equal(InteractionMenuMode.MultiUserHostProductionLayout, InteractionMenuManager.Instance.InteractionMenuMode);
         Assert.NotNull(BaseCommentsManager.Instance.CommentsViewModel);
+        PointAtPart("Housing");
+        Assert.Equal("MESH_Housing", XR.General.BaseGazeManager.Instance.FocusedObject.name);
+        Run("button Hide Component", "frames 1");
+        Assert.True(Part("Housing").activeSelf);
 
         LoadBehindTheChecks(gearbox);
         Assert.DoesNotContain("ExperienceLayout", EngineHost.LoadedScenes());
