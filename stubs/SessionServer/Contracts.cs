@@ -6,6 +6,9 @@ using UnityEngine;
 
 namespace XRServer
 {
+    /// <summary>
+    /// The experience a load starts, as the server knows it.
+    /// </summary>
     public enum ExperienceType
     {
         None,
@@ -14,6 +17,9 @@ namespace XRServer
         Layout
     }
 
+    /// <summary>
+    /// How a pointer's laser shows: not yet chosen, in full, only its reticle, or not at all.
+    /// </summary>
     public enum LaserVisualState
     {
         NotSet,
@@ -22,6 +28,9 @@ namespace XRServer
         NoLaser
     }
 
+    /// <summary>
+    /// The kinds of action users share, each with its behaviour on the client.
+    /// </summary>
     public enum NetworkedActionType
     {
         Layout,
