@@ -1,4 +1,3 @@
-using TMPro;
 using Theorem.BootFiles;
 using UnityEngine;
 using XR.CADModel;
@@ -28,18 +27,7 @@ public static class SessionScene
         Transform canvas = EngineHost.Find("Canvas").transform;
         UndoManager undo = EngineHost.Find("ApplicationManager").GetComponent<UndoManager>();
         GameObject session = new GameObject("Session");
-        CADModelViewModel model = Child("Model", session.transform).AddComponent<CADModelViewModel>();
-        model.transform.localPosition = new Vector3(0f, 1.2f, 3f);
-        Transform container = Child("ModelContainer", model.transform).transform;
-        Set(model, "_model", container.gameObject);
-        Set(model, "_menu", canvas.Find("ModelMenu").gameObject);
-        Set(model, "_transformControls", canvas.Find("ModelMenu/TransformControls").gameObject);
-        Set(undo, "_model", model.transform);
-        MetaDataManager metaData = Child("MetaData", session.transform).AddComponent<MetaDataManager>();
-        Set(metaData, "_panel", canvas.Find("MetaDataPanel").gameObject);
-        Set(metaData, "_title", canvas.Find("MetaDataPanel/Title").GetComponent<TextMeshProUGUI>());
-        Set(metaData, "_data", canvas.Find("MetaDataPanel/Data").GetComponent<TextMeshProUGUI>());
-        Set(Set(Child("AudioFeedback", session.transform).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" }), "_tapClip", new AudioClip { name = "Tap" });
+        (CADModelViewModel model, Transform container, MetaDataManager metaData) = ViewerScene.BuildModel(session.transform, canvas, undo);
         Child("BootFiles", session.transform).AddComponent<BaseBootFilesManager>();
         Child("ModelRefresh", session.transform).AddComponent<BaseSelectableRefreshManager>();
         Child("PointerPins", session.transform).AddComponent<PointerPlacementBehaviour>();

@@ -113,25 +113,35 @@ public static class ViewerScene
     private static void BuildViewer(Transform canvas, UndoManager undo)
     {
         GameObject viewer = new GameObject("Viewer", typeof(KeepLoadedBehaviour));
-        CADModelViewModel model = Child("Model", viewer.transform).AddComponent<CADModelViewModel>();
-        model.transform.localPosition = new Vector3(0f, 1.2f, 3f);
-        Transform container = Child("ModelContainer", model.transform).transform;
-        Set(model, "_model", container.gameObject);
-        Set(model, "_menu", canvas.Find("ModelMenu").gameObject);
-        Set(model, "_transformControls", canvas.Find("ModelMenu/TransformControls").gameObject);
-        Set(undo, "_model", model.transform);
-        MetaDataManager metaData = Child("MetaData", viewer.transform).AddComponent<MetaDataManager>();
-        Set(metaData, "_panel", canvas.Find("MetaDataPanel").gameObject);
-        Set(metaData, "_title", canvas.Find("MetaDataPanel/Title").GetComponent<TextMeshProUGUI>());
-        Set(metaData, "_data", canvas.Find("MetaDataPanel/Data").GetComponent<TextMeshProUGUI>());
-
+        (CADModelViewModel model, Transform container, MetaDataManager metaData) = BuildModel(viewer.transform, canvas, undo);
         VRStart start = Child("VRStart", viewer.transform).AddComponent<VRStart>();
         Set(start, "dataPanelManager", metaData);
         Set(start, "modelContainer", container);
         Set(start, "modelVM", model);
         Set(start, "transitionManager", Child("Transition", viewer.transform).AddComponent<TransitionManager>());
         Set(start, "worldSceneVM", Child("WorldScene", viewer.transform).AddComponent<WorldSceneViewModel>());
-        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());        Set(Set(Child("AudioFeedback", viewer.transform).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" }), "_tapClip", new AudioClip { name = "Tap" });
+        Set(start, "_hideShowManager", Child("HideShow", viewer.transform).AddComponent<HideShowManager>());
+    }
+
+    /// <summary>
+    /// What a root that shows models holds: the model's view model and container, the metadata
+    /// manager and the feedback sounds.
+    /// </summary>
+    public static (CADModelViewModel, Transform, MetaDataManager) BuildModel(Transform root, Transform canvas, UndoManager undo)
+    {
+        CADModelViewModel model = Child("Model", root).AddComponent<CADModelViewModel>();
+        model.transform.localPosition = new Vector3(0f, 1.2f, 3f);
+        Transform container = Child("ModelContainer", model.transform).transform;
+        Set(model, "_model", container.gameObject);
+        Set(model, "_menu", canvas.Find("ModelMenu").gameObject);
+        Set(model, "_transformControls", canvas.Find("ModelMenu/TransformControls").gameObject);
+        Set(undo, "_model", model.transform);
+        MetaDataManager metaData = Child("MetaData", root).AddComponent<MetaDataManager>();
+        Set(metaData, "_panel", canvas.Find("MetaDataPanel").gameObject);
+        Set(metaData, "_title", canvas.Find("MetaDataPanel/Title").GetComponent<TextMeshProUGUI>());
+        Set(metaData, "_data", canvas.Find("MetaDataPanel/Data").GetComponent<TextMeshProUGUI>());
+        Set(Set(Child("AudioFeedback", root).AddComponent<AudioFeedbackManager>(), "_failClip", new AudioClip { name = "Fail" }), "_tapClip", new AudioClip { name = "Tap" });
+        return (model, container, metaData);
     }
 
     /// <summary>

@@ -109,8 +109,6 @@ namespace XRServer
         void ComponentHidden(string instanceName);
 
         void ComponentShown(string instanceName);
-
-        void ComponentAllShown();
     }
 
     /// <summary>

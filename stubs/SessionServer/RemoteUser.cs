@@ -23,8 +23,6 @@ namespace XRServer
 
         public void HideComponent(string instanceName) => _server.SendFrom(Model, model => model.ComponentHidden(instanceName));
 
-        public void ShowComponent(string instanceName) => _server.SendFrom(Model, model => model.ComponentShown(instanceName));
-
         public void SelectComponent(string instanceName) => _server.SelectComponent(instanceName);
 
         public void MoveModel(Vector3 position, Vector3 rotation, float scale) => _server.SetTransform(Model, position, rotation, scale);
@@ -41,16 +39,20 @@ namespace XRServer
     }
 
     /// <summary>
-    /// Another user's model: what the server told it to load, hide, select and where to be.
+    /// Another user's model: what the server told it to hide, select and where to be.
     /// </summary>
     public sealed class RemoteModel : ICADModel
     {
-        public string LoadedModelId { get; private set; }
         public HashSet<string> HiddenComponents { get; } = new HashSet<string>();
         public string SelectedComponent { get; private set; }
         public Vector3 Position { get; private set; }
 
-        public void LoadModel(ExperienceType tallafenType, string[] additionalExperienceIds, string modelId, string tallafenId, bool useLayoutHeightOffset) => LoadedModelId = modelId;
+        /// <summary>
+        /// The other machine loads the model itself; nothing of it is here.
+        /// </summary>
+        public void LoadModel(ExperienceType tallafenType, string[] additionalExperienceIds, string modelId, string tallafenId, bool useLayoutHeightOffset)
+        {
+        }
 
         public void SetTransform(Vector3 position, Vector3 rotation, float scale) => Position = position;
 
@@ -60,6 +62,5 @@ namespace XRServer
 
         public void ComponentShown(string instanceName) => HiddenComponents.Remove(instanceName);
 
-        public void ComponentAllShown() => HiddenComponents.Clear();
     }
 }

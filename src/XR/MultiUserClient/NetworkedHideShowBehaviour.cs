@@ -11,11 +11,12 @@ namespace XR.MultiUserClient
     public class NetworkedHideShowBehaviour : MonoBehaviour, IHideShowActionListener
     {
         /// <summary>
-        /// Only the presenter's changes are shared; the others' copy the presenter's.
+        /// Only the presenter's changes are shared, while the session has made this user's actions
+        /// active; the others' copy the presenter's.
         /// </summary>
         public void SetInstanceVisibility(bool isVisible, string instanceName)
         {
-            if (NetworkClientMain.Instance.IsPresenter)
+            if (GetComponent<NetworkedActionManager>().IsActive)
             {
                 GetComponent<NetworkedBehaviourManager>().SetInstanceVisibilityServerRpc(isVisible, instanceName);
             }
