@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using MeshLineRenderer;
 using Theorem.InteractionMenu;
 using TMPro;
 using UnityEngine;
@@ -12,7 +14,7 @@ using static Inspector;
 /// <summary>
 /// Builds the layout experience scene as its scene file would: the layout's behaviours with their
 /// materials and layers, the posed characters' controls, the layout's menu (Grab, Delete and the
-/// increments), the save panel, the unlock prompt and the 3D cursor.
+/// increments), the save panel, the unlock prompt, the 3D cursor and the hand tools.
 /// </summary>
 public static class LayoutScene
 {
@@ -39,6 +41,51 @@ public static class LayoutScene
         BuildLayoutMenu(grab, delete, behaviour);
         BuildUnlockPrompt(behaviour);
         Child("Marker", new GameObject("Cursor3D", typeof(FollowPointer)).transform).AddComponent<MeshRenderer>();
+        BuildTools(layout.transform);
+    }
+
+    /// <summary>
+    /// The hand tools in their container, the lines they draw, and the closed tool panel: its
+    /// drop-down, the erase button (shown with a tool in hand) and each tool's info.
+    /// </summary>
+    private static void BuildTools(Transform layout)
+    {
+        GameObject tools = Child("Tools", layout);
+        ToolSelector panel = Ui("ToolPanel", null, 1700f, 900f).AddComponent<ToolSelector>();
+        ToolManager manager = Set(tools.AddComponent<ToolManager>(), "_meshLineManager", Child("MeshLines", layout).AddComponent<DrawMeshLineManager>());
+        Set(manager, "_toolContainer", tools.transform);
+        Set(manager, "_sealerGunLineParent", Child("SealerGunLines", layout).transform);
+        Set(manager, "_toolSelector", panel);
+        Set(manager, "_noToolInfo", Label("NoToolInfo", panel.transform, "No Tool").gameObject);
+        TMP_Dropdown dropdown = Ui("Tool", panel.transform, 0f, -50f).AddComponent<TMP_Dropdown>();
+        dropdown.options = new[] { "No Tool", "Pen", "Sealer Gun", "Pointed Tip Sealer Gun", "Spray Gun" }.Select(option => new TMP_Dropdown.OptionData(option)).ToList();
+        Set(manager, "_dropdown", dropdown);
+        Set(manager, "_eraseLinesButton", Button("EraseLines", panel.transform, 0f, -100f, "Erase Lines"));
+        panel.transform.Find("EraseLines").gameObject.SetActive(false);
+        Pen pen = Tool<Pen>("Pen", tools.transform, panel.transform, Vector3.zero);
+        Set(pen, "_lineRenderer", Child("Tip", pen.transform.Find("Model")).AddComponent<LineRenderer>());
+        Set(manager, "_pen", pen);
+        Set(manager, "_sealerGun", Tool<SealerGun>("Sealer Gun", tools.transform, panel.transform, new Vector3(270f, 180f, 0f)));
+        Set(manager, "_pointedTipSealerGun", Tool<PointedTipSealerGun>("Pointed Tip Sealer Gun", tools.transform, panel.transform, new Vector3(247f, 177f, 6.8f)));
+        Set(manager, "_sprayGun", Tool<SprayGun>("Spray Gun", tools.transform, panel.transform, new Vector3(235.51f, 181.5f, -0.851f)));
+        panel.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// A tool: its hidden physical object, whose ray origin points ahead of the hand the tool is
+    /// held in at its hand rotation, and its info on the panel.
+    /// </summary>
+    private static T Tool<T>(string name, Transform container, Transform panel, Vector3 handRotation) where T : LayoutTool
+    {
+        T tool = Child(name, container).AddComponent<T>();
+        GameObject toolObject = Child("Model", tool.transform);
+        Child("RayOrigin", toolObject.transform).transform.localRotation = Quaternion.Inverse(Quaternion.Euler(handRotation));
+        Set(tool, "_toolObject", toolObject);
+        Set(tool, "_rayOrigin", toolObject.transform.Find("RayOrigin"));
+        Set(tool, "_toolInfo", Label(name + " Info", panel, name).gameObject);
+        tool.ToolInfo.SetActive(false);
+        toolObject.SetActive(false);
+        return tool;
     }
 
     /// <summary>

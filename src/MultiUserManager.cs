@@ -1286,6 +1286,7 @@ public class MultiUserManager : MonoBehaviour
             else if (ApplicationManager.Instance.IsSwapMaterialMode)
             {
                 _swapMaterialManager.SelectComponent(item);
+                BaseNetworkClientMain.Instance.ModelBehaviour.SelectComponent(item.name);
             }
             else if (ApplicationManager.Instance.IsShowInfoMode)
             {

@@ -8,13 +8,14 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// A production layout: the Gearbox's "Line 1", with four movable brackets (two of them group 1)
-/// and a locked one. A layout is licensed, so each test begins behind the check, with the calls
-/// the viewer makes once it has passed.
+/// and a locked one, the hand tools enabled. A layout is licensed, so each test begins behind the
+/// check, with the calls the viewer makes once it has passed.
 /// </summary>
 public class LayoutTests : TestScene
 {
     public LayoutTests()
     {
+        Inspector.Set(XR.External.PreferenceManager.Instance, "_enabledPreferences", new System.Collections.Generic.List<string> { "ToolsEnabled" });
         ShowModel("Gearbox", "Line 1");
     }
 
@@ -309,5 +310,29 @@ public class LayoutTests : TestScene
         Run("click " + controls + "/PoseUIManager/PoseUI/Maximize", "click " + controls + "/PoseUIManager/PoseUI/Maximized/Delete");
         Assert.Null(Find("Layout/Components/Operator"));
         Assert.Null(ComponentManager.Instance.GetLayoutDataById(6));
+    }
+
+    [Fact]
+    public void AToolFromThePanelGoesInHandAndDrawsWhilePrimaryClickIsHeldEraseClearsAndNoToolPutsItAway()
+    {
+        Vector3 start = Component(1).transform.position;
+        Run("click LayoutMenu/Grab", "choose ToolPanel/Tool Pen");
+        Assert.False(Find("LayoutMenu/Grab").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        Assert.True(Find("FPSPointerManager/Model").activeSelf);
+        Assert.True(Find("ToolPanel/Pen Info").activeSelf && Find("ToolPanel/EraseLines").activeSelf);
+        Assert.False(Find("ToolPanel/NoToolInfo").activeSelf);
+
+        Run(OnBase(1), "hold Primary Click", PointAt(Component(1).transform.TransformPoint(new Vector3(0.1f, 0.05f, -0.2f))), "frames 2", "release Primary Click", "frames 2");
+        LineRenderer line = Find("Layout/MeshLines").GetComponentInChildren<LineRenderer>();
+        Assert.Equal((1, 0.0075f), (Find("Layout/MeshLines").transform.childCount, line.startWidth));
+        Assert.True(line.positionCount >= 2);
+        Assert.Equal(start, Component(1).transform.position);
+        Run("click ToolPanel/EraseLines", "frames 1");
+        Assert.Equal(0, Find("Layout/MeshLines").transform.childCount);
+
+        Run("choose ToolPanel/Tool No Tool");
+        Assert.Null(Find("FPSPointerManager/Model"));
+        Assert.True(Find("ToolPanel/NoToolInfo").activeSelf);
+        Assert.False(Find("ToolPanel/EraseLines").activeSelf);
     }
 }

@@ -304,10 +304,15 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void ThePresentersClickHidesOrShowsInfoByModeAndHoverShowsTheTooltipAnotherUserOnlyGetsInfo()
+    public void ThePresentersClickSelectsHidesOrShowsInfoByModeAndHoverShowsTheTooltipAnotherUserOnlyGetsInfo()
     {
         StartSession();
+        RemoteUser ann = SessionServer.Instance.AddRemoteUser("Ann");
         LoadBehindTheChecks(Bracket);
+        Run("click Canvas/InteractionMenu/Modes/SwapMaterial");
+        PointAtPart("Base");
+        Run("hold Primary Click", "release Primary Click");
+        Assert.Equal("MESH_Base", ann.Model.SelectedComponent);
         Run("click Canvas/InteractionMenu/Modes/SelectToHide");
         PointAtPart("LeftArm");
         Assert.True(Find("Canvas/PointerTooltip/Text").activeSelf);
@@ -327,14 +332,15 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void InALayoutPointCloudsAndTheProjectComeBackThroughTheServerAndThePresentersPoseReachesThisUser()
+    public void InALayoutPointCloudsAndTheProjectComeBackThroughTheServerThePresentersPoseReachesThisUserAndThePoseUiAndToolPanelFollowThePresenter()
     {
         RemoteUser ann = null;
         StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
+        Inspector.Set(PreferenceManager.Instance, "_enabledPreferences", new List<string> { "ToolsEnabled" });
         LoadBehindTheChecks(ModelId("Gearbox"), EMainExperienceType.Layout, ExperienceOf("Gearbox", "Line 1").Id);
         RunUntil(() => XR.ProductionLayout.ProductionLayoutManager.Instance != null && XR.ProductionLayout.ProductionLayoutManager.Instance.HasLayoutLoaded);
         string controls = "Layout/Components/Operator/Poseable(Clone)";
-        Assert.False(Find(controls + "/PoseUIManager/PoseUI").activeSelf);
+        Assert.False(Find(controls + "/PoseUIManager/PoseUI").activeSelf || Find("ToolPanel").activeSelf);
         ann.SendAnyAction((int)BHVR_TYPE.LAYOUT_ACTION, 0, (int)Theorem.Collaboration.LayoutAction.PoseChange, new bool[0], new[] { 6, 1 }, new string[0], new Vector3[0]);
         Assert.Equal(1, Find(controls).GetComponent<Animator>().GetInteger("PoseIndex"));
 
@@ -349,6 +355,6 @@ public class SessionTests : TestScene
         Assert.Equal((0, ""), (handler.PointClouds.Count, handler.CintooProject));
 
         ann.Leave();
-        Assert.True(Find(controls + "/PoseUIManager/PoseUI").activeSelf);
+        Assert.True(Find(controls + "/PoseUIManager/PoseUI").activeSelf && Find("ToolPanel").activeSelf);
     }
 }

@@ -38,6 +38,11 @@ namespace XR.External
         public bool CommentsSaveLayout => IsTrue("CommentsSaveLayout");
         public bool ShowFullLaserPointer => IsTrue("ShowFullLaserPointer");
 
+        /// <summary>
+        /// Whether the layout's hand tools are offered.
+        /// </summary>
+        public bool ToolsEnabled => IsTrue("ToolsEnabled");
+
         private void Awake()
         {
             Instance = this;

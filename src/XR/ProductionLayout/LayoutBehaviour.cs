@@ -24,11 +24,18 @@ namespace XR.ProductionLayout
         public bool IncrementMove { get; private set; }
 
         /// <summary>
+        /// Whether a hand tool is in the user's hand.
+        /// </summary>
+        public bool IsToolMode { get; private set; }
+
+        /// <summary>
         /// Told of a component's instance id when it is locked (true) or unlocked (false).
         /// </summary>
         public event Action<int, bool> OnComponentLockedStateChanged;
 
         public void SetIncrementModeOn() => IncrementMove = true;
+
+        public void ToolMode(bool isOn) => IsToolMode = isOn;
 
         /// <summary>
         /// The component becomes movable.

@@ -3,9 +3,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using XR.External;
-using XR.Assembly;
+using XR.General;
 using XR.MultiUserClient;
-using XR.Utility;
 
 namespace XR.ProductionLayout
 {
@@ -177,8 +176,18 @@ namespace XR.ProductionLayout
             }
         }
 
+        /// <summary>
+        /// The tools go in the pointer's hand; the panel shows for the presenter, or offline.
+        /// </summary>
         private void Start()
         {
+            _toolSlot = BaseGazeManager.Instance.FPSPointerManagerTransform;
+            AddButtonListeners();
+            if (MultiUserManager.Instance != null)
+            {
+                BaseNetworkClientMain.Instance.OnPresenterStateChange += PresenterChanged;
+            }
+            PresenterChanged(BaseNetworkClientMain.Instance == null || BaseNetworkClientMain.Instance.IsPresenter);
         }
 
         private void OnDestroy()
