@@ -224,6 +224,7 @@ public class MultiUserSpectate : MonoBehaviour
             RemoteUserSpectateModeChanged?.Invoke(_currentSpectatedUser, false);
         }
         _currentSpectatedUser = null;
+        _currentSpectatedUserID = 0;
         
         if (_thisUserSpectateAvatar != null)
         {

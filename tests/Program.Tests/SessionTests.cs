@@ -189,7 +189,7 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void SpectatingAnotherUserViewsFromTheirAvatarUntilStoppedOrTheyLeave()
+    public void SpectatingAnotherUserViewsFromTheirAvatarUntilStoppedOrTheyLeaveAndAUserWatchedBeforeLeavingLaterStopsNothing()
     {
         StartSession();
         ClientNetworkBehaviour ann = Joined("Ann");
@@ -199,8 +199,13 @@ public class SessionTests : TestScene
         MultiUserSpectate.Instance.StopSpectating();
         Assert.Same(Find("Player/FPSCamera").GetComponent<Camera>(), ApplicationManager.Instance.CurrentViewCamera);
 
-        MultiUserSpectate.Instance.StartSpectatingUser(ann);
+        MultiUserSpectate.Instance.StartSpectatingComment(new GameObject("Author").AddComponent<AvatarViewModel>());
         SessionServer.Instance.Leave(ann.GetComponent<UserNetworkBehaviour>());
+        Run("frames 1");
+        Assert.True(ApplicationManager.Instance.IsSpectating);
+        ClientNetworkBehaviour bob = Joined("Bob");
+        MultiUserSpectate.Instance.StartSpectatingUser(bob);
+        SessionServer.Instance.Leave(bob.GetComponent<UserNetworkBehaviour>());
         Run("frames 1");
         Assert.False(Find("Canvas/SpectatingOverlay").activeSelf);
         Assert.False(ApplicationManager.Instance.IsSpectating);
