@@ -47,7 +47,7 @@ public static class CommentsBuilder
         Button("Close", window.transform, 200f, 250f, "Close", () => panel.SetPanelIsShowing(false));
         Set(panel, "_questionDialog", canvas.Find("QuestionDialog").GetComponent<QuestionDialogViewModel>());
         Set(panel, "_progressPanel", canvas.Find("ProgressPanel").GetComponent<ProgressPanelViewModel>());
-        Set(panel, "_errorPanel", canvas.Find("ErrorPanel").GetComponent<ErrorPanelViewModel>());
+        Set(panel, "_errorPanel", ViewerScene.ErrorPanel(panel.transform));
 
         CommentsListingInterface listing = BuildListing(window.transform, panel);
         BuildSelectRecordType(window.transform, panel, viewModel);

@@ -165,13 +165,7 @@ public static class ViewerScene
         Set(applicationManager, "_modelSelectionMenu", selection);
         Set(interactionMenu, "_selectModelViewModel", selection);
 
-        ErrorPanelViewModel error = Ui("ErrorPanel", canvas, 0f, -300f).AddComponent<ErrorPanelViewModel>();
-        Set(error, "_panel", error.gameObject);
-        Set(error, "_title", Label("Title", error.transform, ""));
-        Set(error, "_message", Label("Message", error.transform, ""));
-        Button("Close", error.transform, 200f, 0f, "Close", error.Close);
-        error.gameObject.SetActive(false);
-        Set(applicationManager, "_errorDisplay", error);
+        Set(applicationManager, "_errorDisplay", ErrorPanel(canvas));
 
         ProgressPanelViewModel progress = Ui("ProgressPanel", canvas, 0f, -200f).AddComponent<ProgressPanelViewModel>();
         Set(progress, "_panel", progress.gameObject);
@@ -226,6 +220,20 @@ public static class ViewerScene
     /// The player with its camera, navigation and teleport, the HUD and the settings panel. Returns
     /// the interaction menu's group, which fades with the mouse lock.
     /// </summary>
+    /// <summary>
+    /// An error panel, closed by its Close.
+    /// </summary>
+    public static ErrorPanelViewModel ErrorPanel(Transform parent)
+    {
+        ErrorPanelViewModel error = Ui("ErrorPanel", parent, 0f, -300f).AddComponent<ErrorPanelViewModel>();
+        Set(error, "_panel", error.gameObject);
+        Set(error, "_title", Label("Title", error.transform, ""));
+        Set(error, "_message", Label("Message", error.transform, ""));
+        Button("Close", error.transform, 200f, 0f, "Close", error.Close);
+        error.gameObject.SetActive(false);
+        return error;
+    }
+
     private static CanvasGroup BuildPlayer(GameObject player, ApplicationManager applicationManager, GazeManagerDesktop gaze, Transform canvas)
     {
         Set(applicationManager, "_playerTransform", player.transform);

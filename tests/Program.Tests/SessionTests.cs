@@ -26,6 +26,7 @@ public class SessionTests : TestScene
     {
         Scenes.StartSession("Entering " + Guid.NewGuid(), Guid.Empty, null);
         Assert.Equal("Connecting to server...", Text("Canvas/ProgressPanel/Message"));
+        Assert.True(Find("Canvas/ProgressPanel").activeSelf);
         RunUntil(() => Find("Canvas/ModelSelection/Rows/Bracket") != null);
         Assert.False(Find("Canvas/ProgressPanel").activeSelf);
         Assert.True(Session.IsPresenter);
@@ -175,7 +176,9 @@ public class SessionTests : TestScene
     public void ALostConnectionShowsTheServerErrorAndClosingItLeaves()
     {
         StartSession();
-        Session.ClientDisconnected();
+        RunUntil(() => Find("Canvas/ModelSelection/Rows/Bracket") != null);
+        LoadBehindTheChecks(Bracket);
+        SessionServer.Instance.Stop();
         Assert.Equal(("Server Error", "Communication with the server has been lost.\nLeaving session."), (Text("Canvas/ErrorPanel/Title"), Text("Canvas/ErrorPanel/Message")));
         Run("click Canvas/ErrorPanel/Close");
         RunUntil(() => EngineHost.LoadedScenes().Contains("StartUp"));

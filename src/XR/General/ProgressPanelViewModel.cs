@@ -42,7 +42,7 @@ namespace XR.General
         public void SetProgress(float progress, bool isComplete)
         {
             _progress.text = (progress * 100f).ToString("0", CultureInfo.InvariantCulture) + " %";
-            if (isComplete)
+            if (isComplete && progress >= 1f)
             {
                 _panel.SetActive(false);
             }

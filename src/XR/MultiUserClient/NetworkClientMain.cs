@@ -67,7 +67,11 @@ namespace XR.MultiUserClient
                 Error = "No session server answered.";
                 yield break;
             }
-            LocalUserBehaviour = SessionServer.Instance.Join(_clientManager, _userName, OnPresenterChanged, () => HasShutdown = true);
+            LocalUserBehaviour = SessionServer.Instance.Join(_clientManager, _userName, OnPresenterChanged, () =>
+            {
+                HasShutdown = true;
+                MultiUserManager.Instance.ClientDisconnected();
+            });
             IsConnected = true;
         }
     }
