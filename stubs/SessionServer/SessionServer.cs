@@ -1,6 +1,7 @@
-// Stand-in for the multi-user session server, in process: users join it, the first one presents,
-// a load asked for by a user is sent to every user's model, the presenter's model transform and
-// selection go to the others, and a user leaving ends their session (the next user presents).
+// Stand-in for the multi-user session server, in process: users join it (and are given the users
+// and pointers already there), the first one presents, a load asked for by a user is sent to every
+// user's model, the presenter's model transform and selection go to the others, and a user leaving
+// ends their session (the next user presents).
 using System;
 using System.Collections.Generic;
 using Unity.Netcode;
@@ -59,6 +60,7 @@ namespace XRServer
             member.Model._server = this;
             member.Model.IsOwner = member.User.IsActiveHost;
             member.ModelBehaviour = client.CreateBehaviour<ICADModel>(member.Model);
+            _members.FindAll(joined => joined.Pointer != null).ForEach(joined => client.CreateBehaviour<IPointerBehaviour>(joined.Pointer));
             SpawnPointer(member);
             member.Actions = Spawn<NetworkedBehaviourManager>("Actions " + userName, member);
             member.Actions._server = this;
@@ -187,7 +189,7 @@ namespace XRServer
         /// </summary>
         private void SpawnPointer(Member member)
         {
-            PointerNetworkBehaviour pointer = Spawn<PointerNetworkBehaviour>("Pointer " + member.User.UserName, member);
+            PointerNetworkBehaviour pointer = member.Pointer = Spawn<PointerNetworkBehaviour>("Pointer " + member.User.UserName, member);
             pointer.IsPrimaryPointer.Value = true;
             _members.FindAll(joined => joined.Client != null).ForEach(joined => joined.Client.CreateBehaviour<IPointerBehaviour>(pointer));
         }
@@ -217,6 +219,7 @@ namespace XRServer
             public UserNetworkBehaviour User;
             public NetworkedBehaviourManager Actions;
             public CADModelNetworkBehaviour Model;
+            public PointerNetworkBehaviour Pointer;
             public ICADModel ModelBehaviour;
             public Action<bool> PresenterChanged;
             public Action SessionEnded;

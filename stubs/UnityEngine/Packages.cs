@@ -24,10 +24,16 @@ namespace Unity.Netcode
     /// </summary>
     public class NetworkBehaviour : MonoBehaviour
     {
+        private bool _isLocalPlayer;
+
         /// <summary>
-        /// True on the object of this machine's own player.
+        /// True on the object of this machine's own player, for every network behaviour on it.
         /// </summary>
-        public bool IsLocalPlayer { get; internal set; }
+        public bool IsLocalPlayer
+        {
+            get { return System.Array.Exists(GetComponents<NetworkBehaviour>(), behaviour => behaviour._isLocalPlayer); }
+            internal set { _isLocalPlayer = value; }
+        }
 
         /// <summary>
         /// True on an object this machine owns.

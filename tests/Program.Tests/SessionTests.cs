@@ -215,12 +215,14 @@ public class SessionTests : TestScene
     }
 
     [Fact]
-    public void ShowAvatarsShowsAndHidesTheOtherUsersAvatar()
+    public void ShowAvatarsShowsAndHidesTheOtherUsersAvatarAndOneWhoJoinsFollowsIt()
     {
         StartSession();
         ClientNetworkBehaviour ann = Joined("Ann");
         Run("click Canvas/InteractionMenu/Settings/ShowAvatars");
         Assert.False(ann.transform.Find("Avatar").gameObject.activeSelf);
+        Assert.True(NetworkClientMain.Instance.LocalUserBehaviour.transform.Find("Avatar").gameObject.activeSelf);
+        Assert.False(Joined("Bob").transform.Find("Avatar").gameObject.activeSelf);
         Run("click Canvas/InteractionMenu/Settings/ShowAvatars");
         Assert.True(ann.transform.Find("Avatar").gameObject.activeSelf);
     }
@@ -256,13 +258,13 @@ public class SessionTests : TestScene
         Assert.Empty(ann.Model.HiddenComponents);
 
         StartSession(() => ann = SessionServer.Instance.AddRemoteUser("Ann"));
+        ann.SelectComponent("Base");
         LoadBehindTheChecks(Bracket);
         PointAtPart("Base");
         Run("button Hide Component", "frames 1");
         Assert.True(Part("Base").activeSelf);
         ann.HideComponent("LeftArm");
         Assert.False(Part("LeftArm").activeSelf);
-        ann.SelectComponent("Base");
         Assert.True(Part("Base").GetComponent<XR.General.OutlineEffect>().enabled);
     }
 
@@ -299,6 +301,9 @@ public class SessionTests : TestScene
         Assert.Equal(typeof(NetworkedHideShowBehaviour), NetworkClientMain.Instance.ClientManager.GetNetworkBehaviour(NetworkedActionType.HideShow));
         Assert.NotNull(NetworkClientMain.Instance.ExperienceBehaviour.GetComponent<XR.ProductionLayout.NetworkedLayoutBehaviour>());
         Assert.NotNull(NetworkClientMain.Instance.ExperienceBehaviour.GetComponent<NetworkedUndoBehaviour>());
+
+        StartSession(() => SessionServer.Instance.AddRemoteUser("Ann"));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<PointerNetworkBehaviour>(), pointer => Assert.NotNull(pointer.GetComponentInChildren<PointerBehaviour>()));
     }
 
     [Fact]

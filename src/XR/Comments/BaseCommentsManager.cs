@@ -246,7 +246,7 @@ namespace XR.Comments
         public void SetHighlight(string instanceName)
         {
             RemoveHighlight();
-            Transform component = Array.Find(Top.GetComponentsInChildren<Transform>(), node => node.name == instanceName);
+            Transform component = AssemblyManager.Instance.RootNode == null ? null : Array.Find(Top.GetComponentsInChildren<Transform>(), node => node.name == instanceName);
             if (component != null)
             {
                 _highlight = OutlineEffect.Ensure(component.gameObject);

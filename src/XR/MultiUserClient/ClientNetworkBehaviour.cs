@@ -15,6 +15,7 @@ namespace XR.MultiUserClient
         {
             RemoteUser = gameObject.AddComponent<TheoremUser>();
             RemoteUser.UserName = GetComponent<UserNetworkBehaviour>().UserName;
+            RemoteUser.SetAvatarState(IsLocalPlayer || ApplicationManager.Instance.IsShowingAvatars);
             MultiUserConnectionsManager.Instance.AddConnection(this);
         }
 
