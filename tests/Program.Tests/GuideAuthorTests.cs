@@ -176,6 +176,10 @@ public class GuideAuthorTests : TestScene
         Assert.StartsWith("Fail at ", EngineHost.PlayedClips.Single());
         Run("click " + Panels + "Transform/LockTurnY");
         Assert.True(GuidesManager.Instance.DataManager.Constraints.Single().Constraints.LockRotationY);
+
+        ClickBracket(4);
+        Run("click " + Tabs + "TransformTab", "click " + Panels + "Transform/LockTurnX");
+        Assert.Equal(2, GuidesManager.Instance.DataManager.Constraints.Count);
     }
 
     [Fact]

@@ -120,7 +120,7 @@ public class GuideTests : TestScene
     [Fact]
     public void AutomaticPlaybackGoesOnToTheNextStepByItself()
     {
-        Run("click " + Start + "ModeSelection/Operator", "click " + Start + "DifficultySelection/Level0Area/Level0", "click " + Start + "StartArea/Start");
+        Run("click " + Start + "ModeSelection/Operator", "click " + Start + "DifficultySelection/Level0Area/Level0", "frames 200", "click " + Start + "StartArea/Start");
         Assert.False(Find(Outline).transform.GetChild(0).Find("Steps").GetChild(0).GetComponent<UnityEngine.UI.Button>().interactable);
         Run("frames 170");
         Assert.Equal("Find the two brackets in front of the Gearbox.", Text("GuidesUI/StepPanel/Panel/Description"));

@@ -34,7 +34,7 @@ namespace Tallafen.Guides
         /// </summary>
         public void SaveConstraints(GuidesObject guidesObject)
         {
-            Constraints.RemoveAll(saved => saved.ObjectName == guidesObject.Name);
+            Constraints.RemoveAll(saved => saved.Constraints == guidesObject.CompInstance.Constraints);
             Constraints.Add(new GuideObjectConstraints { ObjectName = guidesObject.Name, Constraints = guidesObject.CompInstance.Constraints });
         }
 

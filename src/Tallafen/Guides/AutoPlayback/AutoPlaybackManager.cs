@@ -21,7 +21,6 @@ namespace Tallafen.Guides.AutoPlayback
         public void SetAutoPlaybackModeOn(bool isOn)
         {
             IsAutoPlaybackMode = isOn;
-            _nextStepTime = Time.time + _stepTime;
         }
 
         private void Awake()
@@ -29,9 +28,17 @@ namespace Tallafen.Guides.AutoPlayback
             Instance = this;
         }
 
+        /// <summary>
+        /// The time of a step counts from when it shows, so the first step waits from the guide's
+        /// start.
+        /// </summary>
         private void Update()
         {
-            if (IsAutoPlaybackMode && StepTracker.Instance.CurrentStep != null && Time.time >= _nextStepTime)
+            if (!IsAutoPlaybackMode || StepTracker.Instance.CurrentStep == null)
+            {
+                _nextStepTime = Time.time + _stepTime;
+            }
+            else if (Time.time >= _nextStepTime)
             {
                 _nextStepTime = Time.time + _stepTime;
                 StepTracker.Instance.NextStep();
