@@ -97,15 +97,17 @@ public static class Commands
                 });
             case "choose":
                 string[] pathAndOption = argument.Split(' ', 2);
-                if (pathAndOption.Length < 2 || EngineHost.Find(pathAndOption[0])?.GetComponent<TMP_Dropdown>() == null)
+                TMP_Dropdown dropdown = pathAndOption.Length < 2 ? null : EngineHost.Find(pathAndOption[0])?.GetComponent<TMP_Dropdown>();
+                if (dropdown == null)
                 {
                     return "no drop-down at " + pathAndOption[0] + "\n";
                 }
-                return OnActive(pathAndOption[0], go =>
+                int index = dropdown.options.FindIndex(option => option.text == pathAndOption[1]);
+                if (index < 0)
                 {
-                    TMP_Dropdown dropdown = go.GetComponent<TMP_Dropdown>();
-                    dropdown.value = dropdown.options.FindIndex(option => option.text == pathAndOption[1]);
-                });
+                    return "no option " + pathAndOption[1] + " at " + pathAndOption[0] + "\n";
+                }
+                return OnActive(pathAndOption[0], go => dropdown.value = index);
             case "show":
                 return Show(argument);
             case "join":

@@ -303,6 +303,7 @@ public class LayoutTests : TestScene
         Assert.Equal((2, "2"), (animator.GetInteger("PoseIndex"), layoutData.Pose));
         Assert.True(Find(controls + "/PoseUIManager/PoseUI/Maximized").activeInHierarchy);
         Run("choose " + controls + "/PoseUIManager/PoseUI/Maximized/Poses Sitting");
+        Assert.Equal("no option Flying at " + controls + "/PoseUIManager/PoseUI/Maximized/Poses\n", Commands.Run("choose " + controls + "/PoseUIManager/PoseUI/Maximized/Poses Flying"));
         Assert.Equal((1, "1"), (animator.GetInteger("PoseIndex"), layoutData.Pose));
         Run("click " + controls + "/PoseUIManager/PoseUI/Maximize");
         Assert.True(Find(controls + "/PoseUIManager/PoseUI/Minimized").activeSelf);

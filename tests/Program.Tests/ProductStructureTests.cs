@@ -51,6 +51,8 @@ public class ProductStructureTests : TestScene
         Assert.False(Part("LeftArm").GetComponent<OutlineEffect>().enabled);
         Run("click " + Tree + "Bracket/Expand");
         Assert.False(Find(Tree + "LeftArm").activeSelf);
+        Run("click " + Listing + "Bracket");
+        Assert.False(Part("Base").GetComponent<OutlineEffect>().enabled);
     }
 
     [Fact]

@@ -89,19 +89,28 @@ namespace XR.ProductStructure
         /// </summary>
         public void ShowProductStructure(CADAssembly assembly)
         {
-            _selectedNode = null;
+            ForgetSelectedNode();
             _productStructureOverlay.SetVisibility(true);
             _productStructureOverlay.ShowAssembly(this, assembly);
         }
 
         public void SelectNode(CADNode node)
         {
+            ForgetSelectedNode();
+            _selectedNode = node;
+            node.PanelNode.SetSelectedVisuals();
+        }
+
+        /// <summary>
+        /// The selected node is unselected before it is forgotten.
+        /// </summary>
+        private void ForgetSelectedNode()
+        {
             if (_selectedNode != null && _selectedNode.PanelNode != null)
             {
                 _selectedNode.PanelNode.UnselectNode();
             }
-            _selectedNode = node;
-            node.PanelNode.SetSelectedVisuals();
+            _selectedNode = null;
         }
 
         public void RefreshNodeRows() => _productStructureOverlay.RefreshRows();
@@ -111,7 +120,7 @@ namespace XR.ProductStructure
         /// </summary>
         public virtual void ClearPanel(bool forceClearModels = false)
         {
-            _selectedNode = null;
+            ForgetSelectedNode();
             _selectedSearchNode = null;
             _productStructureOverlay.Clear();
         }
