@@ -15,14 +15,14 @@ public static class Commands
     public const string Help = "commands: key KEY | button NAME | hold NAME | release NAME | axis NAME VALUE | mouse X Y | scroll Y | click PATH | enter PATH | exit PATH | type PATH TEXT | slide PATH VALUE | choose PATH OPTION | frames N | show [PATH] | inspect PATH | join NAME | leave NAME | quit";
 
     /// <summary>
-    /// Whether "frames" runs its frames in real time, so that work off the main thread (downloads)
-    /// goes on meanwhile, as it would in the player.
-    /// </summary>
-    /// <summary>
     /// The other users who joined the session by command, by name.
     /// </summary>
     private static readonly System.Collections.Generic.Dictionary<string, XRServer.RemoteUser> _remoteUsers = new System.Collections.Generic.Dictionary<string, XRServer.RemoteUser>();
 
+    /// <summary>
+    /// Whether "frames" runs its frames in real time, so that work off the main thread (downloads)
+    /// goes on meanwhile, as it would in the player.
+    /// </summary>
     public static bool RealTime { get; set; }
 
     /// <summary>

@@ -55,7 +55,9 @@ public static class ProductStructureBuilder
         float x = -50f;
         foreach ((string name, Color colour) in swatches)
         {
-            Ui(name, picker.transform, x, 0f).AddComponent<ColourSwatch>().GetComponent<Image>().color = colour;
+            ButtonBehaviour swatch = Button(name, picker.transform, x, 0f, name);
+            swatch.gameObject.AddComponent<Image>().color = colour;
+            swatch.onClick.AddListener(() => picker.PickColour(colour));
             x += 50f;
         }
         return picker;

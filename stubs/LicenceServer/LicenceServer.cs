@@ -12,7 +12,7 @@ namespace Stubs
     /// <summary>
     /// A licence server that refuses every feature.
     /// </summary>
-    public sealed class LicenceServer : IDisposable
+    public sealed class LicenceServer
     {
         private readonly HttpListener _listener = new HttpListener();
 
@@ -28,8 +28,6 @@ namespace Stubs
         }
 
         public string Url { get; }
-
-        public void Dispose() => _listener.Close();
 
         private async Task ServeAsync()
         {

@@ -27,7 +27,7 @@ namespace Stubs
     /// <summary>
     /// Serves the models of a folder to the program's web client.
     /// </summary>
-    public sealed class ModelServer : IDisposable
+    public sealed class ModelServer
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _folder;
@@ -45,8 +45,6 @@ namespace Stubs
         }
 
         public string Url { get; }
-
-        public void Dispose() => _listener.Close();
 
         private static int FreePort()
         {

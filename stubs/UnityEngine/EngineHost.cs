@@ -300,7 +300,7 @@ namespace UnityEngine
         {
             for (Transform t = target.transform; t != null; t = t.parent)
             {
-                foreach (IPointerUpHandler handler in t.GetComponents<IPointerUpHandler>())
+                foreach (IPointerUpHandler handler in t.gameObject.GetComponents<IPointerUpHandler>())
                 {
                     Call(() => handler.OnPointerUp(new PointerEventData(EventSystem.current)));
                 }
@@ -320,7 +320,7 @@ namespace UnityEngine
             EventSystem.current._pointerOver = target;
             for (Transform t = target.transform; t != null; t = t.parent)
             {
-                foreach (IPointerEnterHandler handler in t.GetComponents<IPointerEnterHandler>())
+                foreach (IPointerEnterHandler handler in t.gameObject.GetComponents<IPointerEnterHandler>())
                 {
                     Call(() => handler.OnPointerEnter(new PointerEventData(EventSystem.current)));
                 }
@@ -338,7 +338,7 @@ namespace UnityEngine
             }
             for (Transform t = target.transform; t != null; t = t.parent)
             {
-                foreach (IPointerExitHandler handler in t.GetComponents<IPointerExitHandler>())
+                foreach (IPointerExitHandler handler in t.gameObject.GetComponents<IPointerExitHandler>())
                 {
                     Call(() => handler.OnPointerExit(new PointerEventData(EventSystem.current)));
                 }

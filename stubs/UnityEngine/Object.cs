@@ -262,8 +262,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
 
         public T[] GetComponentsInParent<T>()

@@ -31,7 +31,7 @@ namespace Unity.Netcode
         /// </summary>
         public bool IsLocalPlayer
         {
-            get { return System.Array.Exists(GetComponents<NetworkBehaviour>(), behaviour => behaviour._isLocalPlayer); }
+            get { return System.Array.Exists(gameObject.GetComponents<NetworkBehaviour>(), behaviour => behaviour._isLocalPlayer); }
             internal set { _isLocalPlayer = value; }
         }
 
@@ -52,7 +52,7 @@ namespace Unity.Netcode
             {
                 if (_networkObjectId == 0)
                 {
-                    _networkObjectId = System.Array.Find(GetComponents<NetworkBehaviour>(), behaviour => behaviour._networkObjectId != 0)?._networkObjectId ?? 0;
+                    _networkObjectId = System.Array.Find(gameObject.GetComponents<NetworkBehaviour>(), behaviour => behaviour._networkObjectId != 0)?._networkObjectId ?? 0;
                 }
                 return _networkObjectId;
             }

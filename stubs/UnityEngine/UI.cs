@@ -2,6 +2,8 @@
 // selection, navigation by position, clicks and events, with no drawing.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -13,7 +15,8 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
 
     /// <summary>
-    /// The listeners of an event; a copy made by Instantiate calls the clone's objects.
+    /// The listeners of an event; a copy made by Instantiate calls the clone's objects, as the
+    /// target and as an argument (a listener given its argument is a call with the objects it holds).
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
@@ -25,11 +28,26 @@ namespace UnityEngine.Events
         internal UnityEventBase Copy(Dictionary<Object, Object> map)
         {
             UnityEventBase copy = (UnityEventBase)MemberwiseClone();
-            copy._calls = _calls.ConvertAll(call =>
-                call.Target is Object target && map.TryGetValue(target, out Object mapped)
-                    ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method)
-                    : call);
+            copy._calls = _calls.ConvertAll(call => call.Target == null ? call : Delegate.CreateDelegate(call.GetType(), Remapped(call.Target, map), call.Method));
             return copy;
+        }
+
+        private static object Remapped(object target, Dictionary<Object, Object> map)
+        {
+            if (target is Object engineObject)
+            {
+                return map.TryGetValue(engineObject, out Object mapped) ? mapped : target;
+            }
+            if (target == null || !target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+            {
+                return target;
+            }
+            object held = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+            foreach (FieldInfo field in held.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                field.SetValue(held, Remapped(field.GetValue(held), map));
+            }
+            return held;
         }
     }
 

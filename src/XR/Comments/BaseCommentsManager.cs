@@ -82,13 +82,12 @@ namespace XR.Comments
         private static Transform Top => AssemblyManager.Instance.RootNode.transform;
 
         /// <summary>
-        /// The panel comes alive hidden and unavailable, so that it is there for the session to
-        /// initialise.
+        /// The panel comes alive hidden, so that it is there for the session to initialise.
         /// </summary>
         public void PreparePanelInstance()
         {
             _commentsPanel.gameObject.SetActive(true);
-            _commentsPanel.SetPanelIsAvailable(false);
+            _commentsPanel.SetPanelIsShowing(false);
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace XR.Comments
         /// An unavailable panel hides, its menu control cannot open it, and no comment can be
         /// read or written. The listing is fetched once the panel first becomes available.
         /// </summary>
-        public void SetPanelIsAvailable(bool isAvailable)
+        protected void SetPanelIsAvailable(bool isAvailable)
         {
             IsAvailable = isAvailable;
             _openControl.interactable = isAvailable;
@@ -258,9 +258,13 @@ namespace XR.Comments
             }
         }
 
+        /// <summary>
+        /// The panel is unavailable until a mode and the licence make it so.
+        /// </summary>
         private void Awake()
         {
             Instance = this;
+            SetPanelIsAvailable(false);
         }
     }
 }

@@ -1,3 +1,4 @@
+using General;
 using System;
 using System.Collections.Generic;
 using Theorem.InteractionMenu;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using XR.General;
+using Theorem.Collaboration;
 using TMPro;
 
 namespace XR.ProductionLayout

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Theorem.PathAnalysis;
 using TMPro;
 using XR.General;
 

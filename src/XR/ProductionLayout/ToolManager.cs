@@ -3,8 +3,10 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using XR.External;
+using XR.Assembly;
 using XR.General;
 using XR.MultiUserClient;
+using XR.Utility;
 
 namespace XR.ProductionLayout
 {

@@ -44,7 +44,7 @@ namespace Tallafen.Guides.UI
                 SetPanelToDefaults();
             }
 
-            _infoPanel.RebuildLayout();
+            AuthorMenuInfoPanel.Instance.RebuildLayout();
         }
 
         public void SetRespectiveTab(PanelTab tab)
