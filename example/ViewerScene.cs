@@ -217,10 +217,6 @@ public static class ViewerScene
     }
 
     /// <summary>
-    /// The player with its camera, navigation and teleport, the HUD and the settings panel. Returns
-    /// the interaction menu's group, which fades with the mouse lock.
-    /// </summary>
-    /// <summary>
     /// An error panel, closed by its Close.
     /// </summary>
     public static ErrorPanelViewModel ErrorPanel(Transform parent)
@@ -234,6 +230,10 @@ public static class ViewerScene
         return error;
     }
 
+    /// <summary>
+    /// The player with its camera, navigation and teleport, the HUD and the settings panel. Returns
+    /// the interaction menu's group, which fades with the mouse lock.
+    /// </summary>
     private static CanvasGroup BuildPlayer(GameObject player, ApplicationManager applicationManager, GazeManagerDesktop gaze, Transform canvas)
     {
         Set(applicationManager, "_playerTransform", player.transform);
