@@ -155,6 +155,7 @@ public static class ViewerScene
         Set(selection, "_status", Label("Status", selection.transform, ""));
         Set(selection, "_rows", Ui("Rows", selection.transform).transform);
         Button("Exit", selection.transform, 300f, 0f, "Exit", selection.Exit);
+        Button("Close", selection.transform, 300f, -50f, "Close", selection.Close);
         GameObject row = Ui("Row", null);
         EngineHost.MakePrefab(row);
         Label("Name", row.transform, "");

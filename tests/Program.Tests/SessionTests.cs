@@ -46,6 +46,8 @@ public class SessionTests : TestScene
     {
         StartSession();
         RunUntil(() => Find("Canvas/ModelSelection/Rows/Bracket") != null);
+        Run("click Canvas/ModelSelection/Close");
+        Assert.False(Find("Canvas/ModelSelection").activeSelf);
         LoadBehindTheChecks(Bracket);
         Assert.Equal(InteractionMenuMode.MultiUserHost, InteractionMenuManager.Instance.InteractionMenuMode);
 
