@@ -179,7 +179,12 @@ public class AxesController : MonoBehaviour
 
     private void Update()
     {
-        // Space attaches the gizmo to _testObject in local mode and B does so in world mode.
+        // Space attaches the gizmo to _testObject in local mode and B does so in world mode. A
+        // scene with no test object leaves the keys to flying up and returning to the floor.
+        if (_testObject == null)
+        {
+            return;
+        }
         if(Input.GetKeyDown(KeyCode.Space))
         {
             ShowOnTransform(_testObject.transform, true);

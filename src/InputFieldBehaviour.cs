@@ -11,19 +11,17 @@ public class InputFieldBehaviour : XR.UI.BaseTSInputField
     private TMP_InputField _inputField;
     /// <summary>
     /// Initialises on first use, so the field is available even if accessed before Awake.
-    /// interactable and SetTextWithoutNotify use _inputField directly and need Initialise to have
-    /// run.
     /// </summary>
     public TMP_InputField InputField { get { Initialise(); return _inputField; } }
     public override string text { get { return InputField.text; } set { InputField.text = value; } }
-    public override bool interactable { get { return _inputField.enabled; } set { _inputField.enabled = value; } }
+    public override bool interactable { get { return InputField.enabled; } set { InputField.enabled = value; } }
 
     private GestureManagerDesktop _gestureManager;
 
     private bool _hasInitialised = false;
     public override void SetTextWithoutNotify(string text)
     {
-        _inputField.SetTextWithoutNotify(text);
+        InputField.SetTextWithoutNotify(text);
     }
 
     private void Awake()

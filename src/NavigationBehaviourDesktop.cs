@@ -246,9 +246,19 @@ public class NavigationBehaviourDesktop : MonoBehaviour
     {
     }
 
+    private void OnEnable()
+    {
+        // Start subscribes the first time; this subscribes again after a disable.
+        if (_gestureManager != null)
+        {
+            _gestureManager.MenuPressed += NextNavigationMode;
+        }
+    }
+
     private void OnDisable()
     {
         _gestureManager.MenuPressed -= NextNavigationMode;
+        SetTeleportMode(false);
     }
 
     private void FixedUpdate()

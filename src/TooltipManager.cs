@@ -158,10 +158,6 @@ public class TooltipManager : MonoBehaviour, ITooltipManager                    
         // 1920x1080 canvas, a mouse at the centre gives local (0,0), which becomes (960,540).
         _mousePos += _canvasRT.sizeDelta / 2;
 
-        // The scaled size only feeds the flip test in the non-just-fit branch.
-        if (!_canvasIsScreenSpaceCamera)
-            _actualSize *= _canvasRT.localScale.x;
-
         // Resets the pivot and offset to top-left every frame, which just-fit mode relies on.
         SetAnchorCorner(AnchorCorner.TopLeft);
 
@@ -181,8 +177,8 @@ public class TooltipManager : MonoBehaviour, ITooltipManager                    
         }
         else
         {
-            // Flip tests use no padding and compare against _actualSize rather than the canvas
-            // size.
+            // Flip tests use no padding. _actualSize is the canvas size in its own units, as the
+            // mouse position is.
             bool isRight = _mousePos.x + _distFromMouse + _tooltipRect.sizeDelta.x > _actualSize.x;
             bool isBottom = _mousePos.y - _distFromMouse - _tooltipRect.sizeDelta.y < 0f;
 

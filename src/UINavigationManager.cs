@@ -79,6 +79,7 @@ public class UINavigationManager : MonoBehaviour
         if (EventSystem.current != null)
         {
             _currentlySelected = EventSystem.current.currentSelectedGameObject;
+            GameObject previouslySelected = _currentlySelected;
 
             if (_currentlySelected == null)
             {
@@ -96,7 +97,8 @@ public class UINavigationManager : MonoBehaviour
                 if (currentSelectable != null)
                 {
                     // Tab tries down, right, up, then left, and takes the first neighbour that
-                    // exists. With none, the selection stays.
+                    // exists; up and left go on to the top or left end, so that Tab past the end
+                    // of a column or row starts it again. With none, the selection stays.
                     var selectOnDown = currentSelectable.FindSelectableOnDown();
                     var selectOnRight = currentSelectable.FindSelectableOnRight();
                     var selectOnUp = currentSelectable.FindSelectableOnUp();
@@ -112,10 +114,18 @@ public class UINavigationManager : MonoBehaviour
                     }
                     else if (selectOnUp != null)
                     {
+                        while (selectOnUp.FindSelectableOnUp() != null)
+                        {
+                            selectOnUp = selectOnUp.FindSelectableOnUp();
+                        }
                         selectOnUp.Select();
                     }
                     else if (selectOnLeft != null)
                     {
+                        while (selectOnLeft.FindSelectableOnLeft() != null)
+                        {
+                            selectOnLeft = selectOnLeft.FindSelectableOnLeft();
+                        }
                         selectOnLeft.Select();
                     }
 
@@ -124,10 +134,11 @@ public class UINavigationManager : MonoBehaviour
                 }
             }
 
-            if (_currentlySelected != null)
+            if (_currentlySelected != null && _currentlySelected != previouslySelected)
             {
                 // Inactive or non-interactable targets are skipped by recursing from the new
-                // selection. The selected object must carry a Selectable.
+                // selection; a selection that did not move ends it. The selected object must
+                // carry a Selectable.
                 if (!_currentlySelected.activeInHierarchy || !_currentlySelected.GetComponent<Selectable>().IsInteractable())
                 {
                     SelectNextItem();

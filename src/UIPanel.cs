@@ -25,14 +25,15 @@ public class UIPanel : MonoBehaviour
 
     public void OnPanelClosed()
     {
-        if (UINavigationManager.Instance != null)
+        if (UINavigationManager.Instance != null && UINavigationManager.Instance.CurrentUIPanel == this)
         {
             UINavigationManager.Instance.CurrentUIPanel = null;
         }
 
-        if (EventSystem.current != null)
+        if (EventSystem.current != null && SelectOnClose != null)
         {
-            // SelectOnClose must be assigned and may lie outside this panel.
+            // SelectOnClose may lie outside this panel, and may be gone already when a scene
+            // unloads.
             EventSystem.current.SetSelectedGameObject(SelectOnClose.gameObject);
         }
     }

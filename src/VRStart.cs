@@ -33,8 +33,8 @@ using XR.Visibility;
 public class VRStart : MonoBehaviour
 {
     /// <summary>
-    /// Only the first VRStart to wake sets this, and OnDestroy clears it again so the next scene
-    /// instance can claim it.
+    /// Only the first VRStart to wake sets this, and its OnDestroy clears it again so the next
+    /// scene instance can claim it.
     /// </summary>
     public static VRStart Instance { get; private set; }
 
@@ -638,7 +638,7 @@ public class VRStart : MonoBehaviour
                         yield return new WaitUntil(() => ProductionLayoutManager.Instance.HasLayoutLoaded);
                         SceneManager.LoadSceneAsync("ExperienceGuides", LoadSceneMode.Additive);
                         yield return new WaitUntil(() => GuidesManager.Instance != null);
-                        GuidesManager.Instance.LoadGuide(file.Guide);
+                        GuidesManager.Instance.LoadGuide(_guideFile);
                         _isLoadingGuide = false;
                     }
 
@@ -925,7 +925,10 @@ public class VRStart : MonoBehaviour
         applicationManager.OperationMode = OperationMode.Configuration;
         InteractionMenuManager.Instance.SetInteractionMenuMode(InteractionMenuMode.NoInteraction);
         BaseLoadManager.Instance.Clear();
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     private void Start()

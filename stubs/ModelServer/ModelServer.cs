@@ -8,7 +8,7 @@
 // on that component and under it, GET models/ID/comments/COMMENTID sends a comment's media file.
 // GET sessions lists the sessions saved, and POST sessions saves one (JSON: its name, model and
 // experience), kept while the server runs. A model is a text file: "id", "name" and "experience TYPE
-// NAME" lines (and "guide NAME", the guide that runs on its layout) head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
+// NAME" lines head it; "part PATH" and "mesh NAME X Y Z SX SY SZ" lines are its parts and their
 // boxes, and "data KEY VALUE" lines hold the data of the part or mesh above them.
 using System;
 using System.Collections.Generic;
@@ -196,9 +196,6 @@ namespace Stubs
                         case "name":
                             Name = line.Substring(5).Trim();
                             break;
-                        case "guide":
-                            Guide = line.Substring(6).Trim();
-                            break;
                         case "experience":
                             _experiences.Add(new { Id = ExperienceId(Id, words[2]), ExperienceType = words[1], Name = words[2], File = words[2] });
                             break;
@@ -226,7 +223,6 @@ namespace Stubs
             public string ExperienceFile(string name) => System.IO.Path.ChangeExtension(Path, null) + "." + name + ".xml";
 
             public string Name { get; }
-            public string Guide { get; }
             public Dictionary<string, Dictionary<string, string>> Items { get; } = new Dictionary<string, Dictionary<string, string>>();
 
             public object Listing(IEnumerable<string> savedLayouts)
@@ -236,7 +232,7 @@ namespace Stubs
                 {
                     diameter += (_max[axis] - _min[axis]) * (_max[axis] - _min[axis]);
                 }
-                return new { Id, Name, Guide, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { Id = ExperienceId(Id, name), ExperienceType = "Layout", Name = name, File = name })) };
+                return new { Id, Name, Diameter = (float)Math.Sqrt(diameter), Experiences = _experiences.Concat(savedLayouts.Select(name => new { Id = ExperienceId(Id, name), ExperienceType = "Layout", Name = name, File = name })) };
             }
 
             /// <summary>

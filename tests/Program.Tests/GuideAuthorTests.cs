@@ -32,7 +32,7 @@ public class GuideAuthorTests : TestScene
         SceneManager.LoadSceneAsync("ExperienceGuides", LoadSceneMode.Additive);
         RunUntil(() => GuidesManager.Instance != null);
         Inspector.Set(GestureManager.Instance, "_menuHand", hand);
-        GuidesManager.Instance.LoadGuide(ApplicationManager.Instance.CurrentBaseCADFile.Guide);
+        GuidesManager.Instance.LoadGuide("Line Check");
         RunUntil(() => Find("GuidesUI/StartPanel/Panel").activeSelf);
         Run("click " + Start + "ModeSelection/" + mode);
         if (mode == "Operator")

@@ -17,7 +17,7 @@ public class GuideTests : TestScene
         ShowModel("Gearbox", "Line 1");
         SceneManager.LoadSceneAsync("ExperienceGuides", LoadSceneMode.Additive);
         RunUntil(() => GuidesManager.Instance != null);
-        GuidesManager.Instance.LoadGuide(ApplicationManager.Instance.CurrentBaseCADFile.Guide);
+        GuidesManager.Instance.LoadGuide("Line Check");
         RunUntil(() => Find("GuidesUI/StartPanel/Panel").activeSelf);
     }
 

@@ -25,6 +25,12 @@ public class PlayerInputTests : TestScene
         Assert.Equal("Walk mode", Text("Canvas/Hud/NavigationModeHint"));
         Run("frames 120");
         Assert.False(Find("Canvas/Hud/NavigationModeHint").activeSelf);
+
+        NavigationBehaviourDesktop navigation = Find("Player").GetComponent<NavigationBehaviourDesktop>();
+        navigation.enabled = false;
+        navigation.enabled = true;
+        Run("button Toggle Fly Mode");
+        Assert.Equal("Fly mode", Text("Canvas/Hud/NavigationModeHint"));
     }
 
     [Fact]

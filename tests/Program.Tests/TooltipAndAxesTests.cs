@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,19 @@ public class TooltipAndAxesTests : TestScene
     }
 
     [Fact]
+    public void OnAScaledCanvasTheTooltipFlipsOnlyAtTheScreensRightEdge()
+    {
+        // The scaler's work for a screen of half the canvas's size.
+        Find("Canvas").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+        Find("Canvas").transform.localPosition = new Vector3(480f, 270f, 0f);
+        RectTransform tooltip = (RectTransform)Find("Canvas/Tooltip").transform;
+        Run("mouse 600 300", "enter Canvas/InteractionMenu/Zoom");
+        Assert.Equal(new Vector2(0f, 1f), tooltip.pivot);
+        Run("mouse 900 300");
+        Assert.Equal(new Vector2(1f, 1f), tooltip.pivot);
+    }
+
+    [Fact]
     public void AxesGizmoSnapsToTheTestObjectAndItsHandlesHoverAndDragIt()
     {
         Transform axes = Find("Axes").transform, target = Find("TestObject").transform;
@@ -46,6 +60,10 @@ public class TooltipAndAxesTests : TestScene
 
         Run("key Space");
         Assert.Equal(turned, axes.eulerAngles);
+
+        Inspector.Set(Find("Axes").GetComponent<AxesController>(), "_testObject", null);
+        Run("key B", "key Space");
+        Assert.Equal(0, EngineHost.Log.Count(line => line.StartsWith("Exception")));
     }
 
     [Fact]

@@ -51,6 +51,26 @@ public class UiNavigationTests : TestScene
     }
 
     [Fact]
+    public void TabPastTheEndOfAColumnStartsItAgainAndStaysWhereNothingCanBeSelected()
+    {
+        Transform column = new GameObject("Column").transform;
+        column.position = new Vector3(10000f, 0f, 0f);
+        ButtonBehaviour top = Inspector.Button("Top", column, 0f, 10000f, "Top");
+        Inspector.Button("Middle", column, 0f, 0f, "Middle");
+        Inspector.Button("Bottom", column, 0f, -10000f, "Bottom");
+        top.Select();
+        Run("key Tab", "key Tab");
+        Assert.Equal("Bottom", Selected());
+        Run("key Tab");
+        Assert.Equal("Top", Selected());
+
+        Find("Canvas").AddComponent<CanvasGroup>().interactable = false;
+        column.gameObject.AddComponent<CanvasGroup>().interactable = false;
+        Run("key Tab");
+        Assert.Equal("Top", Selected());
+    }
+
+    [Fact]
     public void ReturnClicksTheSelectedFieldsSubmitButtonWhenItIsInteractable()
     {
         int searches = 0;

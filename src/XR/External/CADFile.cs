@@ -21,11 +21,6 @@ namespace XR.External
         public Experience GetExperienceByName(string name) => Experiences == null ? null : System.Array.Find(Experiences, experience => experience.Name == name);
 
         /// <summary>
-        /// The guide that runs on this model's layout, if any.
-        /// </summary>
-        public string Guide { get; set; }
-
-        /// <summary>
         /// The model this file derives from; null for a model of its own.
         /// </summary>
         public CADFile BaseModelCADFile { get; set; }
