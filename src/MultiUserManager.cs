@@ -1145,12 +1145,13 @@ public class MultiUserManager : MonoBehaviour
             yield return new WaitUntil(() => loadTask.IsCompleted);
             if (PreferenceManager.Instance.IsVerboseDebug) Debug.Log("MonitorCADFileLoad: ...model loaded.");
 
-            // If the task itself faulted, reading Result here throws the task's exception instead
-            // of showing the error panel. The finally block still clears _isLoading.
+            // A task that faulted or was cancelled has no Result, so its exception gives the error.
+            // The finally block clears _isLoading.
+            string error = loadTask.IsCompletedSuccessfully ? loadTask.Result.Error : loadTask.Exception?.GetBaseException().Message ?? "Loading failed";
             if (!loadTask.IsCompletedSuccessfully || loadTask.Result.IsError)
             {
-                if (PreferenceManager.Instance.IsVerboseDebug) Debug.Log($"MonitorCADFileLoad: Error - {loadTask.Result.Error}");
-                errorPanelVM.ShowError("Model Load", loadTask.Result.Error, true);
+                if (PreferenceManager.Instance.IsVerboseDebug) Debug.Log($"MonitorCADFileLoad: Error - {error}");
+                errorPanelVM.ShowError("Model Load", error, true);
                 errorPanelVM.SetCloseAction(ExitSession);
             }
             else

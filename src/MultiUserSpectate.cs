@@ -89,9 +89,9 @@ public class MultiUserSpectate : MonoBehaviour
             RebuildSpectateCamera();
         }
 
-        // The target can be deactivated without a disconnect event, for example when a user moves
-        // rooms, so spectating is ended here instead of following a hidden transform.
-        if (_isSpectating && !_targetTransform.gameObject.activeInHierarchy)
+        // The target can be deactivated or destroyed without a disconnect event, for example when
+        // a user moves rooms, so spectating is ended here instead of following a hidden transform.
+        if (_isSpectating && (_targetTransform == null || !_targetTransform.gameObject.activeInHierarchy))
         {
             Debug.LogWarning("GOT INTO WEIRD STATE");
             StopSpectating();

@@ -587,7 +587,6 @@ namespace UnityEngine
             {
                 if (component is MonoBehaviour behaviour)
                 {
-                    behaviour._destroyed = true;
                     if (behaviour._onEnabled)
                     {
                         behaviour._onEnabled = false;
@@ -596,7 +595,7 @@ namespace UnityEngine
                     DestroyBehaviour(behaviour);
                 }
                 component._destroyed = true;
-                component.gameObject._components.Remove(component);
+                component._gameObject._components.Remove(component);
             }
         }
 

@@ -248,7 +248,10 @@ namespace UnityEngine
     {
         internal GameObject _gameObject;
 
-        public GameObject gameObject => _gameObject;
+        /// <summary>
+        /// The object it is on; as in the engine, a destroyed component throws when asked for it.
+        /// </summary>
+        public GameObject gameObject => _destroyed ? throw new System.InvalidOperationException(GetType().Name + " has been destroyed") : _gameObject;
 
         public Transform transform => _gameObject.transform;
 

@@ -18,13 +18,15 @@ namespace XR.Comments
     {
         public bool IsSpectatingComment { get; private set; }
 
+        private Coroutine _waitForTriggerPress;
+
         #region Take a Photo/Comment
         public override void PictureComment()
         {
             base.PictureComment();
 
             // Capture is armed by the next pointer trigger press rather than starting here.
-            StartCoroutine(WaitForTriggerPress());
+            _waitForTriggerPress = StartCoroutine(WaitForTriggerPress());
         }
         #endregion
 
@@ -33,7 +35,7 @@ namespace XR.Comments
         {
             base.VideoComment();
 
-            StartCoroutine(WaitForTriggerPress());
+            _waitForTriggerPress = StartCoroutine(WaitForTriggerPress());
         }
 
         #endregion
@@ -44,7 +46,7 @@ namespace XR.Comments
         {
             base.AudioComment();
 
-            StartCoroutine(WaitForTriggerPress());
+            _waitForTriggerPress = StartCoroutine(WaitForTriggerPress());
         }
 
         #endregion
@@ -112,6 +114,7 @@ namespace XR.Comments
         {
             if(MultiUserSpectate.Instance != null)
                 MultiUserSpectate.Instance.StopSpectating();
+            IsSpectatingComment = false;
 
             base.PageBack();
         }
@@ -120,6 +123,7 @@ namespace XR.Comments
         {
             if(MultiUserSpectate.Instance != null)
                 MultiUserSpectate.Instance.StopSpectating();
+            IsSpectatingComment = false;
             base.StopViewingComment();
         }
 
@@ -205,10 +209,14 @@ namespace XR.Comments
 
         /// <summary>
         /// Restores the trigger here too, since cancelling before any press would otherwise leave
-        /// the capture handler installed.
+        /// the capture handler installed, and stops a wait that would install it afterwards.
         /// </summary>
         public override void CancelCommentRecording()
         {
+            if (_waitForTriggerPress != null)
+            {
+                StopCoroutine(_waitForTriggerPress);
+            }
             BaseGestureManager.Instance.RestorePointerTriggerPressed(TriggerHandler);
             base.CancelCommentRecording();
         }
