@@ -16,6 +16,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
     private GameObject _minLimitObj;
     private GameObject _maxLimitObj;
     private GameObject _duplicatedObject;
+    private Material _visualiserMaterial, _lineMaterial;
 
     /// <summary>
     /// Length of the fade in seconds, after which the visuals are hidden.
@@ -79,6 +80,8 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 break;
         }
         
+        _visualiserMaterial = visualiserPrefabMaterial;
+        _lineMaterial = lineRendererMaterial;
         CreateObjects(obj, visualiserPrefabMaterial);
         // Both copies start at the constraint's original rotation and then turn by their own limit
         // about the axis in their own local space.
@@ -145,6 +148,9 @@ public class RotationalLimitVisualiser : MonoBehaviour
         }
 
         _lineRenderer.enabled = false;
+        // The material copies of the last call go with the visuals they faded.
+        Destroy(_visualiserMaterial);
+        Destroy(_lineMaterial);
     }
 
     private void CreateObjects(GameObject obj, Material mat)
@@ -228,11 +234,11 @@ public class RotationalLimitVisualiser : MonoBehaviour
             switch (axis)
             {
                 case TransformConstraintHandler.Axis.Y:
-                    thisPoint = centre + new Vector3(x, y, 0);
+                    thisPoint = centre + new Vector3(x, 0, y);
                     break;
                 
                 case TransformConstraintHandler.Axis.Z:
-                    thisPoint = centre + new Vector3(x, 0, y);
+                    thisPoint = centre + new Vector3(x, y, 0);
                     break;
 
                 case TransformConstraintHandler.Axis.X:
@@ -260,8 +266,8 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 // originalRot 90, min 0, i 0 gives 270, which mirrors to 90.
                 int point = 360 - originalRot + minValue + i;
 
-                if (point > 359)
-                    point -= 360;
+                // Wrapped into 0-359 either way, as a negative limit can take it below zero.
+                point = (point % 360 + 360) % 360;
 
                 point = 360 - point;
 
@@ -285,8 +291,8 @@ public class RotationalLimitVisualiser : MonoBehaviour
             {
                 int point = 360 - originalRot + max + i;
 
-                if (point > 359)
-                    point -= 360;
+                // Wrapped into 0-359 either way, as a negative limit can take it below zero.
+                point = (point % 360 + 360) % 360;
 
                 point = 360 - point;
 

@@ -166,6 +166,9 @@ public class GuideAuthorTests : TestScene
         LineRenderer arc = Find("RotationalLimitVisualiser").GetComponent<LineRenderer>();
         Assert.True(arc.enabled);
         Assert.Equal(90, arc.positionCount);
+        // A turn about y is drawn level, round the object.
+        Vector3[] points = (Vector3[])typeof(LineRenderer).GetField("_positions", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(arc);
+        Assert.All(points, point => Assert.Equal(points[0].y, point.y, 4));
 
         Run("click " + Tabs + "GhostsTab", "click " + Panels + "Ghosts/AddGhost");
         Assert.NotNull(Find("Bracket Ghost"));

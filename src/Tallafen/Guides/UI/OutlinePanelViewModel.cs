@@ -42,8 +42,8 @@ namespace Tallafen.Guides.UI
 
         public void RefreshOutlinePanel()
         {
-            // Only clears entries; tasks are rebuilt only by InitialiseOnGuideStart.
-            UnloadTasks();
+            // Clears the entries and builds them again for the guide's tasks.
+            InitialiseOnGuideStart();
         }
 
         public void SetOpenTaskIndex(int? index)
