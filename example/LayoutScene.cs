@@ -72,8 +72,8 @@ public static class LayoutScene
     }
 
     /// <summary>
-    /// A tool: its hidden physical object, whose ray origin points ahead of the hand the tool is
-    /// held in at its hand rotation, and its info on the panel.
+    /// A tool: its physical object (the tool hides it as it starts), whose ray origin points ahead
+    /// of the hand the tool is held in at its hand rotation, and its info on the panel.
     /// </summary>
     private static T Tool<T>(string name, Transform container, Transform panel, Vector3 handRotation) where T : LayoutTool
     {
@@ -84,7 +84,6 @@ public static class LayoutScene
         Set(tool, "_rayOrigin", toolObject.transform.Find("RayOrigin"));
         Set(tool, "_toolInfo", Label(name + " Info", panel, name).gameObject);
         tool.ToolInfo.SetActive(false);
-        toolObject.SetActive(false);
         return tool;
     }
 

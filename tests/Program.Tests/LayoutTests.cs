@@ -191,9 +191,9 @@ public class LayoutTests : TestScene
     public void InMultiSelectTheArrowPadAddsTheHoveredSceneryAndClearsTheSelection()
     {
         GrabBehaviour grab = Find("Layout").GetComponent<GrabBehaviour>();
-        Run("click LayoutMenu/Grab");
+        Run("click LayoutMenu/Grab", PointAt(new Vector3(0f, 1.5f, 3f)));
         grab.SetMultiSelect(true);
-        Run(PointAt(new Vector3(0f, 1.5f, 3f)), "axis Gesture Vertical 1", "axis Gesture Vertical 0", PointAt(new Vector3(0f, 1.85f, 3f)));
+        Run(PointAt(new Vector3(0f, 4f, 3f)), PointAt(new Vector3(0f, 1.5f, 3f)), "axis Gesture Vertical 1", "axis Gesture Vertical 0", PointAt(new Vector3(0f, 1.85f, 3f)));
         ComponentInstance shaft = Find("Viewer/Model/ModelContainer/Gearbox/Shafts/Output/MESH_OutputShaft").GetComponent<ComponentInstance>();
         Assert.True(shaft.IsBoundingBoxShowing);
         Run("axis Gesture Vertical -1", "axis Gesture Vertical 0");
@@ -216,6 +216,10 @@ public class LayoutTests : TestScene
     [Fact]
     public void DeleteModeBoxesAndDeletesAClickedComponentButNotTheMainLayoutModel()
     {
+        Run("click LayoutMenu/Delete", OnBase(2));
+        Assert.Equal("Delete", Box(Component(2)));
+        Run("click LayoutMenu/Delete", "frames 1");
+        Assert.False(Component(2).IsBoundingBoxShowing);
         Run("click LayoutMenu/Delete", OnBase(1));
         Assert.Equal("Delete", Box(Component(1)));
         Run("button Primary Click", "frames 1");
@@ -317,6 +321,7 @@ public class LayoutTests : TestScene
     public void AToolFromThePanelGoesInHandAndDrawsWhilePrimaryClickIsHeldEraseClearsAndNoToolPutsItAway()
     {
         Vector3 start = Component(1).transform.position;
+        Assert.False(Find("Layout/Tools/Pen/Model").activeSelf);
         Run("click LayoutMenu/Grab", "choose ToolPanel/Tool Pen");
         Assert.False(Find("LayoutMenu/Grab").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.True(Find("FPSPointerManager/Model").activeSelf);

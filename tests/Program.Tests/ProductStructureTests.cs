@@ -27,6 +27,7 @@ public class ProductStructureTests : TestScene
         Assert.Equal(new[] { "GearboxGroup", "Gearbox", "BracketGroup", "Bracket 1", "Bracket 2", "Bracket 3", "Bracket 4", "Bracket 5", "OperatorGroup", "Operator 6" }, Find(Window + "/ModelListing/Rows").transform.Cast<Transform>().Select(row => row.name));
         Assert.Equal("Bracket (5)", Text(Listing + "BracketGroup/Name"));
         Assert.Equal("This group consists only of Scenery. Scenery cannot be locked", Tooltip(Listing + "GearboxGroup/Lock"));
+        Assert.False(Find(Listing + "GearboxGroup/Lock").GetComponent<UnityEngine.UI.Toggle>().interactable);
         Assert.Equal("Scenery cannot be locked", Tooltip(Listing + "Gearbox/Lock"));
         Assert.True(Find(Listing + "Bracket 3/Lock").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.False(Find(Listing + "Bracket 3/ManipulationBox").GetComponent<ButtonBehaviour>().interactable);

@@ -80,7 +80,7 @@ namespace XR.CharactersPosed
                 SetPose(_currentPoseIndex);
                 
                 //Send a message to sync the presenter and layout info.
-                if (_layoutActionListener != null && MultiUserClient.BaseNetworkClientMain.Instance.IsPresenter)
+                if (_layoutActionListener != null && MultiUserClient.BaseNetworkClientMain.Instance != null && MultiUserClient.BaseNetworkClientMain.Instance.IsPresenter)
                 {
                     _layoutActionListener.PoseablePoseChange(ComponentInstance.InstanceId, _currentPoseIndex);
                 }

@@ -51,6 +51,8 @@ namespace XR.CharactersPosed
                 _inSession = true;
                 HostChanged(BaseNetworkClientMain.Instance.IsPresenter);
 
+                // Removed first, so initialising again leaves one subscription for OnDestroy.
+                BaseNetworkClientMain.Instance.OnPresenterStateChange -= HostChanged;
                 BaseNetworkClientMain.Instance.OnPresenterStateChange += HostChanged;
             }
             else

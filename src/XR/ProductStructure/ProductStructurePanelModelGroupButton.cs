@@ -42,6 +42,7 @@ namespace XR.ProductStructure
             if (_numberOfSceneryComponents == _assemblyGroup.Count)
             {
                 _lockToggle.SetIsOnWithoutNotify(false);
+                _lockToggle.interactable = false;
                 _lockToggleTooltip.Description = UNAVAILABLE_TOOLTIP_MESSAGE;
             }
             else

@@ -28,6 +28,7 @@ namespace XR.ProductionLayout
         private bool _isDeleting;
 
         private LayoutComponent _layoutData;
+        private Coroutine _monitorDeleteHover;
 
 
         /// <summary>
@@ -52,7 +53,8 @@ namespace XR.ProductionLayout
 
         /// <summary>
         /// Subscribes deleteAction to trigger presses and starts hover monitoring. Calls made while
-        /// already enabled are ignored, so there is only ever one subscription and one coroutine.
+        /// already enabled are ignored, so there is only ever one subscription and one coroutine;
+        /// a monitor still running from before a disable in the same frame is stopped.
         /// The managers are set in Start, so this must run after Start.
         /// </summary>
         public void EnableDelete(Action deleteAction)
@@ -63,7 +65,11 @@ namespace XR.ProductionLayout
                 _gestureManager.PointerTriggerPressed += deleteAction;
                 _deleteAction = deleteAction;
 
-                StartCoroutine(MonitorDeleteHover());
+                if (_monitorDeleteHover != null)
+                {
+                    StopCoroutine(_monitorDeleteHover);
+                }
+                _monitorDeleteHover = StartCoroutine(MonitorDeleteHover());
             }
         }
 
@@ -161,6 +167,12 @@ namespace XR.ProductionLayout
 
                 yield return null;
             } while (_hasEvents);
+
+            // The last highlight goes with the mode.
+            if (instance != null)
+            {
+                instance.HideBoundingBox();
+            }
         }
 
         private void StopDeleting()

@@ -117,6 +117,7 @@ namespace XR.ProductionLayout
 
 			// just in case
 			_gestureManager.ArrowPadPressedDown -= SelectHierarchy;
+			_gestureManager.ArrowPadPressedDown -= SelectMulti;
 			_gestureManager.MuteScrollWheelMovement = false;
 
 			// clear out any selection boundings
@@ -188,6 +189,12 @@ namespace XR.ProductionLayout
 		/// </summary>
 		public void SetMultiSelect(bool isActive)
 		{
+			// Over scenery the arrow pad's handler follows the mode, so leaving removes the one added.
+			if(_isSceneryAssy && _isMultiSelect != isActive)
+			{
+				_gestureManager.ArrowPadPressedDown -= _isMultiSelect ? SelectMulti : SelectHierarchy;
+				_gestureManager.ArrowPadPressedDown += isActive ? SelectMulti : SelectHierarchy;
+			}
 			_isMultiSelect = isActive;
 			if(!isActive)
 			{
@@ -458,7 +465,7 @@ namespace XR.ProductionLayout
 
 					// The arrow pad's hierarchy or multi-select handler is added only while
 					// hovering scenery, and removed when leaving. Toggling multi-select in between
-					// could remove a different handler from the one added.
+					// swaps them (SetMultiSelect).
 					if(isScenery && !_isSceneryAssy)
 					{
 						_isSceneryAssy = true;
@@ -997,6 +1004,12 @@ namespace XR.ProductionLayout
 			// stop placing indicator
 			_gestureManager.ArrowPadPressedDown -= TouchDownHandler;
 			_gestureManager.ArrowPadPressed -= TouchHandler;
+
+			// Still over scenery, the hierarchy selection taken away at the grip comes back.
+			if(_isSceneryAssy && !_isMultiSelect)
+			{
+				_gestureManager.ArrowPadPressedDown += SelectHierarchy;
+			}
 
 			// Releasing during a turn jumps to its final angle, so the stored redo rotation is
 			// always a whole step.
@@ -1734,6 +1747,7 @@ namespace XR.ProductionLayout
 			}
 
 			_gestureManager.ArrowPadPressedDown -= SelectHierarchy;
+			_gestureManager.ArrowPadPressedDown -= SelectMulti;
 			_gestureManager.MuteScrollWheelMovement = false;
 		}
 

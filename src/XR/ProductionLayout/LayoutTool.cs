@@ -60,9 +60,9 @@ namespace XR.ProductionLayout
         }
 
         /// <summary>
-        /// Tools start hidden until equipped.
+        /// Tools start hidden until equipped; each tool's own Start calls this first.
         /// </summary>
-        private void Start()
+        protected virtual void Start()
         {
             SetToolActiveState(false);
         }

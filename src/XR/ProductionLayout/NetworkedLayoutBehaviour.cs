@@ -49,11 +49,13 @@ namespace XR.ProductionLayout
 
         public override void PerformIntStringAction(int modelRef, int actionId, int value, string text)
         {
-            // A scan-project action applies the text directly and, unlike point-cloud actions,
-            // does not check that a handler is set.
+            // A scan-project action, like point-cloud actions, is ignored when no handler is set.
             if (actionId == (int)XRServer.IntStringAction.OpenCintooAppID)
             {
-                _actionHandler.SetCintooProject(text);
+                if (_actionHandler != null)
+                {
+                    _actionHandler.SetCintooProject(text);
+                }
             }
             else
             {

@@ -33,8 +33,9 @@ namespace XR.ProductionLayout
             } while (ToolObject.activeSelf);
         }
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             SetValues(NAME, POSITION_OFFSET, ROTATION_OFFSET);
         }
     }

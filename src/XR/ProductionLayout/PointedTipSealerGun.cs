@@ -11,8 +11,9 @@ namespace XR.ProductionLayout
         private readonly Vector3 POSITION_OFFSET = new Vector3(0.014f, -0.091f, -0.040f);
         private readonly Vector3 ROTATION_OFFSET = new Vector3(247.00f, 177.00f, 6.80f);
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             SetValues(NAME, POSITION_OFFSET, ROTATION_OFFSET);
         }
     }

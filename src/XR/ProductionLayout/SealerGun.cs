@@ -11,8 +11,9 @@ namespace XR.ProductionLayout
         private readonly Vector3 POSITION_OFFSET = new Vector3(0.007f, -0.054f, -0.097f);
         private readonly Vector3 ROTATION_OFFSET = new Vector3(270.00f, 180.00f, 0.00f);
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             SetValues(NAME, POSITION_OFFSET, ROTATION_OFFSET);
         }
     }

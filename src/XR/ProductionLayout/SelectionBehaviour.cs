@@ -27,6 +27,7 @@ namespace XR.ProductionLayout
         private GestureManagerDesktop _gestureManager;
 
         private Material _highlightMaterialInstance;
+        private Coroutine _monitorHover;
 
         public Material CurrentHighlightMaterial => _highlightMaterialInstance;
 
@@ -71,8 +72,12 @@ namespace XR.ProductionLayout
                 _selectAction = selectAction;
                 _hasEvents = true;
                 // The coroutine runs until DisableSelection clears _hasEvents; _isSelecting only
-                // pauses it.
-                StartCoroutine(MonitorHover());
+                // pauses it. One left from a disable in the same frame is stopped first.
+                if (_monitorHover != null)
+                {
+                    StopCoroutine(_monitorHover);
+                }
+                _monitorHover = StartCoroutine(MonitorHover());
             }
         }
 
@@ -192,6 +197,7 @@ namespace XR.ProductionLayout
                         {
                             // remove scenery selection
                             instance = null;
+                            ApplicationManager.Instance.PointerTooltip.HideTooltip();
                         }
 
                         // track that we have changed the focus to here
@@ -234,6 +240,7 @@ namespace XR.ProductionLayout
                 // we need to detach ourselves from the events
                 _gestureManager.PointerTriggerPressed -= _selectAction;
             }
+            Destroy(_highlightMaterialInstance);
         }
 
         private void Start()

@@ -11,8 +11,9 @@ namespace XR.ProductionLayout
         private readonly Vector3 POSITION_OFFSET = new Vector3(0.015f, -0.044f, -0.045f);
         private readonly Vector3 ROTATION_OFFSET = new Vector3(235.51f, 181.5f, -0.851f);
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             SetValues(NAME, POSITION_OFFSET, ROTATION_OFFSET);
         }
     }
