@@ -587,9 +587,9 @@ public class GestureManagerDesktop : BaseGestureManager
 
                     float directionSign = Mathf.Sign(inputAxisValue);
 
-                    float sign = EyeSeparationIncrement * directionSign;
+                    float step = EyeSeparationIncrement * directionSign;
 
-                    EyeSeparationChanged(sign);
+                    EyeSeparationChanged(step);
                 }
             }
 
@@ -601,9 +601,9 @@ public class GestureManagerDesktop : BaseGestureManager
 
                     float directionSign = Mathf.Sign(inputAxisValue);
 
-                    float sign = FocalDistanceIncrement * directionSign;
+                    float step = FocalDistanceIncrement * directionSign;
 
-                    FocalDistanceChanged(sign);
+                    FocalDistanceChanged(step);
                 }
             }
         }
