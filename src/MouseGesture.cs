@@ -175,8 +175,8 @@ public class MouseGesture : MonoBehaviour
     private void OnMouseHoldMoved()
     {
         float holdTime = Time.time - _mouseHoldStartTime;
-        Vector2 mouseMoveDetla = (_mousePosThisFrame - _mousePosLastFrame);
-        Vector2 mouseMoveDeltaNormalised = new Vector2(mouseMoveDetla.x * _xGestureScaling, mouseMoveDetla.y * _yGestureScaling);
+        Vector2 mouseMoveDelta = (_mousePosThisFrame - _mousePosLastFrame);
+        Vector2 mouseMoveDeltaNormalised = new Vector2(mouseMoveDelta.x * _xGestureScaling, mouseMoveDelta.y * _yGestureScaling);
 
         //the minimum delta is 1 pixel, as per mouse delta
         if (holdTime >= _maxSwipeTime)
