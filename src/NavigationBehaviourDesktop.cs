@@ -111,11 +111,11 @@ public class NavigationBehaviourDesktop : MonoBehaviour
 
         if (turboMeshState)
         {
-            SetNavitationMode(NavigationMode.Teleport);
+            SetNavigationMode(NavigationMode.Teleport);
         }
         else
         {
-            SetNavitationMode(NavigationMode.Walk);
+            SetNavigationMode(NavigationMode.Walk);
             _teleportationManager.ResetTeleport();
         }
 
@@ -126,11 +126,11 @@ public class NavigationBehaviourDesktop : MonoBehaviour
     {
         if (_cintooTurboMeshState)
         {
-            SetNavitationMode(NavigationMode.Teleport);
+            SetNavigationMode(NavigationMode.Teleport);
         }
         else
         {
-            SetNavitationMode(GetNextNavigationMode());
+            SetNavigationMode(GetNextNavigationMode());
         }
     }
 
@@ -149,7 +149,7 @@ public class NavigationBehaviourDesktop : MonoBehaviour
         }
     }
     
-    private void SetNavitationMode(NavigationMode navigationMode)
+    private void SetNavigationMode(NavigationMode navigationMode)
     {
         // Stop runs against the old mode and Start against the new one, so the order around the
         // assignment matters.
