@@ -113,7 +113,7 @@ public static class ProductStructureBuilder
         Set(model, "_manipulationBoxButtonBehaviour", manipulationBox);
         Set(model, "_manipulationBoxTooltip", manipulationBox.gameObject.AddComponent<TooltipBehaviour>());
         ProductStructureColorPicker picker = ColourPicker(row.transform);
-        ((RectTransform)picker.transform).localPosition = new Vector3(300f, 0f, 0f);
+        picker.transform.localPosition = new Vector3(300f, 0f, 0f);
         picker.ColourPicked.AddListener(model.OnConfirmColourChange);
         return model;
     }
@@ -150,7 +150,7 @@ public static class ProductStructureBuilder
         Button("Hide", hideShow.transform, 0f, 0f, "Hide", node.OnHidePressed);
         Button("Show", hideShow.transform, 50f, 0f, "Show", node.OnShowPressed);
         ProductStructureColorPicker picker = ColourPicker(row.transform);
-        ((RectTransform)picker.transform).localPosition = new Vector3(300f, 0f, 0f);
+        picker.transform.localPosition = new Vector3(300f, 0f, 0f);
         Set(node, "_outlineCanvasGroup", picker.gameObject.AddComponent<CanvasGroup>());
         picker.ColourPicked.AddListener(node.OnConfirmColourChange);
         return node;

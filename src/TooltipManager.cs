@@ -302,7 +302,7 @@ public class TooltipManager : MonoBehaviour, ITooltipManager                    
     {
         // Converts back from the bottom-left origin to centre-relative local space, then applies
         // the corner offset.
-        _tooltipRect.localPosition = _mousePos + _mouseOffset - (Vector2)_canvasRT.sizeDelta / 2;
+        _tooltipRect.localPosition = _mousePos + _mouseOffset - _canvasRT.sizeDelta / 2;
     }
 
     private void SetAnchorCorner(AnchorCorner newAnchorCorner)
