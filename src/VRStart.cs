@@ -697,7 +697,7 @@ public class VRStart : MonoBehaviour
         {
             // If the world scene fails to load, closing the error leaves the viewer. This replaces
             // the close action that Start set.
-            _errorDisplay.SetCloseAction(new Action(ExitViewer));
+            _errorDisplay.SetCloseAction(ExitViewer);
             _errorDisplay.ShowError("World Scene", "A valid scene could not be loaded.");
         }
     }
@@ -941,7 +941,7 @@ public class VRStart : MonoBehaviour
         _selectModelVM.ExitScene += ExitViewer;
         modelVM.SetActions(ShowModelSelection);
         // By default, closing an error returns to model selection.
-        _errorDisplay.SetCloseAction(new Action(() => { _view = ViewType.SelectModel; }));
+        _errorDisplay.SetCloseAction(() => { _view = ViewType.SelectModel; });
         ShowModelSelection();
         StartCoroutine(MonitorStart());
     }
