@@ -442,8 +442,7 @@ public class VRStart : MonoBehaviour
         // coroutine only waits for the task to finish.
         Task task = Task.Run(async () =>
         {
-            LoadManagerResult result = await BaseLoadManager.Instance.ManageAsync(file);
-            return loadResult = result;
+            return loadResult = await BaseLoadManager.Instance.ManageAsync(file);
         });
 
         yield return new WaitUntil(() => task.IsCompleted);
