@@ -643,9 +643,9 @@ public class VRStart : MonoBehaviour
 
                     // Records the initial visible components after the experience scene has
                     // loaded, so the hide/show reset restores the layout as it was first shown.
-                    Dictionary<string, MeshNodeViewModel> assignments = new Dictionary<string, MeshNodeViewModel>();
-                    AssemblyManager.Instance.GetAllComponents(assignments);
-                    _hideShowManager.SetInitialInstances(assignments);
+                    Dictionary<string, MeshNodeViewModel> components = new Dictionary<string, MeshNodeViewModel>();
+                    AssemblyManager.Instance.GetAllComponents(components);
+                    _hideShowManager.SetInitialInstances(components);
                     _swapMaterialManager.ResetMaterialPanel();
                     _swapMaterialManager.AddModelReferences(AssemblyManager.Instance.RootNode.transform, file.Id);
                     if (file.Experiences != null && file.Experiences.Length > 0)
