@@ -8,12 +8,12 @@ namespace XR.General
     /// </summary>
     public static class ObjectDuplicator
     {
-        public static GameObject DuplicateObject(GameObject obj, Material material)
+        public static GameObject DuplicateObject(GameObject original, Material material)
         {
-            GameObject copy = Duplicate(obj.transform, null, material);
-            copy.transform.position = obj.transform.position;
-            copy.transform.rotation = obj.transform.rotation;
-            copy.transform.localScale = obj.transform.lossyScale;
+            GameObject copy = Duplicate(original.transform, null, material);
+            copy.transform.position = original.transform.position;
+            copy.transform.rotation = original.transform.rotation;
+            copy.transform.localScale = original.transform.lossyScale;
             return copy;
         }
 
