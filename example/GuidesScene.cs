@@ -2,7 +2,6 @@ using Tallafen.Guides;
 using Tallafen.Guides.AutoPlayback;
 using Tallafen.Guides.UI;
 using Tallafen.Guides.Utility;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using XR.General;

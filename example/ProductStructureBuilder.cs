@@ -1,4 +1,3 @@
-using TMPro;
 using Theorem.Panels;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using XR.General;
 
 [RequireComponent(typeof(AxesBehaviour))]
 public class AxesController : MonoBehaviour

@@ -1,4 +1,3 @@
-using Theorem.GraphicsSettings;
 using Theorem.InteractionMenu;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using TheoremDesktop.InteractionSystem;
 using UnityEngine;
 using Xunit;
 
