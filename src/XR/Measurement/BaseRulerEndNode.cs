@@ -32,7 +32,7 @@ namespace XR.Measurement
                 Initialise();
             _collider.enabled = isCollidable;
         }
-        public virtual void OnGazeEnter(IGazeRay a)
+        public virtual void OnGazeEnter(IGazeRay ray)
         {
             
             if (_canModify)
@@ -47,7 +47,7 @@ namespace XR.Measurement
                 }
             }
         }
-        public virtual void OnGazeExit(IGazeRay a)
+        public virtual void OnGazeExit(IGazeRay ray)
         {
             if (_canModify)
             {

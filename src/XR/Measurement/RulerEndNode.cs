@@ -15,23 +15,23 @@ namespace XR.Measurement
         /// </summary>
         public override bool AttachedToOriginalComponent { get => _attachedToOriginalComponent; set => _attachedToOriginalComponent = value; }
         private bool _attachedToOriginalComponent;
-        public override void OnGazeEnter(IGazeRay a)
+        public override void OnGazeEnter(IGazeRay ray)
         {
             if (!_canModify)
             {
                 if (_textTip != null)
                     _textTip.ShowTip(null);
             }
-            base.OnGazeEnter(a);
+            base.OnGazeEnter(ray);
         }
-        public override void OnGazeExit(IGazeRay a)
+        public override void OnGazeExit(IGazeRay ray)
         {
             if (!_canModify)
             {
                 if (_textTip != null)
                     _textTip.HideTip(null);
             }
-            base.OnGazeExit(a);
+            base.OnGazeExit(ray);
         }
     }
 }
