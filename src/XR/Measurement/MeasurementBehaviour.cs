@@ -157,9 +157,9 @@ namespace XR.Measurement
                 {
                     if (measureCompatibleLayers.ContainsLayer(_gazeManager.HitLayer))
                     {
-                        var tag = _gazeManager.Hit.transform.gameObject.CompareTag(MEASUREMENT_INCOMPATIBLE_TAG);
+                        var isIncompatible = _gazeManager.Hit.transform.gameObject.CompareTag(MEASUREMENT_INCOMPATIBLE_TAG);
 
-                        if (!tag)
+                        if (!isIncompatible)
                         {
                             // Off table-top, scene geometry can be measured to or from a model,
                             // but not from scene to scene: -1 means no first point yet.
