@@ -44,10 +44,10 @@ namespace XR.Measurement
             }
             // Scene units are treated as metres divided by the global scale, for example 0.5 at
             // scale 2 in millimetres gives 250.
-            float _actualValue = value / _scale * unitMultiplier;
+            float actualValue = value / _scale * unitMultiplier;
             // F with NumberDecimalDigits fixes the digit count; the invariant "." separator makes
             // the trim below work.
-            var distString = string.Format(new NumberFormatInfo { NumberDecimalDigits = m_decimalPlaces }, "{0:F}", _actualValue);
+            var distString = string.Format(new NumberFormatInfo { NumberDecimalDigits = m_decimalPlaces }, "{0:F}", actualValue);
             // Trailing zeros are trimmed, then a bare point, so "1.500" becomes "1.5" and "2.000"
             // becomes "2"; integers without a point are left intact.
             if (distString.Contains("."))
