@@ -1,4 +1,3 @@
-using UnityEngine;
 using XR.General;
 
 namespace XR.Measurement
