@@ -26,9 +26,9 @@ namespace XR.Comments
         private void Awake()
         {
             // Set in Awake, so a callback given later through Initialise replaces this one.
-            OnSelected = (SessionComment _comment) =>
+            OnSelected = (SessionComment comment) =>
             {
-                BaseCommentsPanel.Instance.ListingPanelCommentSelected(_comment);
+                BaseCommentsPanel.Instance.ListingPanelCommentSelected(comment);
             };
         }
     }
