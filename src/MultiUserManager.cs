@@ -1222,7 +1222,7 @@ public class MultiUserManager : MonoBehaviour
         {
             List<Experience> animationExperiences = new();
             List<Experience> materialconfigExperiences = new();
-            List<Experience> pmExperiences = new();
+            List<Experience> pmiExperiences = new();
             // find desired additive experiences
             for (int j = 0; j < additiveExperienceIds.Count; j++)
             {
@@ -1239,7 +1239,7 @@ public class MultiUserManager : MonoBehaviour
                                 materialconfigExperiences.Add(additiveTallafen);
                                 break;
                             case EExperienceType.PMI:
-                                pmExperiences.Add(additiveTallafen);
+                                pmiExperiences.Add(additiveTallafen);
                                 break;
                         }
                     }
@@ -1257,9 +1257,9 @@ public class MultiUserManager : MonoBehaviour
                 BaseSwapMaterialManager.Instance.ManageMaterialConfigurationExperiences(file.Id, materialconfigExperiences);
             }
 
-            if (pmExperiences.Count > 0)
+            if (pmiExperiences.Count > 0)
             {
-                _ = BasePMIManager.Instance.ManageNewPMIExperience(-1, AssemblyManager.Instance.Root.transform, file, pmExperiences);
+                _ = BasePMIManager.Instance.ManageNewPMIExperience(-1, AssemblyManager.Instance.Root.transform, file, pmiExperiences);
             }
         }
     }
