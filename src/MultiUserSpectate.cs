@@ -1,6 +1,5 @@
 using System;
 using TMPro;
-using XR.Comments;
 using XR.General;
 using XR.MultiUserClient;
 using XR.RoomTransition;

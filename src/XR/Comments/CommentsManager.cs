@@ -1,10 +1,8 @@
 using UnityEngine;
 
-using XR.Assembly;
 using XR.General;
 
 using AssemblyManager = XR.Assembly.AssemblyManager;
-using General;
 
 namespace XR.Comments
 {

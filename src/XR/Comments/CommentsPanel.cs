@@ -1,4 +1,3 @@
-using General;
 using System;
 using System.Collections.Generic;
 using Theorem.InteractionMenu;
@@ -8,7 +7,6 @@ using XR.External;
 using XR.General;
 using XR.ProductionLayout;
 using XR.UI;
-using static XR.Comments.BaseCommentsPanel;
 
 namespace XR.Comments
 {

@@ -1,5 +1,4 @@
 using General;
-using XR.Assembly;
 using XR.External;
 
 namespace XR.Comments
