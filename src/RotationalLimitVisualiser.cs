@@ -27,7 +27,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
 
     private Coroutine _dimmingRoutine;
     
-    public void VisualiseLimits(GameObject obj, TransformConstraints constraints, TransformConstraintHandler.Axis axis)
+    public void VisualiseLimits(GameObject target, TransformConstraints constraints, TransformConstraintHandler.Axis axis)
     {
         // Coroutines cannot start on an inactive object, so the call does nothing when this object
         // is not active in the hierarchy.
@@ -82,7 +82,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
         
         _visualiserMaterial = visualiserPrefabMaterial;
         _lineMaterial = lineRendererMaterial;
-        CreateObjects(obj, visualiserPrefabMaterial);
+        CreateObjects(target, visualiserPrefabMaterial);
         // Both copies start at the constraint's original rotation and then turn by their own limit
         // about the axis in their own local space.
         _minLimitObj.transform.rotation = originalRot;
@@ -153,21 +153,21 @@ public class RotationalLimitVisualiser : MonoBehaviour
         Destroy(_lineMaterial);
     }
 
-    private void CreateObjects(GameObject obj, Material mat)
+    private void CreateObjects(GameObject target, Material mat)
     {
         // The copies are rebuilt only when the target object changes. Otherwise the existing ones
         // get the new material again.
-        if (_duplicatedObject != obj)
+        if (_duplicatedObject != target)
         {
             if (_minLimitObj != null)
                 Destroy(_minLimitObj);
             if (_maxLimitObj != null)
                 Destroy(_maxLimitObj);
 
-            _minLimitObj = ObjectDuplicator.DuplicateObject(obj, mat);
-            _maxLimitObj = ObjectDuplicator.DuplicateObject(obj, mat);
+            _minLimitObj = ObjectDuplicator.DuplicateObject(target, mat);
+            _maxLimitObj = ObjectDuplicator.DuplicateObject(target, mat);
 
-            _duplicatedObject = obj;
+            _duplicatedObject = target;
         }
         else
         {
@@ -185,11 +185,11 @@ public class RotationalLimitVisualiser : MonoBehaviour
         }
 
         // Position the rotational limit objects
-        _minLimitObj.transform.position = obj.transform.position;
-        _maxLimitObj.transform.position = obj.transform.position;
+        _minLimitObj.transform.position = target.transform.position;
+        _maxLimitObj.transform.position = target.transform.position;
 
-        _minLimitObj.transform.rotation = obj.transform.rotation;
-        _maxLimitObj.transform.rotation = obj.transform.rotation;
+        _minLimitObj.transform.rotation = target.transform.rotation;
+        _maxLimitObj.transform.rotation = target.transform.rotation;
         
         _minLimitObj.SetActive(true);
         _maxLimitObj.SetActive(true);
