@@ -111,16 +111,16 @@ public class RotationalLimitVisualiser : MonoBehaviour
             float progress = t / VISUALS_TIME;
 
             // Progress passes 1 on the last frame. Lerp clamps it, so alpha ends at exactly 0.
-            float targetAlpha = Mathf.Lerp(startingObjectAlpha, 0, progress);
-            float targetAlpha_2 = Mathf.Lerp(startingLineAlpha, 0, progress);
+            float targetObjectAlpha = Mathf.Lerp(startingObjectAlpha, 0, progress);
+            float targetLineAlpha = Mathf.Lerp(startingLineAlpha, 0, progress);
 
-            Color col = objectMat.color;
-            col.a = targetAlpha;
-            objectMat.color = col;
+            Color objectColour = objectMat.color;
+            objectColour.a = targetObjectAlpha;
+            objectMat.color = objectColour;
 
-            Color col2 = lineMat.GetColor("_Diffusecolor");
-            col2.a = targetAlpha_2;
-            lineMat.SetColor("_Diffusecolor", col2);
+            Color lineColour = lineMat.GetColor("_Diffusecolor");
+            lineColour.a = targetLineAlpha;
+            lineMat.SetColor("_Diffusecolor", lineColour);
 
             yield return null;
         } while (t < VISUALS_TIME);
