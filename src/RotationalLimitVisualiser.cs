@@ -281,15 +281,14 @@ public class RotationalLimitVisualiser : MonoBehaviour
         {
             // When min exceeds max, the allowed range wraps through zero. The degrees from max to
             // min are excluded and the rest are drawn.
-            int max = maxValue;
-            int remainingCount = minValue - max;
+            int remainingCount = minValue - maxValue;
 
             // Allocate lists to be used to remove points
             List<int> pointsToRemove = new List<int>();
             
             for(int i = 0; i < remainingCount; i++)
             {
-                int point = 360 - originalRot + max + i;
+                int point = 360 - originalRot + maxValue + i;
 
                 // Wrapped into 0-359 either way, as a negative limit can take it below zero.
                 point = (point % 360 + 360) % 360;
