@@ -281,12 +281,12 @@ public class RotationalLimitVisualiser : MonoBehaviour
         {
             // When min exceeds max, the allowed range wraps through zero. The degrees from max to
             // min are excluded and the rest are drawn.
-            int remainingCount = minValue - maxValue;
+            int excludedCount = minValue - maxValue;
 
             // Allocate lists to be used to remove points
             List<int> pointsToRemove = new List<int>();
             
-            for(int i = 0; i < remainingCount; i++)
+            for(int i = 0; i < excludedCount; i++)
             {
                 int point = 360 - originalRot + maxValue + i;
 
@@ -301,7 +301,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 pointsToRemove.Add(point);
             }
 
-            _lineRenderer.positionCount = (360 - remainingCount);
+            _lineRenderer.positionCount = (360 - excludedCount);
 
             List<int> pointsToUseIndex = new List<int>();
             for(int i = 0; i < 360; i++)
