@@ -41,7 +41,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
         Vector3 rotationVector;
         // The limits are truncated to whole degrees, because the arc is drawn from a table of one
         // point per degree.
-        int originalRotation;
+        int originalAngle;
         int minLimit;
         int maxLimit;
 
@@ -55,7 +55,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 visualiserPrefabMaterial = new Material(_visualiserYMaterial);
                 lineRendererMaterial = new Material(_lineRendererYMaterial);
                 rotationVector = Vector3.up;
-                originalRotation = (int)constraints.OriginalRotationEuler.y;
+                originalAngle = (int)constraints.OriginalRotationEuler.y;
                 minLimit = (int)constraints.LocalMinYRotation;
                 maxLimit = (int)constraints.LocalMaxYRotation;
                 break;
@@ -64,7 +64,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 visualiserPrefabMaterial = new Material(_visualiserZMaterial);
                 lineRendererMaterial = new Material(_lineRendererZMaterial);
                 rotationVector = Vector3.forward;
-                originalRotation = (int)constraints.OriginalRotationEuler.z;
+                originalAngle = (int)constraints.OriginalRotationEuler.z;
                 minLimit = (int)constraints.LocalMinZRotation;
                 maxLimit = (int)constraints.LocalMaxZRotation;
                 break;
@@ -74,7 +74,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
                 visualiserPrefabMaterial = new Material(_visualiserXMaterial);
                 lineRendererMaterial = new Material(_lineRendererXMaterial);
                 rotationVector = Vector3.right;
-                originalRotation = (int)constraints.OriginalRotationEuler.x;
+                originalAngle = (int)constraints.OriginalRotationEuler.x;
                 minLimit = (int)constraints.LocalMinXRotation;
                 maxLimit = (int)constraints.LocalMaxXRotation;
                 break;
@@ -91,7 +91,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
         _maxLimitObj.transform.Rotate(rotationVector, maxLimit);
         _lineRenderer.material = lineRendererMaterial;
         // Centred on the min copy's position, which CreateObjects sets to the target's position.
-        DrawCircle(axis, _minLimitObj.transform.position, originalRotation, 0.05f, minLimit, maxLimit);
+        DrawCircle(axis, _minLimitObj.transform.position, originalAngle, 0.05f, minLimit, maxLimit);
 
         // ClearVisuals above has already stopped any earlier fade, so only one fade runs at a
         // time.
@@ -202,7 +202,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
         _lineRenderer.enabled = false;
     }
 
-    private void DrawCircle(TransformConstraintHandler.Axis axis, Vector3 centre, int originalRot, float radius, int minValue, int maxValue)
+    private void DrawCircle(TransformConstraintHandler.Axis axis, Vector3 centre, int originalAngle, float radius, int minValue, int maxValue)
     {
         // Only one wrap is taken off. A limit of 370 becomes 10, 360 stays 360, and negative
         // values are left as they are.
@@ -263,8 +263,8 @@ public class RotationalLimitVisualiser : MonoBehaviour
             {
                 // Turns a limit angle into an index in the point table, relative to the original
                 // rotation and mirrored so that indices run the other way. For example,
-                // originalRot 90, min 0, i 0 gives 270, which mirrors to 90.
-                int point = 360 - originalRot + minValue + i;
+                // originalAngle 90, min 0, i 0 gives 270, which mirrors to 90.
+                int point = 360 - originalAngle + minValue + i;
 
                 // Wrapped into 0-359 either way, as a negative limit can take it below zero.
                 point = (point % 360 + 360) % 360;
@@ -288,7 +288,7 @@ public class RotationalLimitVisualiser : MonoBehaviour
             
             for(int i = 0; i < excludedCount; i++)
             {
-                int point = 360 - originalRot + maxValue + i;
+                int point = 360 - originalAngle + maxValue + i;
 
                 // Wrapped into 0-359 either way, as a negative limit can take it below zero.
                 point = (point % 360 + 360) % 360;
