@@ -129,12 +129,9 @@ namespace Tallafen.Guides.UI
             string currentShapeAnimation, shapeCurvature, handType;
 
             // Assumes the displayed object is a shape; AsShape is used without a check.
-            ShapeAnimationType currentAnimationType = _infoPanel.CurrentlyDisplayedObject.AsShape.CurrentAnimation;
-            currentShapeAnimation = currentAnimationType.ToString();
-            ArrowCurvature curvature = _infoPanel.CurrentlyDisplayedObject.AsShape.CurrentCurvature;
-            shapeCurvature = curvature.ToString();
-            HandType currentHandType = _infoPanel.CurrentlyDisplayedObject.AsShape.HandType;
-            handType = currentHandType.ToString();
+            currentShapeAnimation = _infoPanel.CurrentlyDisplayedObject.AsShape.CurrentAnimation.ToString();
+            shapeCurvature = _infoPanel.CurrentlyDisplayedObject.AsShape.CurrentCurvature.ToString();
+            handType = _infoPanel.CurrentlyDisplayedObject.AsShape.HandType.ToString();
 
             // Splits enum names on capitals, e.g. "CurvedLeft" becomes "Curved Left"; TrimStart
             // drops the space added before the first capital.
