@@ -31,7 +31,7 @@ namespace Tallafen.Guides.UI
                 // previous object.
                 if (_activeObject != null)
                 {
-                    UpdateTogglesAndFieldswithCorrectValues();
+                    UpdateTogglesAndFieldsWithCorrectValues();
                     UpdateSliders();
                 }
                 else
@@ -83,7 +83,7 @@ namespace Tallafen.Guides.UI
                 _guidesObject = obj;
                 _activeObject = obj.CompInstance;
 
-                UpdateTogglesAndFieldswithCorrectValues();
+                UpdateTogglesAndFieldsWithCorrectValues();
                 UpdateSliders();
             }
         }

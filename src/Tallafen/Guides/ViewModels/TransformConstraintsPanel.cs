@@ -89,7 +89,7 @@ namespace Tallafen.Guides.ViewModels
             ShowLimits(TransformConstraintHandler.Axis.Z);
         }
 
-        protected void UpdateTogglesAndFieldswithCorrectValues()
+        protected void UpdateTogglesAndFieldsWithCorrectValues()
         {
             bool[] locks = { Constraints.LockTranslationX, Constraints.LockTranslationY, Constraints.LockTranslationZ, Constraints.LockRotationX, Constraints.LockRotationY, Constraints.LockRotationZ };
             for (int i = 0; i < locks.Length; i++)
