@@ -24,20 +24,20 @@ namespace Tallafen.Guides
         {
             List<GuideTask> tasks = GuidesManager.Instance.DataManager.Tasks;
             List<string> failures = new List<string>();
-            for (int task = 0; task < tasks.Count; task++)
+            for (int taskIndex = 0; taskIndex < tasks.Count; taskIndex++)
             {
                 bool taskFailed = false;
-                for (int step = 0; step < tasks[task].Steps.Count; step++)
+                for (int stepIndex = 0; stepIndex < tasks[taskIndex].Steps.Count; stepIndex++)
                 {
-                    bool failed = !_completedSteps.Contains(tasks[task].Steps[step].StepID);
-                    GuidesUI.OutlinePanel.IsStepFailed(task, step, failed);
+                    bool failed = !_completedSteps.Contains(tasks[taskIndex].Steps[stepIndex].StepID);
+                    GuidesUI.OutlinePanel.IsStepFailed(taskIndex, stepIndex, failed);
                     if (failed)
                     {
                         taskFailed = true;
-                        failures.Add(string.Format("Task {0}, step {1}: {2}", task + 1, step + 1, tasks[task].Steps[step].Description));
+                        failures.Add(string.Format("Task {0}, step {1}: {2}", taskIndex + 1, stepIndex + 1, tasks[taskIndex].Steps[stepIndex].Description));
                     }
                 }
-                GuidesUI.OutlinePanel.IsTaskFailed(task, taskFailed);
+                GuidesUI.OutlinePanel.IsTaskFailed(taskIndex, taskFailed);
             }
             int steps = tasks.Sum(task => task.Steps.Count);
             GuidesUI.GuideEndPanel.DisplayGradingArea(string.Format("{0} of {1} steps done.", steps - failures.Count, steps), string.Join("\n", failures), failures.Count > 0);
