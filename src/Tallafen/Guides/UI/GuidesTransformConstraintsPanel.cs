@@ -67,9 +67,9 @@ namespace Tallafen.Guides.UI
             }
         }
 
-        public void UpdateActiveConstrainableObject(GuidesObject obj)
+        public void UpdateActiveConstrainableObject(GuidesObject guidesObject)
         {
-            if(obj == null)
+            if(guidesObject == null)
             {
                 _guidesObject = null;
                 _activeObject = null;
@@ -78,10 +78,10 @@ namespace Tallafen.Guides.UI
             }
 
             // Objects without a component instance leave the previous object and values in place.
-            if (obj.CompInstance != null)
+            if (guidesObject.CompInstance != null)
             {
-                _guidesObject = obj;
-                _activeObject = obj.CompInstance;
+                _guidesObject = guidesObject;
+                _activeObject = guidesObject.CompInstance;
 
                 UpdateTogglesAndFieldsWithCorrectValues();
                 UpdateSliders();
