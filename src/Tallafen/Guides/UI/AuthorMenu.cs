@@ -1,6 +1,5 @@
 using Tallafen.Guides.Utility;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Tallafen.Guides.UI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tallafen.Guides.ViewModels;
 using UnityEngine.UI;
 
 namespace Tallafen.Guides.UI
