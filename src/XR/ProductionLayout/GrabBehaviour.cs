@@ -61,7 +61,7 @@ namespace XR.ProductionLayout
 		private readonly Stack<ComponentInstance> _sceneryStack = new Stack<ComponentInstance>();
 		private readonly HashSet<ComponentInstance> _selectedInstances = new HashSet<ComponentInstance>();
 
-		private bool _canSplitComponets;
+		private bool _canSplitComponents;
 		private ComponentManager _compManager;
 		private GameObject _focusedObject;
 		private GazeManagerDesktop _gazeManager;
@@ -330,7 +330,7 @@ namespace XR.ProductionLayout
 									_grabbedRoot = _topObject.gameObject;
 									_grabbedInstance = BaseComponentInstance.EnsureComponentInstance(newFocusedObject, _topObject.transform);
 								}
-								else if(_canSplitComponets)
+								else if(_canSplitComponents)
 								{
 									Transform current = newFocusedObject.transform;
 									Transform firstComponent = null;
@@ -1763,7 +1763,7 @@ namespace XR.ProductionLayout
 
 
 			// Splitting happens only in authoring mode and when the preference does not forbid it.
-			_canSplitComponets = ProductionLayoutManager.Instance.IsAuthoring && 
+			_canSplitComponents = ProductionLayoutManager.Instance.IsAuthoring && 
 				!XR.External.PreferenceManager.Instance.IsTrue("PreventComponentSplit");
 
 			// A LayerMask holds one bit per layer, so log2 of the mask gives the layer index, e.g.
