@@ -141,7 +141,7 @@ namespace XR.ProductionLayout
 		/// <summary>
 		/// Turns on the grab functionality
 		/// </summary>
-		public void EnabledGrab()
+		public void EnableGrab()
 		{
 			if(!_hasEvents)
 			{

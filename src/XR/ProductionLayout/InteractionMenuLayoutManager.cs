@@ -23,7 +23,7 @@ namespace XR.ProductionLayout
         {
             if (isOn)
             {
-                _grabBehaviour.EnabledGrab();
+                _grabBehaviour.EnableGrab();
             }
             else
             {
