@@ -353,25 +353,25 @@ namespace XR.ProductionLayout
 									if(_grabbedRoot != null)
 									{
 										int mLayer = LayerMask.NameToLayer("CADModel");
-										int length = 0;
+										int cadMeshCount = 0;
 										MeshRenderer[] renderers = firstComponent.GetComponentsInChildren<MeshRenderer>();
 										for(int i = 0; i < renderers.Length; i++)
 										{
 											if(renderers[i].gameObject.layer == mLayer)
 											{
-												length++;
+												cadMeshCount++;
 											}
 
 											// Stops counting at two, since the code only needs to
 											// know whether there is exactly one CAD mesh.
-											if(length > 1)
+											if(cadMeshCount > 1)
 											{
 												break;
 											}
 										}
 
 										// check if only one mesh
-										if(length == 1)
+										if(cadMeshCount == 1)
 										{
 											_grabbedInstance = firstComponent.GetComponent<ComponentInstance>();
 										}
@@ -684,8 +684,8 @@ namespace XR.ProductionLayout
 				}
 				else
 				{
-					var model = componentInstances[0].AlternativeComponentModel == null ? componentInstances[0].InstanceId : componentInstances[0].AlternativeComponentModel.OriginalComponentModel.ComponentInstance.InstanceId;
-					undoAction = new MoveAction(model, componentInstances[0].transform.localPosition, componentInstances[0].transform.localRotation);
+					var instanceId = componentInstances[0].AlternativeComponentModel == null ? componentInstances[0].InstanceId : componentInstances[0].AlternativeComponentModel.OriginalComponentModel.ComponentInstance.InstanceId;
+					undoAction = new MoveAction(instanceId, componentInstances[0].transform.localPosition, componentInstances[0].transform.localRotation);
 					undoActionType = UndoActionType.Move;
 				}
 			}
@@ -918,22 +918,22 @@ namespace XR.ProductionLayout
 				}
 
 				// raycast to find out our orientation
-				var grabbedComponentHolderTransform = componentHolderTransform.position;
+				var holderPosition = componentHolderTransform.position;
 
 				if(isOnFloor)
 				{
-					grabbedComponentHolderTransform.y = snapPosition.y;
+					holderPosition.y = snapPosition.y;
 
 					if(_incrementMove)
 					{
 						// Rounds x and z to the nearest multiple of the increment, e.g. with an
 						// increment of 0.5 a value of 1.3 becomes 1.5. An increment of zero would
 						// divide by zero here.
-						grabbedComponentHolderTransform.x = Mathf.RoundToInt(grabbedComponentHolderTransform.x / incrementValue) * incrementValue;
-						grabbedComponentHolderTransform.z = Mathf.RoundToInt(grabbedComponentHolderTransform.z / incrementValue) * incrementValue;
+						holderPosition.x = Mathf.RoundToInt(holderPosition.x / incrementValue) * incrementValue;
+						holderPosition.z = Mathf.RoundToInt(holderPosition.z / incrementValue) * incrementValue;
 					}
 
-					componentHolderTransform.position = grabbedComponentHolderTransform;
+					componentHolderTransform.position = holderPosition;
 				}
 				else
 				{
@@ -960,17 +960,17 @@ namespace XR.ProductionLayout
 						// above the floor hit. For example, with the floor at 0, the origin at 1.3
 						// and an increment of 0.5, the holder drops by 0.3. When nothing lies
 						// within 100 units below, the floor is taken as 0.
-						grabbedComponentHolderTransform.y -= origin.y - (floorPos + Mathf.RoundToInt((origin.y - floorPos) / incrementValue) * incrementValue);
-						grabbedComponentHolderTransform.x = Mathf.RoundToInt(grabbedComponentHolderTransform.x / incrementValue) * incrementValue;
-						grabbedComponentHolderTransform.z = Mathf.RoundToInt(grabbedComponentHolderTransform.z / incrementValue) * incrementValue;
-						componentHolderTransform.position = grabbedComponentHolderTransform;
+						holderPosition.y -= origin.y - (floorPos + Mathf.RoundToInt((origin.y - floorPos) / incrementValue) * incrementValue);
+						holderPosition.x = Mathf.RoundToInt(holderPosition.x / incrementValue) * incrementValue;
+						holderPosition.z = Mathf.RoundToInt(holderPosition.z / incrementValue) * incrementValue;
+						componentHolderTransform.position = holderPosition;
 					}
 					else if(Physics.Raycast(origin, Vector3.down, out info, snapDistance * viewScale, layerMask.value))
 					{
-						grabbedComponentHolderTransform = info.point + (Vector3.up * offset);
+						holderPosition = info.point + (Vector3.up * offset);
 
 						// make the floor indicator react and snap to angle
-						floorIndicator.transform.position = grabbedComponentHolderTransform;
+						floorIndicator.transform.position = holderPosition;
 						floorIndicator.transform.rotation = Quaternion.LookRotation(componentHolderTransform.forward, info.normal);
 
 						// check for camera
@@ -1275,8 +1275,8 @@ namespace XR.ProductionLayout
 				}
 				else
 				{
-					var model = componentInstances[0].AlternativeComponentModel == null ? componentInstances[0].InstanceId : componentInstances[0].AlternativeComponentModel.OriginalComponentModel.ComponentInstance.InstanceId;
-					undoAction = new MoveAction(model, componentInstances[0].transform.localPosition, componentInstances[0].transform.localRotation);
+					var instanceId = componentInstances[0].AlternativeComponentModel == null ? componentInstances[0].InstanceId : componentInstances[0].AlternativeComponentModel.OriginalComponentModel.ComponentInstance.InstanceId;
+					undoAction = new MoveAction(instanceId, componentInstances[0].transform.localPosition, componentInstances[0].transform.localRotation);
 					undoActionType = UndoActionType.Move;
 				}
 			}
@@ -1447,7 +1447,7 @@ namespace XR.ProductionLayout
 			tmpGameObject.transform.localScale = boundsOfGrabbedComponents;
 
 			// get the center of each extents
-			Vector3[] vector3s = new Vector3[6]
+			Vector3[] faceCentres = new Vector3[6]
 			{
 				tmpGameObject.transform.TransformPoint(new Vector3(0.5f, 0, 0)),
 				tmpGameObject.transform.TransformPoint(new Vector3(0, 0.5f, 0)),
@@ -1461,19 +1461,19 @@ namespace XR.ProductionLayout
 
 			// Find lowest point
 			int index = 0;
-			for(int i = 1; i < vector3s.Length; ++i)
+			for(int i = 1; i < faceCentres.Length; ++i)
 			{
-				if(vector3s[i].y < vector3s[index].y)
+				if(faceCentres[i].y < faceCentres[index].y)
 				{
 					index = i;
 				}
 			}
 
 			// If we don't add a small offset, we get component intersections and checking the isBelow bool fails.
-			vector3s[index].y += smallPositionOffset;
+			faceCentres[index].y += smallPositionOffset;
 
 			// Return the lowest centre of the surface
-			return vector3s[index];
+			return faceCentres[index];
 		}
 
 		/// <summary>
