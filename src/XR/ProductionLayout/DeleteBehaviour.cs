@@ -197,10 +197,9 @@ namespace XR.ProductionLayout
 
         private void Start()
         {
-            // The 'as' casts give null if the singletons are of another type.
-            _gazeManager = BaseGazeManager.Instance as GazeManagerDesktop;
-            _gestureManager = BaseGestureManager.Instance as GestureManagerDesktop;
-            _compManager = BaseComponentManagerBase.Instance as ComponentManager;
+            _gazeManager = BaseGazeManager.Instance;
+            _gestureManager = BaseGestureManager.Instance;
+            _compManager = BaseComponentManagerBase.Instance;
         }
 
         #endregion
