@@ -11,9 +11,9 @@ namespace XR.ProductionLayout
     {
         [SerializeField] protected TMP_Text _text;
 
-        public abstract void ShowTip(PointerEventData a);
+        public abstract void ShowTip(PointerEventData eventData);
 
-        public abstract void HideTip(PointerEventData a);
+        public abstract void HideTip(PointerEventData eventData);
 
         public void OnPointerEnter(PointerEventData eventData) => ShowTip(eventData);
 

@@ -13,7 +13,7 @@ namespace XR.ProductionLayout
         /// <summary>
         /// The tooltip is looked up on demand in case a pointer event arrives before Start.
         /// </summary>
-        public override void ShowTip(PointerEventData a)
+        public override void ShowTip(PointerEventData eventData)
         {
             if (_tooltipVM == null)
             {
@@ -22,7 +22,7 @@ namespace XR.ProductionLayout
             _tooltipVM.ShowTooltip(_text.text);
         }
 
-        public override void HideTip(PointerEventData a)
+        public override void HideTip(PointerEventData eventData)
         {
             if (_tooltipVM == null)
             {
