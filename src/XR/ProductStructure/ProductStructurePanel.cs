@@ -123,24 +123,24 @@ namespace XR.ProductStructure
         private void OnMenuModeChanged(InteractionMenuMode newMenuMode)
         {
             // sets visibility and collaboration state based on menu mode
-            bool accessType = false;
+            bool isAvailable = false;
             bool collaborationState = false;
             switch (newMenuMode)
             {
                 case InteractionMenuMode.SingleUserVisualisation:
                 case InteractionMenuMode.SingleUserLayouts:
-                    accessType = true;
+                    isAvailable = true;
                     break;
 
                 case InteractionMenuMode.MultiUserHost:
                 case InteractionMenuMode.MultiUserHostLayouts:
                 case InteractionMenuMode.MultiUserClient:
-                    accessType = true;
+                    isAvailable = true;
                     collaborationState = true;
                     break;
             }
 
-            SetPanelIsAvailable(accessType);
+            SetPanelIsAvailable(isAvailable);
             SetCollaborationState(collaborationState);
         }
 
@@ -161,11 +161,11 @@ namespace XR.ProductStructure
 
             Canvas panelCanvas = GetComponentInParent<Canvas>();
 
-            Vector2 screenPos;
+            Vector2 localPoint;
             // Converts the mouse position into canvas-local space using the canvas camera, so
             // placement also works for world-space and camera canvases.
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(panelCanvas.transform as RectTransform, Input.mousePosition, panelCanvas.worldCamera, out screenPos);
-            _colourPickerRect.position = panelCanvas.transform.TransformPoint(screenPos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(panelCanvas.transform as RectTransform, Input.mousePosition, panelCanvas.worldCamera, out localPoint);
+            _colourPickerRect.position = panelCanvas.transform.TransformPoint(localPoint);
             // Shifts the picker one full width to the left so it opens beside the cursor instead
             // of under it.
             _colourPickerRect.localPosition -= new Vector3(_colourPickerRect.rect.width, 0);
