@@ -193,11 +193,11 @@ namespace XR.ProductionLayout
                     GroupedComponent group = _componentInstance.GetComponent<GroupedComponent>();
                     if (group != null)
                     {
-                        foreach (GroupedComponent t in GroupingManager.Instance.GetGroupedCollection(group.GroupedIndex))
+                        foreach (GroupedComponent member in GroupingManager.Instance.GetGroupedCollection(group.GroupedIndex))
                         {
                             // If not all components of a group are unlocked, don't stop selecting the object.
                             // If they are, also close the unlock prompt window.
-                            if (BaseComponentManagerBase.Instance.GetLayoutData(t.gameObject).Type == ComponentType.Locked)
+                            if (BaseComponentManagerBase.Instance.GetLayoutData(member.gameObject).Type == ComponentType.Locked)
                             {
                                 return;
                             }

@@ -96,7 +96,7 @@ namespace XR.ProductionLayout
         // simply looks at what we are currently hovering over
         private IEnumerator MonitorHover()
         {
-            GameObject          newObj = null;
+            GameObject          focusedObject = null;
             GameObject          previousFocusedObject = null;
             ComponentInstance   instance = null;
             LayoutComponent     layoutData = null;
@@ -119,15 +119,15 @@ namespace XR.ProductionLayout
                 {
                     // Only a change of focused object triggers work below, so the tooltip and
                     // bounding box are not refreshed every frame.
-                    newObj = _gazeManager.FocusedObject;
+                    focusedObject = _gazeManager.FocusedObject;
                     if (_gazeManager.IsOnUI)
                     {
                         // don't act as though we're hovering over any of the menu items
-                        newObj = null;
+                        focusedObject = null;
                     }
 
                     // if we have a different focused area
-                    if (newObj != previousFocusedObject)
+                    if (focusedObject != previousFocusedObject)
                     {
                         // stop showing the bounding box on vis component
                         if (instance != null && layoutData != null && layoutData.Type == ComponentType.Movable)
@@ -138,10 +138,10 @@ namespace XR.ProductionLayout
                         }
 
                         // new focus we are checking
-                        if (newObj != null)
+                        if (focusedObject != null)
                         {
                             // determine what the current focus object is
-                            var scenery = newObj.GetComponentInParent<SceneryAssembly>();
+                            var scenery = focusedObject.GetComponentInParent<SceneryAssembly>();
                             if (scenery != null)
                             {
                                 if (_canSelectScenery)
@@ -150,7 +150,7 @@ namespace XR.ProductionLayout
                                     if (scenery.CadFile != AssemblyManager.Instance.CadFile)
                                     {
                                         // ensure component instance script on each individual movable piece
-                                        instance = BaseComponentInstance.EnsureComponentInstance(newObj, scenery.transform);
+                                        instance = BaseComponentInstance.EnsureComponentInstance(focusedObject, scenery.transform);
                                     }
                                     else
                                     {
@@ -167,7 +167,7 @@ namespace XR.ProductionLayout
                             }
                             else
                             {
-                                instance = newObj.GetComponentInParent<ComponentInstance>();
+                                instance = focusedObject.GetComponentInParent<ComponentInstance>();
                             }
 
                             if (instance != null)
@@ -201,7 +201,7 @@ namespace XR.ProductionLayout
                         }
 
                         // track that we have changed the focus to here
-                        previousFocusedObject = newObj;
+                        previousFocusedObject = focusedObject;
                     } // new focus
                 }
 
