@@ -1,7 +1,4 @@
-using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
-using Tallafen.Guides;
 using XR.ProductionLayout;
 
 namespace XR.CharactersPosed

@@ -1,7 +1,6 @@
 using Theorem.Collaboration;
 using System;
 using UnityEngine;
-using XR.General;
 using XRServer;
 
 namespace XR.ProductionLayout

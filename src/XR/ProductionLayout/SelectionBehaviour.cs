@@ -1,9 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using XR.Assembly;
-using XR.External;
 using XR.General;
-using XR.Utility;
 
 namespace XR.ProductionLayout
 {

@@ -1,7 +1,4 @@
-using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
-using TMPro;
 using XR.General;
 
 namespace XR.ProductionLayout
