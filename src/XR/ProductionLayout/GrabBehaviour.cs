@@ -1026,7 +1026,7 @@ namespace XR.ProductionLayout
 				Vector3 resetPosition = componentHolderTransform.position;
 				Vector3 worldFacing = floorIndicator.transform.up;
 
-				int axisValue = -1;
+				int axisIndex = -1;
 				float maxValue = 0f;
 				// Picks whichever holder axis (up, right or forward) lies closest to the surface
 				// normal, ignoring its sign. Only that axis is then tipped onto the normal, so a
@@ -1036,25 +1036,25 @@ namespace XR.ProductionLayout
 				if(dot > maxValue)
 				{
 					maxValue = dot;
-					axisValue = 0;
+					axisIndex = 0;
 				}
 
 				if((dot = Mathf.Abs(Vector3.Dot(componentHolderTransform.right, worldFacing))) > maxValue)
 				{
 					maxValue = dot;
-					axisValue = 1;
+					axisIndex = 1;
 				}
 
 				if((dot = Mathf.Abs(Vector3.Dot(componentHolderTransform.forward, worldFacing))) > maxValue)
 				{
 					maxValue = dot;
-					axisValue = 2;
+					axisIndex = 2;
 				}
 
 				// get rotate angle need to be aligned with axis and the quanternion of the aligned axis
 				float angleValue = 0;
-				Vector3 rotateValue = Vector3.up;
-				switch(axisValue)
+				Vector3 rotateAxis = Vector3.up;
+				switch(axisIndex)
 				{
 					case 0:
 						dot = Vector3.Dot(componentHolderTransform.up, worldFacing);
@@ -1063,12 +1063,12 @@ namespace XR.ProductionLayout
 						if(dot > 0)
 						{
 							angleValue = Vector3.Angle(componentHolderTransform.up, worldFacing);
-							rotateValue = Vector3.Cross(componentHolderTransform.up, worldFacing);
+							rotateAxis = Vector3.Cross(componentHolderTransform.up, worldFacing);
 						}
 						else
 						{
 							angleValue = Vector3.Angle(-componentHolderTransform.up, worldFacing);
-							rotateValue = Vector3.Cross(-componentHolderTransform.up, worldFacing);
+							rotateAxis = Vector3.Cross(-componentHolderTransform.up, worldFacing);
 						}
 
 						break;
@@ -1077,12 +1077,12 @@ namespace XR.ProductionLayout
 						if(dot > 0)
 						{
 							angleValue = Vector3.Angle(componentHolderTransform.right, worldFacing);
-							rotateValue = Vector3.Cross(componentHolderTransform.right, worldFacing);
+							rotateAxis = Vector3.Cross(componentHolderTransform.right, worldFacing);
 						}
 						else
 						{
 							angleValue = Vector3.Angle(-componentHolderTransform.right, worldFacing);
-							rotateValue = Vector3.Cross(-componentHolderTransform.right, worldFacing);
+							rotateAxis = Vector3.Cross(-componentHolderTransform.right, worldFacing);
 						}
 
 						break;
@@ -1091,19 +1091,19 @@ namespace XR.ProductionLayout
 						if(dot > 0)
 						{
 							angleValue = Vector3.Angle(componentHolderTransform.forward, worldFacing);
-							rotateValue = Vector3.Cross(componentHolderTransform.forward, worldFacing);
+							rotateAxis = Vector3.Cross(componentHolderTransform.forward, worldFacing);
 						}
 						else
 						{
 							angleValue = Vector3.Angle(-componentHolderTransform.forward, worldFacing);
-							rotateValue = Vector3.Cross(-componentHolderTransform.forward, worldFacing);
+							rotateAxis = Vector3.Cross(-componentHolderTransform.forward, worldFacing);
 						}
 
 						break;
 				}
 
 				// now apply the rotational normalized value
-				componentHolderTransform.Rotate(rotateValue.normalized, angleValue, Space.World);
+				componentHolderTransform.Rotate(rotateAxis.normalized, angleValue, Space.World);
 
 				// group the bounds for snap position if we have more than 1 child.
 				if(componentInstances.Count > 1)
