@@ -62,7 +62,7 @@ namespace XR.ProductStructure
         {
             // Even rows take the default colour and odd rows the alternate, so striping follows
             // the current sibling index.
-            _backgroundImage.color = _backgroundImage.color = transform.GetSiblingIndex() % 2 == 0 ? _defaultColor : _alternateColor;
+            _backgroundImage.color = transform.GetSiblingIndex() % 2 == 0 ? _defaultColor : _alternateColor;
         }
     }
 }

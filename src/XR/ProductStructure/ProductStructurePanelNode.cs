@@ -105,7 +105,7 @@ namespace XR.ProductStructure
         protected override void SetExpandButtonGroupState(bool state)
         {
             _expandCollapseCanvasGroup.alpha = state ? 1 : 0;
-            _expandCollapseCanvasGroup.interactable = state != false ? true : false;
+            _expandCollapseCanvasGroup.interactable = state;
         }
 
         /// <summary>

@@ -141,7 +141,7 @@ namespace XR.ProductionLayout
             {
                 // The header gives the live member count, e.g. "Unlock 4 Components?" for a group
                 // of four.
-                _headerText.text = string.Format("Unlock {0} Components?", GroupingManager.Instance.GetGroupedCollectionCount(groupedComponent.GroupedIndex)); ;
+                _headerText.text = string.Format("Unlock {0} Components?", GroupingManager.Instance.GetGroupedCollectionCount(groupedComponent.GroupedIndex));
                 _componentImage.sprite = _groupedComponentImage;
             }
             else

@@ -302,7 +302,7 @@ namespace XR.ProductionLayout
 
 							// In analysis mode, only targets marked grabbable can be picked up,
 							// and the scenery and splitting rules are skipped.
-							if(!(ComponentManipulationAnalysisManager.Instance != null) ? false : ComponentManipulationAnalysisManager.Instance.InCMAMode)
+							if(ComponentManipulationAnalysisManager.Instance != null && ComponentManipulationAnalysisManager.Instance.InCMAMode)
 							{
 								AnalysisTargetComponent analysisTarget = newFocusedObject.GetComponentInParent<AnalysisTargetComponent>();
 								if(analysisTarget != null && analysisTarget.CanBeGrabbed)
@@ -541,7 +541,7 @@ namespace XR.ProductionLayout
 				instance.SetTracking(tracking);
 
 				// only apply ghosts on grab if we dont have parent
-				if(tracking && this.IsGrabSnapToggleOn && !instance.GetComponent<GroupedComponent>())
+				if(tracking && IsGrabSnapToggleOn && !instance.GetComponent<GroupedComponent>())
 				{
 					instance.StartGhostsOnGrab();
 				}
