@@ -53,6 +53,7 @@ public class MeasurementTests : TestScene
         Measure(OnFloor, "mouse 1200 300");
         Run("frames 1");
         Assert.Empty(Rulers);
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception"));
 
         Measure(OnFloor, OnLeftArm);
         RulerLine ruler = Assert.Single(Rulers);

@@ -31,11 +31,15 @@ namespace XR.Measurement
 
         /// <summary>
         /// Removes the ruler; notify is false where it goes with its part, which every user's part
-        /// does too.
+        /// does too. An attachment point that goes after its ruler (an end node takes its point with
+        /// it) finds the ruler already removed.
         /// </summary>
         public void Remove(bool notify)
         {
-            Destroy(gameObject);
+            if (this != null)
+            {
+                Destroy(gameObject);
+            }
         }
 
         /// <summary>
