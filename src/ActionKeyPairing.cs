@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// One displayed line of the help panel: the action text and the key or mouse input that triggers
 /// it.

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using XR.General;
 
 [RequireComponent(typeof(AxesBehaviour))]
 public class AxesController : MonoBehaviour

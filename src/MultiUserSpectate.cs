@@ -1,5 +1,6 @@
 using System;
 using TMPro;
+using XR.Comments;
 using XR.General;
 using XR.MultiUserClient;
 using XR.RoomTransition;

@@ -1,3 +1,4 @@
+using Theorem.GraphicsSettings;
 using Theorem.InteractionMenu;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,6 @@
+using TMPro;
 using UnityEngine;
+using UnityEngine.Serialization;
 using XR.ProductionLayout;
 
 namespace XR.CharactersPosed

@@ -1,8 +1,10 @@
 using UnityEngine;
 
+using XR.Assembly;
 using XR.General;
 
 using AssemblyManager = XR.Assembly.AssemblyManager;
+using General;
 
 namespace XR.Comments
 {

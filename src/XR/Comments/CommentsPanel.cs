@@ -1,3 +1,4 @@
+using General;
 using System;
 using System.Collections.Generic;
 using Theorem.InteractionMenu;
@@ -7,6 +8,7 @@ using XR.External;
 using XR.General;
 using XR.ProductionLayout;
 using XR.UI;
+using static XR.Comments.BaseCommentsPanel;
 
 namespace XR.Comments
 {

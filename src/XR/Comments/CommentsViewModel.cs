@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using Theorem.InteractionMenu;
 using UnityEngine;
 using XR.General;
 using XR.MediaCapture;
 using XR.Menus;
+using XR.MultiUserClient;
 using XR.ProductionLayout;
 
 namespace XR.Comments

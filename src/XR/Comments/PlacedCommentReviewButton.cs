@@ -1,4 +1,5 @@
 using General;
+using XR.Assembly;
 using XR.External;
 
 namespace XR.Comments

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using Unity;
 using UnityEngine;
 using XR.General;
+using XR.UI;
 using XR.Utility;
 using Theorem.SwapComponent;
+using XR.Measurement;
 using Theorem.InteractionMenu;
 using LayoutBehaviour = XR.ProductionLayout.LayoutBehaviour;
 

@@ -1,3 +1,4 @@
+using UnityEngine;
 using XR.General;
 
 namespace XR.Measurement

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Tallafen.Guides.AssemblyGroups;
 using Tallafen.Guides.UI;
 using Theorem.Panels;
 using XR.External;
+using XR.Server;
 using XR.Utility;
 
 namespace XR.ProductStructure

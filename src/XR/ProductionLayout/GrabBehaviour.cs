@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using Theorem.InteractionMenu;
 using Theorem.Minimap;
 using UnityEngine;
+using XR.ProductionLayout;
 using XR.ProductionLayout.ComponentManipulationAnalysis;
+using XR.Utility;
 using XR.UndoRedo;
 using XR.QuadTree;
+using XR.MultiUserClient;
+using XR.External;
 
 namespace XR.ProductionLayout
 {

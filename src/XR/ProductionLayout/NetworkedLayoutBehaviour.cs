@@ -1,6 +1,7 @@
 using Theorem.Collaboration;
 using System;
 using UnityEngine;
+using XR.General;
 using XRServer;
 
 namespace XR.ProductionLayout

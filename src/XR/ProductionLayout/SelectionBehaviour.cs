@@ -1,7 +1,9 @@
 using System.Collections;
 using UnityEngine;
 using XR.Assembly;
+using XR.External;
 using XR.General;
+using XR.Utility;
 
 namespace XR.ProductionLayout
 {

@@ -1,4 +1,7 @@
+using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using TMPro;
 using XR.General;
 
 namespace XR.ProductionLayout

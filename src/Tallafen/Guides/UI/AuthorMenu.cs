@@ -1,5 +1,6 @@
 using Tallafen.Guides.Utility;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Tallafen.Guides.UI

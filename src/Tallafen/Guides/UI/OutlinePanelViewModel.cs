@@ -1,4 +1,5 @@
 using UnityEngine;
+using Tallafen.Guides.ViewModels;
 using UnityEngine.UI;
 
 namespace Tallafen.Guides.UI
