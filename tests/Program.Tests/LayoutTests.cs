@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Theorem.InteractionMenu;
 using XR.ProductionLayout;
-using XR.UndoRedo;
 using Xunit;
 using Object = UnityEngine.Object;
 
