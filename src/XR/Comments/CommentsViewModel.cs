@@ -236,7 +236,7 @@ namespace XR.Comments
                 // encoding, so a processing panel is shown until IsRecording clears.
                 while (videoCaptureManager.IsRecording && videoCaptureManager.Progress < 1.0f)
                 {
-                    _commentsPanel.SetRecordingProgress(videoCaptureManager.Progress);
+                    _commentsPanel.SetRecordingProgress((float) videoCaptureManager.Progress);
                     yield return null;
                 }
 
@@ -274,7 +274,7 @@ namespace XR.Comments
             // Audio has no processing phase, so it waits on IsRecording alone.
             while (audioCaptureManager.IsRecording)
             {
-                _commentsPanel.SetRecordingProgress(audioCaptureManager.Progress);
+                _commentsPanel.SetRecordingProgress((float) audioCaptureManager.Progress);
                 yield return null;
             }
 

@@ -197,9 +197,10 @@ namespace XR.ProductionLayout
 
         private void Start()
         {
-            _gazeManager = BaseGazeManager.Instance;
-            _gestureManager = BaseGestureManager.Instance;
-            _compManager = BaseComponentManagerBase.Instance;
+            // The 'as' casts give null if the singletons are of another type.
+            _gazeManager = BaseGazeManager.Instance as GazeManagerDesktop;
+            _gestureManager = BaseGestureManager.Instance as GestureManagerDesktop;
+            _compManager = BaseComponentManagerBase.Instance as ComponentManager;
         }
 
         #endregion

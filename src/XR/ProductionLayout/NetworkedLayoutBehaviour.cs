@@ -25,7 +25,7 @@ namespace XR.ProductionLayout
                     {
                         // Packing must match PointCloudAdd: ints hold the instance id then the
                         // read interval, strings hold the GUID text.
-                        int instanceId = ints[0];
+                        int instanceId = (int)ints[0];
                         Guid id = new Guid(strings[0]);
                         uint readOneInEveryX = (uint)ints[1];
 
@@ -36,7 +36,7 @@ namespace XR.ProductionLayout
                 case LayoutAction.RemovePointCloud:
                     if (_actionHandler != null)
                     {
-                        int instanceIdToRemove = ints[0];
+                        int instanceIdToRemove = (int)ints[0];
                         _actionHandler.PointCloudRemove(instanceIdToRemove);
                     }
                     break;
